@@ -1,0 +1,31 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class ClothesChange : MonoBehaviour {
+	public GameObject clothesPanel;
+	public Image constructorOnButton;
+	public Sprite smorkConstructorOn;
+	public Sprite smorkConstructorOff;
+	private bool activeCharacteristicsMenu=true;
+
+	private void Start()
+	{
+		
+	}
+
+	private void Update()
+	{
+		
+	}
+
+	public void PressedPanelChangeButton()
+	{
+		if (!activeCharacteristicsMenu)
+		{
+			constructorOnButton.sprite = smorkConstructorOff;
+		} else {
+			constructorOnButton.sprite = smorkConstructorOn;
+		}
+	}
+
+}

@@ -1,0 +1,583 @@
+using SevenZip.Compression.LZMA;
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Security.Cryptography;
+using UnityEngine;
+using UnityEngine.Networking;
+using UnityEngine.SceneManagement;
+using UnityEngine.U2D;
+
+public class ResourceManager : MonoBehaviour
+{
+    public delegate void AtlasRequested(string tag);
+
+    public static bool UseLoader;
+
+    private bool DownLoadError;
+
+    public int DownloadCountWanted;
+
+    public int CurrentDownloadIndex;
+
+    public float CurrentDownloadProgress;
+
+    public bool DownloadingIsDone;
+
+    public static ResourceManager Instance = null;
+
+    public string BundlesFolder = "bundles";
+
+    public string AssetsVersion = "1";
+
+    public string MainDownloadURI = "http://content.example/assets.json";
+
+    public string DownloadURI = string.Empty;
+
+    private string DownLoadErrorString = string.Empty;
+
+    private AssetBundle SharedBundle;
+
+    public bool InternetConnectionSuccess = true;
+
+    public List<AssetBundle> LoadedSceneBundles = new List<AssetBundle>();
+
+    public List<AssetBundle> LoadedAssetBundles = new List<AssetBundle>();
+
+    public static event AtlasRequested OnAtlasRequested;
+
+    /// <summary>
+    /// Screens narrower than 1280 pixels use the "sd" variant; names of loaded packs depend on
+    /// this.
+    /// </summary>
+    public static string GetQualityString()
+    {
+        if (Screen.width < 1280)
+        {
+            return "sd";
+        }
+        return "hd";
+    }
+
+    /// <summary>
+    /// Decompresses only when no decompressed file exists yet, so a stale decompressed copy is
+    /// reused.
+    /// </summary>
+    public AssetBundle LoadSharedBundle(string name)
+    {
+        string text = name + "." + GetQualityString();
+        string decompressedBundleFullPath = GetDecompressedBundleFullPath(text);
+        if (!File.Exists(decompressedBundleFullPath))
+        {
+            Decompress(text);
+        }
+        SharedBundle = AssetBundle.LoadFromFile(decompressedBundleFullPath);
+        Debug.LogWarning("LOADED BUNDLE " + text);
+        return SharedBundle;
+    }
+
+    public void LoadScene(string name)
+    {
+        StartCoroutine(LoadSceneInternal(name));
+    }
+
+    /// <summary>
+    /// The short delay lets the caller's frame finish before bundles are unloaded.
+    /// </summary>
+    public IEnumerator LoadSceneInternal(string name)
+    {
+        yield return new WaitForSeconds(0.2f);
+        // Reloading the active scene keeps its current bundles.
+        if (UseLoader && SceneManager.GetActiveScene().name != name)
+        {
+            LoadBundles(name);
+        }
+        Debug.Log("Scene Load Start");
+        yield return SceneManager.LoadSceneAsync(name);
+        Debug.Log("Scene Load End");
+    }
+
+    public Sprite GetSharedSprite(string name)
+    {
+        if (SharedBundle != null)
+        {
+            return SharedBundle.LoadAsset<Sprite>(name);
+        }
+        return null;
+    }
+
+    /// <summary>
+    /// Only the first instance registers as Instance and survives scene loads; later ones stay as
+    /// ordinary components.
+    /// </summary>
+    public void Awake()
+    {
+        if (Instance == null)
+        {
+            Instance = this;
+            UnityEngine.Object.DontDestroyOnLoad(this);
+        }
+    }
+
+    private void OnEnable()
+    {
+        SpriteAtlasManager.atlasRequested += RequestAtlas;
+        Debug.LogWarning("REQUEST ATLAS ENABLED ");
+    }
+
+    private void OnDisable()
+    {
+        Debug.LogWarning("REQUEST ATLAS DISABLED ");
+        SpriteAtlasManager.atlasRequested -= RequestAtlas;
+    }
+
+    /// <summary>
+    /// Serves every atlas tag from the first loaded asset bundle; throws when none is loaded.
+    /// </summary>
+    private void RequestAtlas(string tag, Action<SpriteAtlas> callback)
+    {
+        Debug.LogWarning("REQUEST ATLAS TAG " + tag);
+        SpriteAtlas arg = LoadedAssetBundles[0].LoadAsset<SpriteAtlas>(tag);
+        callback(arg);
+    }
+
+    public void LoadAllBundles(string name)
+    {
+    }
+
+    /// <summary>
+    /// Unloads all previously loaded bundles including their loaded objects before loading the
+    /// scene's asset pack and scene pack.
+    /// </summary>
+    public void LoadBundles(string name)
+    {
+        for (int i = 0; i < LoadedAssetBundles.Count; i++)
+        {
+            LoadedAssetBundles[i].Unload(true);
+        }
+        LoadedAssetBundles.Clear();
+        for (int i = 0; i < LoadedSceneBundles.Count; i++)
+        {
+            LoadedSceneBundles[i].Unload(true);
+        }
+        LoadedSceneBundles.Clear();
+        Resources.UnloadUnusedAssets();
+        if (LoadedSceneBundles.Count > 1)
+        {
+            return;
+        }
+        Debug.Log(Time.realtimeSinceStartup);
+        // Asset pack name is the lowercased scene name plus "_assets." and the quality, e.g.
+        // "level1_assets.hd".
+        string text = name.ToLower() + "_assets." + GetQualityString();
+        string decompressedBundleFullPath = GetDecompressedBundleFullPath(text);
+        if (!File.Exists(decompressedBundleFullPath))
+        {
+            Decompress(text);
+        }
+        AssetBundle assetBundle = AssetBundle.LoadFromFile(decompressedBundleFullPath);
+        if (assetBundle == null)
+        {
+            Debug.LogError(text + " is Null");
+        }
+        else
+        {
+            LoadedAssetBundles.Add(assetBundle);
+        }
+        Debug.LogWarning("LOADED BUNDLE " + decompressedBundleFullPath);
+        Debug.Log(Time.realtimeSinceStartup);
+        text = name.ToLower();
+        decompressedBundleFullPath = GetDecompressedBundleFullPath(text);
+        if (!File.Exists(decompressedBundleFullPath))
+        {
+            Decompress(text);
+        }
+        assetBundle = AssetBundle.LoadFromFile(decompressedBundleFullPath);
+        if (assetBundle == null)
+        {
+            Debug.LogError(name.ToLower() + " is Null");
+        }
+        else
+        {
+            LoadedSceneBundles.Add(assetBundle);
+        }
+        Debug.LogWarning("LOADED BUNDLE " + decompressedBundleFullPath);
+        Debug.Log(Time.realtimeSinceStartup);
+    }
+
+    public static string CalculateMD5(string filename)
+    {
+        using (var md5 = MD5.Create())
+        {
+            using (var stream = File.OpenRead(filename))
+            {
+                var hash = md5.ComputeHash(stream);
+                return BitConverter.ToString(hash).Replace("-", string.Empty).ToLower();
+            }
+        }
+    }
+
+    /// <summary>
+    /// Marks each bundle Downloaded only when its compressed file exists and its MD5 matches; any
+    /// mismatching file is deleted so a later download starts clean. BundleType is written back by
+    /// index, so it is treated as a value type.
+    /// </summary>
+    private bool CheckBundlesHashes(ref List<BundleType> blist)
+    {
+        bool result = true;
+        for (int i = 0; i < blist.Count; i++)
+        {
+            BundleType value = blist[i];
+            if (File.Exists(GetBundleFullPath(value.Name)) && CalculateMD5(GetBundleFullPath(value.Name)) == value.Hash)
+            {
+                value.Downloaded = true;
+            }
+            else
+            {
+                value.Downloaded = false;
+                result = false;
+                if (File.Exists(GetBundleFullPath(value.Name)))
+                {
+                    File.Delete(GetBundleFullPath(value.Name));
+                }
+                Debug.Log("Bundle " + value.Name + " not exist or bad hash");
+            }
+            // Needed because value is a copy; without this store the Downloaded flag would be
+            // lost.
+            blist[i] = value;
+        }
+        return result;
+    }
+
+    /// <summary>
+    /// Drops entries whose Variant is set and differs from the current quality, e.g. "sd" entries
+    /// on a 1920-wide screen; entries with an empty Variant are kept. Iterates over a copy because
+    /// the list is modified.
+    /// </summary>
+    private void ClearUnusedAssets(ref List<BundleType> blist)
+    {
+        BundleType[] array = blist.ToArray();
+        foreach (var item in array)
+        {
+            if (item.Variant != string.Empty && item.Variant != GetQualityString())
+            {
+                blist.Remove(item);
+            }
+        }
+    }
+
+    /// <summary>
+    /// Compares versions against newlist by Name; a bundle missing from newlist is left untouched.
+    /// Only bundles already marked Downloaded are invalidated, and their compressed file is
+    /// deleted.
+    /// </summary>
+    private bool CheckBundlesVersion(ref List<BundleType> blist, List<BundleType> newlist)
+    {
+        bool result = true;
+        for (int i = 0; i < blist.Count; i++)
+        {
+            BundleType item = blist[i];
+            int index = newlist.FindIndex((BundleType x) => x.Name == item.Name);
+            if (index != -1 && item.Downloaded && item.Version != newlist[index].Version)
+            {
+                item.Downloaded = false;
+                result = false;
+                File.Delete(GetBundleFullPath(item.Name));
+                // Written back only when changed, since item is a copy.
+                blist[i] = item;
+                Debug.Log("Bundle " + item.Name + " has new version");
+            }
+        }
+        return result;
+    }
+
+    /// <summary>
+    /// Result codes: 0 offline (bool tells if cached bundles pass hashes), 1 ready, 2 download in
+    /// progress (sent every frame), 3 download failed, 4 hashes still wrong after download.
+    /// </summary>
+    public IEnumerator Init(Action<bool, int> Result)
+    {
+        yield return GetAssetsJson();
+        InternetConnectionSuccess = !DownLoadError;
+        // A partial or failed newassets.json must not be read below as a valid list.
+        if (!InternetConnectionSuccess && File.Exists(GetBundleFullPath("newassets.json")))
+        {
+            File.Delete(GetBundleFullPath("newassets.json"));
+        }
+        BundlesInfo OldBundlesInfo = null;
+        BundlesInfo NewBundlesInfo = null;
+        bool OldBundlesIsOk = false;
+        bool OldBundlesVersionIsOk = true;
+        if (File.Exists(GetBundleFullPath("oldassets.json")))
+        {
+            StreamReader streamReader = new StreamReader(GetBundleFullPath("oldassets.json"));
+            OldBundlesInfo = JsonUtility.FromJson<BundlesInfo>(streamReader.ReadToEnd());
+            streamReader.Close();
+        }
+        if (!InternetConnectionSuccess)
+        {
+            if (OldBundlesInfo != null)
+            {
+                OldBundlesIsOk = CheckBundlesHashes(ref OldBundlesInfo.bundles);
+            }
+            Result(OldBundlesIsOk, 0);
+        }
+        else
+        {
+            if (File.Exists(GetBundleFullPath("newassets.json")))
+            {
+                StreamReader streamReader2 = new StreamReader(GetBundleFullPath("newassets.json"));
+                NewBundlesInfo = JsonUtility.FromJson<BundlesInfo>(streamReader2.ReadToEnd());
+                streamReader2.Close();
+                // Variant filtering happens before saving, so oldassets.json only ever lists
+                // bundles for the current quality.
+                ClearUnusedAssets(ref NewBundlesInfo.bundles);
+                // oldassets.json is overwritten with the new list before the version check reads
+                // OldBundlesInfo, which was loaded earlier in this method.
+                StreamWriter streamWriter = new StreamWriter(GetBundleFullPath("oldassets.json"));
+                streamWriter.Write(JsonUtility.ToJson(NewBundlesInfo));
+                streamWriter.Close();
+            }
+            if (NewBundlesInfo != null)
+            {
+                DownloadURI = NewBundlesInfo.AssetServerUrl;
+                OldBundlesIsOk = CheckBundlesHashes(ref NewBundlesInfo.bundles);
+                if (OldBundlesInfo != null)
+                {
+                    // Runs after the hash check so a bundle whose version changed is reset to not
+                    // downloaded even though its hash matched.
+                    OldBundlesVersionIsOk = CheckBundlesVersion(ref NewBundlesInfo.bundles, OldBundlesInfo.bundles);
+                }
+            }
+            File.Delete(GetBundleFullPath("newassets.json"));
+            if (OldBundlesIsOk && OldBundlesVersionIsOk)
+            {
+                Result(true, 1);
+                yield break;
+            }
+            // Reached with NewBundlesInfo null when newassets.json was absent, which throws here.
+            StartCoroutine(DownloadAllAssets(NewBundlesInfo.bundles));
+            while (!DownloadingIsDone)
+            {
+                Result(true, 2);
+                yield return null;
+            }
+            if (DownLoadError)
+            {
+                Result(false, 3);
+                yield break;
+            }
+            // Waits until every compressed file can be opened for reading.
+            while (!BundlesReady(ref NewBundlesInfo.bundles))
+            {
+                yield return null;
+            }
+            // Decompress deletes the compressed file after download, so this recheck depends on
+            // files still present.
+            OldBundlesIsOk = CheckBundlesHashes(ref NewBundlesInfo.bundles);
+            if (!OldBundlesIsOk)
+            {
+                Result(false, 4);
+                yield break;
+            }
+            Result(true, 1);
+        }
+    }
+
+    /// <summary>
+    /// Returns false on the first file that cannot be opened, including one that does not exist.
+    /// </summary>
+    private bool BundlesReady(ref List<BundleType> blist)
+    {
+        foreach (BundleType item in blist)
+        {
+            try
+            {
+                using (File.OpenRead(GetBundleFullPath(item.Name)))
+                {
+                }
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+        return true;
+    }
+
+    public IEnumerator GetAssetsJson()
+    {
+        string url = Application.streamingAssetsPath + "/" + "assets.json";
+        Debug.Log("DOWNLOAD FROM " + url);
+        UnityWebRequest www = new UnityWebRequest(url, "GET");
+        string path = GetBundleFullPath("newassets.json");
+        if (File.Exists(path))
+        {
+            File.Delete(path);
+        }
+        if (!Directory.Exists(Path.GetDirectoryName(path)))
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+        }
+        www.downloadHandler = new DownloadHandlerFile(path);
+        DownloadHandler handle = www.downloadHandler;
+        DownLoadError = false;
+        DownLoadErrorString = string.Empty;
+        UnityWebRequestAsyncOperation ao = www.SendWebRequest();
+        while (!ao.isDone)
+        {
+            yield return null;
+        }
+        if (www.isNetworkError || www.isHttpError)
+        {
+            Debug.Log("Error while Downloading Data: " + www.error + " " + www.responseCode);
+            DownLoadError = true;
+        }
+        else
+        {
+            Debug.Log("Success downloading, saving ...");
+        }
+        www.Dispose();
+        www = null;
+    }
+
+    /// <summary>
+    /// Counts finished bundles plus the fraction of the current one, e.g. index 2 with 0.5 progress
+    /// of 5 gives 0.5. Divides by zero when DownloadCountWanted is 0.
+    /// </summary>
+    public float FullDownloadProgress => ((float)CurrentDownloadIndex + CurrentDownloadProgress) / (float)DownloadCountWanted;
+
+    /// <summary>
+    /// With an empty name returns the bundles folder itself; otherwise the "compressed_" prefixed
+    /// file in it.
+    /// </summary>
+    private string GetBundleFullPath(string name = "")
+    {
+        string text = Path.Combine(Application.persistentDataPath, BundlesFolder);
+        if (name != string.Empty)
+        {
+            text = Path.Combine(text, "compressed_" + name);
+        }
+        return text;
+    }
+
+    private string GetDecompressedBundleFullPath(string name = "")
+    {
+        string text = Path.Combine(Application.persistentDataPath, BundlesFolder);
+        if (name != string.Empty)
+        {
+            text = Path.Combine(text, "decompressed_" + name);
+        }
+        return text;
+    }
+
+    /// <summary>
+    /// Skips bundles already Downloaded and stops at the first failure; DownloadingIsDone is set
+    /// either way so Init's wait loop ends.
+    /// </summary>
+    public IEnumerator DownloadAllAssets(List<BundleType> Bundles)
+    {
+        DownloadCountWanted = Bundles.Count;
+        DownloadingIsDone = false;
+        for (int i = 0; i < Bundles.Count; i++)
+        {
+            if (Bundles[i].Downloaded)
+            {
+                continue;
+            }
+            CurrentDownloadIndex = i;
+            Debug.Log("DOWNLOADING ASSET " + Bundles[i].Name);
+            yield return StartCoroutine(DownloadAsset(Bundles[i]));
+            if (DownLoadError)
+            {
+                break;
+            }
+        }
+        DownloadingIsDone = true;
+    }
+
+    public IEnumerator DownloadAsset(BundleType bundle)
+    {
+        string url = Application.streamingAssetsPath + "/" + "compressed_" + bundle.Name;
+        Debug.Log("DOWNLOAD FROM " + url);
+        UnityWebRequest www = new UnityWebRequest(url, "GET");
+        string path = GetBundleFullPath(bundle.Name);
+        if (!Directory.Exists(Path.GetDirectoryName(path)))
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+        }
+        www.downloadHandler = new DownloadHandlerFile(path);
+        DownloadHandler handle = www.downloadHandler;
+        DownLoadError = false;
+        DownLoadErrorString = string.Empty;
+        UnityWebRequestAsyncOperation ao = www.SendWebRequest();
+        while (!ao.isDone)
+        {
+            CurrentDownloadProgress = ao.progress;
+            yield return null;
+        }
+        if (www.isNetworkError || www.isHttpError)
+        {
+            CurrentDownloadProgress = 0f;
+            Debug.Log("Error while Downloading Data: " + www.error + " " + www.responseCode);
+            DownLoadError = true;
+        }
+        else
+        {
+            CurrentDownloadProgress = ao.progress;
+            Debug.Log("Success downloading, saving ...");
+            yield return null;
+            // Decompression runs synchronously on this frame after the one-frame yield.
+            Decompress(bundle.Name);
+        }
+        www.Dispose();
+        www = null;
+    }
+
+    /// <summary>
+    /// Replaces any old decompressed file, then removes the compressed source, so the compressed
+    /// file never survives a successful call.
+    /// </summary>
+    public void Decompress(string path)
+    {
+        if (File.Exists(GetDecompressedBundleFullPath(path)))
+        {
+            File.Delete(GetDecompressedBundleFullPath(path));
+        }
+        LZMAtools.DecompressLZMAFileToFile(GetBundleFullPath(path), GetDecompressedBundleFullPath(path));
+        File.Delete(GetBundleFullPath(path));
+    }
+
+    public static void Compress(string path, string name)
+    {
+        LZMAtools.CompressFileToLZMAFile(Path.Combine(path, name), Path.Combine(path, "compressed_" + name));
+    }
+
+    private void save(byte[] data, string path)
+    {
+        if (!Directory.Exists(Path.GetDirectoryName(path)))
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+        }
+        try
+        {
+            File.WriteAllBytes(path, data);
+            Debug.Log("Saved Data to: " + path.Replace("/", "\\"));
+        }
+        catch (Exception ex)
+        {
+            Debug.LogWarning("Failed To Save Data to: " + path.Replace("/", "\\"));
+            Debug.LogWarning("Error: " + ex.Message);
+        }
+    }
+
+    /// <summary>
+    /// Deletes all cached bundles and quits, so the next start downloads everything again.
+    /// </summary>
+    public static void ClearBundles()
+    {
+        Directory.Delete(Path.Combine(Application.persistentDataPath, "bundles"), true);
+        Application.Quit();
+    }
+}
