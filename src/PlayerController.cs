@@ -4,7 +4,6 @@ using UnityEngine.SceneManagement;
 using System.IO;
 using System.Linq;
 using UnityEngine.UI;
-using Stores;
 using System;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
@@ -667,7 +666,7 @@ public class PlayerController : MonoBehaviour {
 		}
 		localPlayer.Experience += _experience;
 		localPlayer.UpdateBalance(_money);
-		SoundControl.Instance.PlayBattleSounds(isVicotry ? SoundsType.VictorySound : SoundsType.LoseSount);
+		SoundControl.Instance.PlayBattleSounds(isVicotry ? SoundsType.WinSound : SoundsType.LooseSound);
 		if(currentLevel >= 0)
 			JournalInfoScript.AddJournalInfo(isVicotry || currentLevel == 666 ? "JournalWin" : "JournalLoose", new string[]{_experience.ToString(), _money.ToString()});
 		int _newTurretID = 0;
