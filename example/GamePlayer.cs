@@ -68,12 +68,12 @@ namespace Example
             return all.ToString();
         }
 
-        /// <summary>Runs one command line ('#' starts a comment); returns what it printed.</summary>
+        /// <summary>Runs one command line; returns what it printed.</summary>
         public string Run(string line)
         {
             output.Clear();
-            int hash = line.IndexOf('#');
-            if (hash >= 0) line = line.Substring(0, hash);
+            // '#' starts a comment at the line's start or after a space ("Line#2" names a sibling).
+            line = System.Text.RegularExpressions.Regex.Replace(line, @"(^|\s)#.*$", string.Empty);
             string[] words = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
             if (words.Length == 0 || HasQuit) return string.Empty;
             try { Execute(words[0].ToLowerInvariant(), words.Skip(1).ToArray()); }

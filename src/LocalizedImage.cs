@@ -13,6 +13,11 @@ public class LocalizedImage : MonoBehaviour {
 
 	Image image;
 
+	void Start () {
+		// Fields set after the component woke (as a scene does) are shown here.
+		Refresh ();
+	}
+
 	void OnEnable () {
 		LocalizationManager.OnLanguageChanged -= Refresh;
 		LocalizationManager.OnLanguageChanged += Refresh;

@@ -15,6 +15,11 @@ public class LocalizedText : MonoBehaviour {
 	bool keySet;
 	Text label;
 
+	void Start () {
+		// Fields set after the component woke (as a scene does) are shown here.
+		Refresh ();
+	}
+
 	void OnEnable () {
 		LocalizationManager.OnLanguageChanged -= Refresh;
 		LocalizationManager.OnLanguageChanged += Refresh;

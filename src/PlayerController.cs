@@ -189,6 +189,9 @@ public class PlayerController : MonoBehaviour {
 				else mainMenuControllerScript.Init(6);
 			}
 			else mainMenuControllerScript.Init(0);
+			// A rank raised in the last battle shows its banner once the menu is up.
+			if(displayNewRank) mainMenuControllerScript.DisplayNewRankLogo(ReturnRankName());
+			displayNewRank = false;
 			State = GameState.Bridge;
 		}
 		else
@@ -625,6 +628,7 @@ public class PlayerController : MonoBehaviour {
 		// per battle.
 		if (gameEnded) return;
 		gameEnded = true;
+		displayNewRank = false;
 		isVicotry = _isVictory;
 		int _experience = 0;
 		int _starsCount = 0;
@@ -678,7 +682,6 @@ public class PlayerController : MonoBehaviour {
 		}
 		GameController.Instance.Windows.GetComponent<UIMajorScreensDisplay>().DisplayEndBattleScreen(_isVictory, 
 		_experience, _money, _starsCount, displayNewRank, _newTurretID, _newWearID);
-		displayNewRank = false;
 		TryToSave();
 		
 

@@ -373,8 +373,7 @@ public class ResourceManager : MonoBehaviour
             {
                 yield return null;
             }
-            // Decompress deletes the compressed file after download, so this recheck depends on
-            // files still present.
+            // Rechecks the downloaded compressed files, which Decompress keeps.
             OldBundlesIsOk = CheckBundlesHashes(ref NewBundlesInfo.bundles);
             if (!OldBundlesIsOk)
             {
@@ -536,8 +535,8 @@ public class ResourceManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Replaces any old decompressed file, then removes the compressed source, so the compressed
-    /// file never survives a successful call.
+    /// Replaces any old decompressed file. The compressed file is kept: Init waits for it after a
+    /// download and checks its hash, and every later run checks it against assets.json.
     /// </summary>
     public void Decompress(string path)
     {
@@ -546,7 +545,6 @@ public class ResourceManager : MonoBehaviour
             File.Delete(GetDecompressedBundleFullPath(path));
         }
         LZMAtools.DecompressLZMAFileToFile(GetBundleFullPath(path), GetDecompressedBundleFullPath(path));
-        File.Delete(GetBundleFullPath(path));
     }
 
     public static void Compress(string path, string name)

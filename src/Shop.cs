@@ -24,6 +24,13 @@ public class Shop : MonoBehaviour {
         PurchaseManager.OnPurchaseSecurityException += onException;
     }
 
+    void OnDestroy() {
+        PurchaseManager.OnPurchaseConsumable -= onConsumablePurchase;
+        PurchaseManager.OnPurchaseNonConsumable -= onNonConsumablePurchase;
+        PurchaseManager.PurchaseFailed -= onPurchaseFailed;
+        PurchaseManager.OnPurchaseSecurityException -= onException;
+    }
+
     private void onConsumablePurchase(PurchaseEventArgs args) {
         int addintingBalance = 0;
         Debug.Log("ETO id PRODUCTA ----> " + args.purchasedProduct.definition.id);

@@ -1,6 +1,7 @@
 // Stands in for the AssetBundleManager of Unity's AssetBundle demo (namespace AssetBundles): the
-// base AssetBundleLoadOperation (an IEnumerator that runs until IsDone) and a small manager that
-// knows the bundles opened through it, with reference counts, and the errors of those that failed.
+// base AssetBundleLoadOperation (an IEnumerator, updated while a coroutine waits on it, that runs
+// until IsDone) and a small manager that knows the bundles opened through it, with reference
+// counts, and the errors of those that failed.
 // Compiled into the game's assembly, because it hands out the game's LoadedAssetBundle.
 using System.Collections;
 using System.Collections.Generic;
@@ -15,9 +16,16 @@ namespace AssetBundles
             get { return null; }
         }
 
-        /// <summary>A coroutine yielding the operation waits while it is not done.</summary>
+        // Whether the last Update asked for more.
+        private bool updating = true;
+
+        /// <summary>A coroutine yielding the operation waits while it is not done. The demo's
+        /// manager (a MonoBehaviour) updates its operations once a frame until Update returns
+        /// false; here the waiting coroutine's step once a frame does it.</summary>
         public bool MoveNext()
         {
+            if (updating)
+                updating = Update();
             return !IsDone();
         }
 

@@ -117,9 +117,9 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// The HTTP client WWW and UnityWebRequest share. Its handler uses the default proxy
-    /// (HttpClient.DefaultProxy), which .NET reads from the standard http_proxy / https_proxy /
-    /// no_proxy variables once, when it is first used.
+    /// The HTTP client WWW and UnityWebRequest share, one per proxy setting: its proxy comes from
+    /// the standard http_proxy / https_proxy / all_proxy / no_proxy variables as they are at the
+    /// request (HttpClient.DefaultProxy reads them only once a process, and tests change them).
     /// </summary>
     internal static class StandInHttp
     {
@@ -127,19 +127,79 @@ namespace UnityEngine
         /// body) before the request fails.</summary>
         internal static readonly TimeSpan Timeout = TimeSpan.FromSeconds(10);
 
-        private static readonly Lazy<HttpClient> client = new Lazy<HttpClient>(() =>
-        {
-            var handler = new HttpClientHandler
-            {
-                UseProxy = true,
-                Proxy = HttpClient.DefaultProxy,
-                AllowAutoRedirect = true,
-            };
-            // Timeouts are applied per request (see Timeout), so the client itself never gives up.
-            return new HttpClient(handler) { Timeout = System.Threading.Timeout.InfiniteTimeSpan };
-        }, LazyThreadSafetyMode.ExecutionAndPublication);
+        private static readonly object gate = new object();
+        private static string clientSetting;
+        private static HttpClient client;
 
-        internal static HttpClient Client => client.Value;
+        internal static HttpClient Client
+        {
+            get
+            {
+                var proxy = new EnvironmentProxy();
+                lock (gate)
+                {
+                    if (client == null || clientSetting != proxy.Setting)
+                    {
+                        // A client of an earlier setting is left to the requests still using it.
+                        var handler = new HttpClientHandler { UseProxy = true, Proxy = proxy, AllowAutoRedirect = true };
+                        // Timeouts are applied per request (see Timeout), so the client itself never gives up.
+                        client = new HttpClient(handler) { Timeout = System.Threading.Timeout.InfiniteTimeSpan };
+                        clientSetting = proxy.Setting;
+                    }
+                    return client;
+                }
+            }
+        }
+
+        /// <summary>The proxy the standard variables name: http_proxy for http, https_proxy for
+        /// https (all_proxy for either), none for the hosts no_proxy lists ("*" is all).</summary>
+        private sealed class EnvironmentProxy : IWebProxy
+        {
+            private readonly Uri http, https;
+            private readonly string[] bypass;
+
+            internal EnvironmentProxy()
+            {
+                string all = Variable("all_proxy"), noProxy = Variable("no_proxy");
+                http = ProxyUri(Variable("http_proxy") ?? all);
+                https = ProxyUri(Variable("https_proxy") ?? all);
+                bypass = (noProxy ?? string.Empty).Split(new[] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                Setting = http + "|" + https + "|" + noProxy;
+            }
+
+            internal string Setting { get; }
+
+            public ICredentials Credentials { get; set; }
+
+            public Uri GetProxy(Uri destination)
+            {
+                return destination.Scheme == Uri.UriSchemeHttps ? https : http;
+            }
+
+            public bool IsBypassed(Uri host)
+            {
+                if (GetProxy(host) == null) return true;
+                foreach (string entry in bypass)
+                {
+                    string name = entry.TrimStart('*').TrimStart('.');
+                    if (entry == "*" || string.Equals(host.Host, name, StringComparison.OrdinalIgnoreCase)
+                        || host.Host.EndsWith("." + name, StringComparison.OrdinalIgnoreCase)) return true;
+                }
+                return false;
+            }
+
+            private static string Variable(string name)
+            {
+                string value = Environment.GetEnvironmentVariable(name) ?? Environment.GetEnvironmentVariable(name.ToUpperInvariant());
+                return string.IsNullOrWhiteSpace(value) ? null : value.Trim();
+            }
+
+            private static Uri ProxyUri(string value)
+            {
+                if (value == null) return null;
+                return Uri.TryCreate(value.Contains("://") ? value : "http://" + value, UriKind.Absolute, out Uri uri) ? uri : null;
+            }
+        }
 
         /// <summary>A URL without a scheme is a local file path, as is a file:// URL.</summary>
         internal static bool IsLocal(string url)

@@ -1,0 +1,135 @@
+// The start and the main menu's own jobs, through the player's scenes and loop.
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class StartTests
+{
+    static string L(string key) { return LocalizationManager.instance.GetLocalizedValue(key); }
+
+    [Fact]
+    public void LoaderShowsVersionAndProgressThenTheMenuOpensOnBasic()
+    {
+        var player = Play.Start(Play.NewFolder(), "wait 1");
+        string loader = player.Run("show");
+        Assert.Contains("Canvas/Version: \"ver. 1.0\"", loader);
+        Assert.Contains("Canvas/Title: \"" + L("initializing") + "\"", loader);
+        float fill = Object.FindObjectOfType<GameLoader>().progressBar.fillAmount;
+        Assert.InRange(fill, 0.3f, 0.5f);
+
+        string menu = player.RunScript("wait 3\nshow");
+        Assert.Equal("Bridge", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        Assert.Contains("Canvas/TopBar/Balance: \"1000\"", menu);
+        Assert.Contains("Canvas/TopBar/RankName: \"1 - " + L("rankname_0") + "\"", menu);
+        Assert.Contains("Canvas/Tabs/Basic: [tab_active]", menu);
+        Assert.Equal(3, menu.Split('\n').Count(l => l.StartsWith("Canvas/Windows/Basic/Tasks/") && l.EndsWith("/Task: ") == false && l.Contains("/Task:")));
+        Assert.DoesNotContain("Canvas/Windows/Play", menu);
+    }
+
+    [Fact]
+    public void NewProfileIsSavedOnQuitAndLoadedOnTheNextStart()
+    {
+        string folder = Play.NewFolder();
+        var player = Play.Start(folder);
+        Assert.Contains(L("tutorial_welcome"), player.Run("show"));
+        Assert.Equal(3, DailyTask.Instance.ReturnPlayerTasks().Length);
+        player.RunScript("click ConfirmationPanel(Clone)/Accept\nclick Tasks/TaskLine(Clone)/Button\nwait 1");
+        string before = player.Run("show");
+        player.Run("quit");
+        Assert.True(File.Exists(Path.Combine(folder, "save", "SaveData.sav")));
+
+        player = Play.Start(folder);
+        string after = player.Run("show");
+        Assert.Equal(before, after);
+        Assert.DoesNotContain(L("tutorial_welcome"), after);
+    }
+
+    [Fact]
+    public void ASaveFileThatIsNotTheGamesIsRefused()
+    {
+        string folder = Play.NewFolder();
+        Directory.CreateDirectory(Path.Combine(folder, "save"));
+        using (var file = File.Create(Path.Combine(folder, "save", "SaveData.sav")))
+#pragma warning disable SYSLIB0011
+            new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Serialize(file, new System.Collections.ArrayList { 5000 });
+#pragma warning restore SYSLIB0011
+        Play.Start(folder);
+        Assert.Contains(Engine.Exceptions, e => e is System.Runtime.Serialization.SerializationException);
+        Assert.Equal(0, PlayerController.Instance.localPlayer.Balance);
+    }
+
+    [Fact]
+    public void TabsOpenTheirWindowAndEscapeAsksToQuit()
+    {
+        string folder = Play.NewFolder();
+        var player = Play.Start(folder, "wait 4\nclick ConfirmationPanel(Clone)/Accept");
+        string[] tabs = { "Basic", "Play", "Character", "Upgrade", "Market", "Achievements", "Level", "Polygon", "Help", "Top" };
+        string[] windows = { "Basic", "Play", "Character", "Upgrade", "Market", "Achievements", "Level", "Level", "Help", "Top" };
+        for (int i = 0; i < tabs.Length; i++)
+        {
+            player.Run("click Tabs/" + tabs[i]);
+            Assert.Equal(windows[i], MainMenuController.Instance.menuWindows.Single(w => w.activeSelf).name);
+            Assert.Equal("tab_active", MainMenuController.Instance.mainMenuButtons[i].GetComponent<UnityEngine.UI.Image>().sprite.name);
+        }
+        player.Run("key Escape");
+        Assert.Contains(L("quitConfirm"), player.Run("show"));
+        player.Run("click ConfirmationPanel(Clone)/Decline");
+        Assert.DoesNotContain(L("quitConfirm"), player.Run("show"));
+        player.RunScript("key Escape\nclick ConfirmationPanel(Clone)/Accept");
+        Assert.True(player.HasQuit);
+        Assert.True(File.Exists(Path.Combine(folder, "save", "SaveData.sav")));
+    }
+
+    [Fact]
+    public void TheLanguageButtonSwitchesTheTextsAndTheChoiceIsSaved()
+    {
+        string folder = Play.NewFolder();
+        var player = Play.Start(folder, "wait 4\nclick ConfirmationPanel(Clone)/Accept\nclick Tabs/Help");
+        string before = LocalizationManager.Localization;
+        player.Run("click Help/Language");
+        string now = LocalizationManager.Localization;
+        Assert.NotEqual(before, now);
+        Assert.Contains("Canvas/Tabs/Help/Text: \"" + L("tab_help") + "\"", player.Run("show"));
+        player.Run("quit");
+        Play.Start(folder);
+        Assert.Equal(now, LocalizationManager.Localization);
+    }
+
+    [Fact]
+    public void SlidersSetTheVolumesMuteAtZeroAndAreKeptAcrossStarts()
+    {
+        string folder = Play.NewFolder();
+        var player = Play.Start(folder, "wait 4\nclick Tabs/Help");
+        AudioSource music = SoundControl.Instance.mainMusicSource;
+        Assert.Equal("mainmenu", music.clip.name);
+        Assert.True(music.isPlaying && music.loop);
+        player.RunScript("slide Help/Music 0\nslide Help/Sound 0.4");
+        Assert.True(SoundControl.Instance.MusicIsOff);
+        Assert.False(music.isPlaying);
+        Assert.Equal(0.4f, SoundControl.Instance.SoundVolume);
+        player.Run("slide Help/Music 0.6");
+        Assert.False(SoundControl.Instance.MusicIsOff);
+        Assert.True(music.isPlaying);
+        player.Run("quit");
+        Play.Start(folder);
+        Assert.Equal(0.6f, SoundControl.Instance.MusicVolume);
+        Assert.Equal(0.4f, SoundControl.Instance.SoundVolume);
+    }
+
+    [Fact]
+    public void ResetDeletesTheSaveAndQuitsSoTheNextStartIsANewProfile()
+    {
+        string folder = Play.NewFolder();
+        var player = Play.Start(folder, "wait 4\nclick ConfirmationPanel(Clone)/Accept");
+        PlayerController.Instance.localPlayer.Balance = 70;
+        player.RunScript("quit");
+        player = Play.Start(folder, "wait 4\nclick Tabs/Help\nclick Help/Reset");
+        Assert.Contains(L("RESET_text"), player.Run("show"));
+        player.Run("click ResetConfirmation/Accept");
+        Assert.True(player.HasQuit);
+        Assert.False(File.Exists(Path.Combine(folder, "save", "SaveData.sav")));
+        Play.Start(folder);
+        Assert.Equal(1000, PlayerController.Instance.localPlayer.Balance);
+    }
+}
