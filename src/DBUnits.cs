@@ -75,7 +75,9 @@ public class DBUnits : MonoBehaviour
                 }
                     
 
-            UnitStats s = TurretsPrefArray[i - 1].GetComponent<UnitStats>();
+            // TurretsPrefArray holds only the researched base turrets, in type order, one for each
+            // turret already added to TurretsBase.
+            UnitStats s = TurretsPrefArray[TurretsBase.Count].GetComponent<UnitStats>();
             Turret tmpBase = new Turret();
 
             tmpBase.AssignBaseStats(s);

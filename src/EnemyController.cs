@@ -391,8 +391,9 @@ public class EnemyController : MonoBehaviour {
 
 		while (true) {
 
-			// Negative damage heals HP/2 every 0.5 s, which is HP per second, with no cap at
-			// maxHealth.
+			// Heals the unit's health and its bar by HP/2 every 0.5 s, which is HP per second,
+			// with no cap at maxHealth (negative damage for the bar).
+			thisUnit.unitHP += HP/2;
 			ApplyDamage(-HP/2);
 			yield return new WaitForSeconds(0.5f);
 

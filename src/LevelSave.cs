@@ -2,7 +2,8 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// Per-level settings; randomStream is a System.Random, which Unity's serializer does not store.
+/// Per-level settings; randomStream is a System.Random, which neither Unity's serializer nor .NET's
+/// BinaryFormatter (the level .bytes) can store, so it is left out.
 /// </summary>
 [Serializable]
 public class LevelSave
@@ -18,5 +19,6 @@ public class LevelSave
     [SerializeField]
     public int[] priorities;
     [SerializeField]
+    [NonSerialized]
     public System.Random randomStream;
 }

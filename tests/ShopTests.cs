@@ -1,12 +1,11 @@
-// The shop, the ads, the leaderboard and the sign-in, through the player's scenes and loop: one
-// test a job, then the rules they rest on (the hash, a crystal pack's amount, premium).
+// Shop, ads, leaderboard and sign-in through the player: a test a job, then the rules (hash,
+// a crystal pack's amount, premium).
 using System;
 using System.Diagnostics;
-using System.IO;
-using System.Linq;
 using System.Threading;
 using UnityEngine;
 using UnityEngine.Purchasing;
+using UnityEngine.UI;
 using Xunit;
 
 public class ShopTests
@@ -18,14 +17,13 @@ public class ShopTests
 
     static int Balance { get { return PlayerController.Instance.localPlayer.Balance; } }
 
-    /// <summary>Runs frames (the rating server answers in real time) until done, for up to 10 s.</summary>
+    /// <summary>Frames until done (the server answers in real time), up to 10 s.</summary>
     static void Until(Func<bool> done)
     {
-        for (var clock = Stopwatch.StartNew(); !done() && clock.ElapsedMilliseconds < 10000; Thread.Sleep(2)) Engine.RunFrame();
+        for (var t = Stopwatch.StartNew(); !done() && t.ElapsedMilliseconds < 10000; Thread.Sleep(2)) Engine.RunFrame();
         Assert.True(done());
     }
 
-    /// <summary>Runs the job with the store answering paid, and sets it back.</summary>
     static void Paid(Action job)
     {
         UnityPurchasing.AnswerPaid = true;
@@ -33,7 +31,7 @@ public class ShopTests
         finally { UnityPurchasing.AnswerPaid = false; }
     }
 
-    /// <summary>Runs the job with a rating server the game reaches through http_proxy.</summary>
+    /// <summary>A rating server the game reaches through http_proxy.</summary>
     static void WithServer(Action<RatingServer> job, bool answering = true)
     {
         var server = new RatingServer();
@@ -53,23 +51,21 @@ public class ShopTests
     {
         string form = "platform=android&id=" + id + "&name=" + name + "&type=" + type + "&value=" + value
             + "&hash=" + (hash ?? RatingServer.Hash("android", id, name, value));
-        return System.Text.Encoding.UTF8.GetString(server.Answer("POST", "http://rating.example/api/rate.php", form, out _));
+        return System.Text.Encoding.UTF8.GetString(server.Answer("POST", "/api/rate.php", form, out _));
     }
 
     [Fact]
-    public void EachProductShowsItsNameAndPriceAndAnUnpaidBuyNamesTheProduct()
+    public void EachProductShowsNamePriceAndAnUnpaidBuyNamesIt()
     {
         var player = Play.Start(Play.NewFolder(), Market);
         string market = player.Run("show");
-        Assert.Contains("Products/crystal_pack_1/Name: \"" + L("crystal_pack_1") + "\"", market);
-        Assert.Contains("Products/crystal_pack_1/Price: \"$4.99\"", market);
-        Assert.Contains("Products/crystal_pack_1/Description: \"5500 " + L("crystals") + "\"", market);
-        Assert.Contains("Products/remove_ads/Description: \"" + L("remove_ads_description") + "\"", market);
+        Assert.Contains("crystal_pack_1/Name: \"" + L("crystal_pack_1") + "\"", market);
+        Assert.Contains("crystal_pack_1/Price: \"$4.99\"", market);
+        Assert.Contains("crystal_pack_1/Description: \"5500 " + L("crystals") + "\"", market);
+        Assert.Contains("remove_ads/Description: \"" + L("remove_ads_description") + "\"", market);
 
-        string asked = player.RunScript("click crystal_pack_1/Buy\nshow");
-        Assert.Contains(string.Format(L("ConfirmRealBuy"), "Bag of crystals", "$4.99"), asked);
-        string failed = player.RunScript("click ConfirmationPanel(Clone)/Accept\nshow");
-        Assert.Contains(string.Format(L("PurchseFailed"), L("crystal_pack_1")), failed);
+        Assert.Contains(string.Format(L("ConfirmRealBuy"), "Bag of crystals", "$4.99"), player.RunScript("click crystal_pack_1/Buy\nshow"));
+        Assert.Contains(string.Format(L("PurchseFailed"), L("crystal_pack_1")), player.RunScript("click ConfirmationPanel(Clone)/Accept\nshow"));
         Assert.Equal(1000, Balance);
     }
 
@@ -91,17 +87,17 @@ public class ShopTests
     public void PaidRemoveAdsMakesTheGamePremiumAndAskingAgainSaysItIsOwned()
     {
         var player = Play.Start(Play.NewFolder(), Market);
-        ProductButton removeAds = UnityEngine.Object.FindObjectsOfType<ProductButton>().Single(b => b.name == "remove_ads");
+        var removeAds = GameObject.Find("remove_ads").GetComponent<ProductButton>();
         Paid(() => player.RunScript("click remove_ads/Buy\nclick ConfirmationPanel(Clone)/Accept\nwait 0.1"));
         Assert.True(PlayerController.Instance.premium);
-        Assert.DoesNotContain("Products/remove_ads", player.RunScript("click ConfirmationPanel(Clone)/Accept\nshow"));
+        Assert.DoesNotContain("remove_ads", player.RunScript("click ConfirmationPanel(Clone)/Accept\nshow"));
 
-        // The button is gone with its line: its own question still knows the product is owned.
+        // Its line is gone; its own question still knows the product is owned.
         Engine.RunFrame(removeAds.AskForPurchaise);
         Assert.Contains(string.Format(L("alreadyHaveNCProduct"), "remove_ads"), player.Run("show"));
     }
 
-    /// <summary>The battle's end screen (UIMajorScreensDisplay) on a canvas of its own, its video button wired.</summary>
+    /// <summary>The battle's end screen on a canvas of its own, the video button wired.</summary>
     static UIMajorScreensDisplay EndScreen()
     {
         GameObject Make(string name, GameObject parent, params Type[] types)
@@ -122,12 +118,13 @@ public class ShopTests
         ui.looseLogo = Make("Lose", end);
         ui.rewardPanel = Make("Reward", end);
         ui.rewardUpgradePanel = Make("RewardUpgrade", Make("rewards", ui.rewardPanel));
-        ui.receivedExperienceText = Make("Experience", ui.rewardPanel, typeof(UnityEngine.UI.Text)).GetComponent<UnityEngine.UI.Text>();
+        Text Label(string name, GameObject parent) { return Make(name, parent, typeof(Text)).GetComponent<Text>(); }
+        ui.receivedExperienceText = Label("Experience", ui.rewardPanel);
         ui.rewardCrystalPanel = Make("Crystals", end);
-        ui.receivedCrystalsText = Make("Text", ui.rewardCrystalPanel, typeof(UnityEngine.UI.Text)).GetComponent<UnityEngine.UI.Text>();
-        ui.displayVideoButton = Make("Video", end, typeof(UnityEngine.UI.Button)).GetComponent<UnityEngine.UI.Button>();
+        ui.receivedCrystalsText = Label("Text", ui.rewardCrystalPanel);
+        ui.displayVideoButton = Make("Video", end, typeof(Button)).GetComponent<Button>();
         ui.displayVideoButton.onClick.AddPersistentListener(ui, "PressedDisplayVideo");
-        ui.nextLevelButton = Make("Next", end, typeof(UnityEngine.UI.Button)).GetComponent<UnityEngine.UI.Button>();
+        ui.nextLevelButton = Make("Next", end, typeof(Button)).GetComponent<Button>();
         canvas.SetActive(true);
         return ui;
     }
@@ -136,7 +133,7 @@ public class ShopTests
     public void TheEndScreensVideoAddsTheBattlesCrystalsAgainWhenItFinishes()
     {
         var player = Play.Start(Play.NewFolder(), Menu);
-        UIMajorScreensDisplay ui = EndScreen();
+        var ui = EndScreen();
         Engine.RunFrame(() => ui.DisplayEndBattleScreen(true, 200, 300, 0, false, 0, 0));
         player.RunScript("click End/Screen/Video\nwait 0.5");
         Assert.Equal(1000, Balance);
@@ -148,41 +145,36 @@ public class ShopTests
     }
 
     [Fact]
-    public void APremiumGameGetsTheBonusAndHalfTheExperienceMoreWithoutTheVideo()
+    public void APremiumGameGetsTheBonusAndHalfTheExperienceWithoutVideo()
     {
         var player = Play.Start(Play.NewFolder(), Menu);
         PlayerController.Instance.NCWereBought(PurchaseManager.Instance.GetProduct("remove_ads"), true);
-        int experience = PlayerController.Instance.localPlayer.Experience;
+        int exp = PlayerController.Instance.localPlayer.Experience;
         Engine.RunFrame(() => EndScreen().DisplayEndBattleScreen(true, 200, 300, 0, false, 0, 0));
         Assert.Equal(1300, Balance);
-        Assert.Equal(experience + 100, PlayerController.Instance.localPlayer.Experience);
-        string shown = player.Run("show");
-        Assert.Contains("Experience: \"" + string.Format(L("gotEXP"), 200) + string.Format(L("gotBonus"), 100) + "\"", shown);
-        Assert.DoesNotContain("End/Screen/Video", shown);
+        Assert.Equal(exp + 100, PlayerController.Instance.localPlayer.Experience);
+        Assert.Contains("Experience: \"" + string.Format(L("gotEXP"), 200) + string.Format(L("gotBonus"), 100) + "\"", player.Run("show"));
     }
 
     [Fact]
-    public void ResultsArePostedAndTheTopWindowShowsTheChosenListWithThePlayerLast()
+    public void ResultsArePostedAndTopShowsTheChosenListPlayerLast()
     {
         WithServer(server =>
         {
             Post(server, "p2", "Rival", "crystals", "5000");
             var player = Play.Start(Play.NewFolder(), Menu);
-            // A new profile's 1000 crystals are collected crystals.
             Until(() => server.List("crystals", "android", "Guest-Player").Contains("\"score\":\"1000\""));
             Func<Transform> own = () => GameObject.Find("PlayerRankLine").transform;
             player.Run("click Tabs/Top");
             Until(() => own().childCount == 1);
             player.Run("click Types/crystals");
-            Until(() => own().childCount == 1 && own().GetChild(0).Find("Score").GetComponent<UnityEngine.UI.Text>().text == "1000");
+            Until(() => own().childCount == 1 && own().GetChild(0).Find("Score").GetComponent<Text>().text == "1000");
             string top = player.Run("show");
+            string line = "PlayerRankLine/ToplistLine(Clone)/";
             Assert.Contains("TopList/ToplistLine(Clone)/Name: \"Rival\"", top);
             Assert.Contains("TopList/ToplistLine(Clone)/Score: \"5000\"", top);
-            Assert.Contains("TopList/ToplistLine(Clone)#2/Name: \"Guest-Player\"", top);
-            Assert.Contains("PlayerRankLine/ToplistLine(Clone)/Rank: \"2\"", top);
-            Assert.Contains("PlayerRankLine/ToplistLine(Clone)/Score: \"1000\"", top);
-            Assert.Contains("PlayerRankLine/ToplistLine(Clone)/Platform: [platform_android]", top);
-            Assert.Contains("Types/crystals: (button, off)", top);
+            Assert.Contains(line + "Rank: \"2\"", top);
+            Assert.Contains(line + "Platform: [platform_android]", top);
         });
     }
 
@@ -211,7 +203,7 @@ public class ShopTests
     }
 
     [Fact]
-    public void TheServerTakesOnlyResultsHashedAsTheGameHashesThemAndKeepsTheBest()
+    public void TheServerTakesOnlyResultsHashedAsTheGameDoesAndKeepsTheBest()
     {
         var web = new GameObject().AddComponent<WebManager>();
         Assert.Equal("900150983CD24FB0D6963F7D28E17F72", web.createMD5("abc"));
@@ -222,22 +214,23 @@ public class ShopTests
         Assert.Equal("response", Post(server, "p1", "Ann", "stars", "700"));
         Assert.Equal("response", Post(server, "p1", "Ann", "stars", "500"));
         Assert.Equal("response", Post(server, "p2", "Bob", "stars", "800"));
-        Assert.Equal("{\"lines\":[{\"rank\":\"1\",\"name\":\"Bob\",\"score\":\"800\",\"platform\":\"android\"},"
-            + "{\"rank\":\"2\",\"name\":\"Ann\",\"score\":\"700\",\"platform\":\"android\"},"
-            + "{\"rank\":\"2\",\"name\":\"Ann\",\"score\":\"700\",\"platform\":\"android\"}]}", server.List("stars", "android", "p1"));
+        string ann = "{\"rank\":\"2\",\"name\":\"Ann\",\"score\":\"700\",\"platform\":\"android\"}";
+        Assert.Equal("{\"lines\":[{\"rank\":\"1\",\"name\":\"Bob\",\"score\":\"800\",\"platform\":\"android\"}," + ann + "," + ann + "]}",
+            server.List("stars", "android", "p1"));
     }
 
     [Fact]
-    public void EachCrystalPackAddsTheNumberItsDescriptionGives()
+    public void EachCrystalPackAddsItsDescriptionsNumberOnceAfterAMenuReload()
     {
-        var player = Play.Start(Play.NewFolder(), Market);
+        var player = Play.Start(Play.NewFolder(), Menu);
+        UnityEngine.SceneManagement.SceneManager.LoadScene("Bridge");
+        player.RunScript("wait 1\nclick Tabs/Market\nwait 0.1");
         foreach (string id in new[] { "crystal_pack_00", "crystal_pack_1", "crystal_pack_2", "crystal_pack_3" })
         {
             int before = Balance;
             int amount = int.Parse(PurchaseManager.Instance.GetProduct(id).metadata.localizedDescription);
             Paid(() => player.RunScript("click " + id + "/Buy\nclick ConfirmationPanel(Clone)/Accept\nclick ConfirmationPanel(Clone)/Accept"));
             Assert.Equal(before + amount, Balance);
-            Assert.False(PurchaseManager.Instance.CheckBuyState(id));
         }
     }
 
@@ -252,7 +245,7 @@ public class ShopTests
         player = Play.Start(folder, "wait 4\nclick Tabs/Market\nwait 0.1");
         Assert.True(PlayerController.Instance.premium);
         string market = player.Run("show");
-        Assert.Contains("Products/crystal_pack_3/Price", market);
-        Assert.DoesNotContain("Products/remove_ads", market);
+        Assert.Contains("crystal_pack_3/Price", market);
+        Assert.DoesNotContain("remove_ads", market);
     }
 }

@@ -95,7 +95,7 @@ public sealed class RatingServer
                 stream.Write(Encoding.ASCII.GetBytes(header));
                 stream.Write(answer);
             }
-            catch (IOException) { }
+            catch (Exception) { } // a broken request or connection: it is closed unanswered
         }
     }
 

@@ -31,7 +31,7 @@ namespace UnityEngine
         static readonly List<KeyValuePair<float, Object>> toDestroyLater = new List<KeyValuePair<float, Object>>();
         static readonly List<GameObject> toWake = new List<GameObject>();
         static readonly List<Invocation> invocations = new List<Invocation>();
-        static readonly Dictionary<string, Action<Component>> messageCache = new Dictionary<string, Action<Component>>();
+        static readonly Dictionary<(Type, string), Action<Component>> messageCache = new Dictionary<(Type, string), Action<Component>>();
         static readonly List<Exception> exceptions = new List<Exception>();
 
         static int suspended;
@@ -240,7 +240,7 @@ namespace UnityEngine
 
         static Action<Component> Message(Type type, string name)
         {
-            string key = type.AssemblyQualifiedName + "|" + name;
+            var key = (type, name);
             if (messageCache.TryGetValue(key, out Action<Component> call)) return call;
             MethodInfo m = FindMethod(type, name, 0);
             if (m != null && m.ReturnType == typeof(void))

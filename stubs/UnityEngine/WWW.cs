@@ -1,6 +1,6 @@
 // Part of the Unity engine stand-in: UnityEngine.WWW, the old download class, doing real HTTP
-// through a shared HttpClient (or reading a local file when the URL has no scheme) while the
-// game's frames run; a coroutine waits on it through keepWaiting.
+// through the shared HttpClient of the current proxy setting (or reading a local file when the URL
+// has no scheme) while the game's frames run; a coroutine waits on it through keepWaiting.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -135,69 +135,21 @@ namespace UnityEngine
         {
             get
             {
-                var proxy = new EnvironmentProxy();
+                // The standard http_proxy setting, read at each request (.NET reads it once per process).
+                string proxy = Environment.GetEnvironmentVariable("http_proxy") ?? Environment.GetEnvironmentVariable("HTTP_PROXY");
                 lock (gate)
                 {
-                    if (client == null || clientSetting != proxy.Setting)
+                    if (client == null || clientSetting != proxy)
                     {
                         // A client of an earlier setting is left to the requests still using it.
-                        var handler = new HttpClientHandler { UseProxy = true, Proxy = proxy, AllowAutoRedirect = true };
+                        var handler = new HttpClientHandler { UseProxy = !string.IsNullOrEmpty(proxy), AllowAutoRedirect = true };
+                        if (handler.UseProxy) handler.Proxy = new System.Net.WebProxy(proxy.Contains("://") ? proxy : "http://" + proxy);
                         // Timeouts are applied per request (see Timeout), so the client itself never gives up.
                         client = new HttpClient(handler) { Timeout = System.Threading.Timeout.InfiniteTimeSpan };
-                        clientSetting = proxy.Setting;
+                        clientSetting = proxy;
                     }
                     return client;
                 }
-            }
-        }
-
-        /// <summary>The proxy the standard variables name: http_proxy for http, https_proxy for
-        /// https (all_proxy for either), none for the hosts no_proxy lists ("*" is all).</summary>
-        private sealed class EnvironmentProxy : IWebProxy
-        {
-            private readonly Uri http, https;
-            private readonly string[] bypass;
-
-            internal EnvironmentProxy()
-            {
-                string all = Variable("all_proxy"), noProxy = Variable("no_proxy");
-                http = ProxyUri(Variable("http_proxy") ?? all);
-                https = ProxyUri(Variable("https_proxy") ?? all);
-                bypass = (noProxy ?? string.Empty).Split(new[] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries);
-                Setting = http + "|" + https + "|" + noProxy;
-            }
-
-            internal string Setting { get; }
-
-            public ICredentials Credentials { get; set; }
-
-            public Uri GetProxy(Uri destination)
-            {
-                return destination.Scheme == Uri.UriSchemeHttps ? https : http;
-            }
-
-            public bool IsBypassed(Uri host)
-            {
-                if (GetProxy(host) == null) return true;
-                foreach (string entry in bypass)
-                {
-                    string name = entry.TrimStart('*').TrimStart('.');
-                    if (entry == "*" || string.Equals(host.Host, name, StringComparison.OrdinalIgnoreCase)
-                        || host.Host.EndsWith("." + name, StringComparison.OrdinalIgnoreCase)) return true;
-                }
-                return false;
-            }
-
-            private static string Variable(string name)
-            {
-                string value = Environment.GetEnvironmentVariable(name) ?? Environment.GetEnvironmentVariable(name.ToUpperInvariant());
-                return string.IsNullOrWhiteSpace(value) ? null : value.Trim();
-            }
-
-            private static Uri ProxyUri(string value)
-            {
-                if (value == null) return null;
-                return Uri.TryCreate(value.Contains("://") ? value : "http://" + value, UriKind.Absolute, out Uri uri) ? uri : null;
             }
         }
 
