@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 using UnityEngine.Purchasing;
 
@@ -27,8 +26,7 @@ public class PurchaseManager : MonoBehaviour, IStoreListener
     public static event PurchaseFailHandler PurchaseFailed;
 
     /// <summary>
-    /// A purchase came back that does not check out: a product this store did not offer, or one
-    /// without a receipt.
+    /// A purchase came back without a receipt.
     /// </summary>
     public static event PurchaseHandler OnPurchaseSecurityException;
 
@@ -36,7 +34,6 @@ public class PurchaseManager : MonoBehaviour, IStoreListener
     private static readonly string[] nonConsumableProducts = { "remove_ads" };
 
     private IStoreController storeController;
-    private IExtensionProvider storeExtensionProvider;
 
     private void Awake()
     {
@@ -52,14 +49,6 @@ public class PurchaseManager : MonoBehaviour, IStoreListener
             return;
         }
 
-        InitializePurchasing();
-    }
-
-    private void InitializePurchasing()
-    {
-        if (IsInitialized())
-            return;
-
         ConfigurationBuilder builder = ConfigurationBuilder.Instance(StandardPurchasingModule.Instance());
         foreach (string id in consumableProducts)
             builder.AddProduct(id, ProductType.Consumable);
@@ -69,54 +58,28 @@ public class PurchaseManager : MonoBehaviour, IStoreListener
         UnityPurchasing.Initialize(this, builder);
     }
 
-    private bool IsInitialized()
-    {
-        return storeController != null && storeExtensionProvider != null;
-    }
-
-    /// <summary>
-    /// The store's product, or null while the store is not initialized or has no such product.
-    /// </summary>
     public Product GetProduct(string productId)
     {
-        if (!IsInitialized())
-        {
-            Debug.Log("GetProduct " + productId + ": store not initialized");
-            return null;
-        }
         return storeController.products.WithID(productId);
     }
 
+    /// <summary>
+    /// The store answers through ProcessPurchase or OnPurchaseFailed.
+    /// </summary>
     public void BuyProductID(string productId)
     {
-        if (!IsInitialized())
-        {
-            Debug.Log("BuyProductID " + productId + " FAIL. Store not initialized.");
-            return;
-        }
-
-        Product product = storeController.products.WithID(productId);
-        if (product == null)
-        {
-            Debug.Log("BuyProductID " + productId + " FAIL. Product not found.");
-            return;
-        }
-
-        // An unavailable product is reported by the store through OnPurchaseFailed.
-        Debug.Log("Purchasing product " + product.definition.id);
-        storeController.InitiatePurchase(product);
+        Debug.Log("Purchasing product " + productId);
+        storeController.InitiatePurchase(GetProduct(productId));
     }
 
     public string getProductName(string productId)
     {
-        Product product = GetProduct(productId);
-        return product != null ? product.metadata.localizedTitle : string.Empty;
+        return GetProduct(productId).metadata.localizedTitle;
     }
 
     public string getProductCost(string productId)
     {
-        Product product = GetProduct(productId);
-        return product != null ? product.metadata.localizedPriceString : string.Empty;
+        return GetProduct(productId).metadata.localizedPriceString;
     }
 
     /// <summary>
@@ -125,7 +88,7 @@ public class PurchaseManager : MonoBehaviour, IStoreListener
     public bool CheckBuyState(string productId)
     {
         Product product = GetProduct(productId);
-        return product != null && product.definition.type == ProductType.NonConsumable && product.hasReceipt;
+        return product.definition.type == ProductType.NonConsumable && product.hasReceipt;
     }
 
     #region IStoreListener
@@ -134,7 +97,6 @@ public class PurchaseManager : MonoBehaviour, IStoreListener
     {
         Debug.Log("PurchaseManager: store initialized");
         storeController = controller;
-        storeExtensionProvider = extensions;
     }
 
     public void OnInitializeFailed(InitializationFailureReason error)
@@ -145,32 +107,25 @@ public class PurchaseManager : MonoBehaviour, IStoreListener
     public PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs args)
     {
         Product product = args.purchasedProduct;
-        string id = product != null ? product.definition.id : null;
 
-        // The purchase must be of the product this store offered, and carry its receipt.
-        if (product == null || !IsInitialized() || storeController.products.WithID(id) != product || !product.hasReceipt)
+        // A purchase must come with its receipt.
+        if (!product.hasReceipt)
         {
-            Debug.Log("ProcessPurchase: purchase of " + id + " failed the check");
+            Debug.Log("ProcessPurchase: " + product.definition.id + " has no receipt");
             if (OnPurchaseSecurityException != null)
                 OnPurchaseSecurityException(args);
-            return PurchaseProcessingResult.Complete;
         }
-
-        if (Array.IndexOf(consumableProducts, id) >= 0)
+        else if (product.definition.type == ProductType.Consumable)
         {
-            Debug.Log("ProcessPurchase: PASS. Consumable " + id);
+            Debug.Log("ProcessPurchase: PASS. Consumable " + product.definition.id);
             if (OnPurchaseConsumable != null)
                 OnPurchaseConsumable(args);
         }
-        else if (Array.IndexOf(nonConsumableProducts, id) >= 0)
-        {
-            Debug.Log("ProcessPurchase: PASS. NonConsumable " + id);
-            if (OnPurchaseNonConsumable != null)
-                OnPurchaseNonConsumable(args);
-        }
         else
         {
-            Debug.Log("ProcessPurchase: FAIL. Unrecognized product " + id);
+            Debug.Log("ProcessPurchase: PASS. NonConsumable " + product.definition.id);
+            if (OnPurchaseNonConsumable != null)
+                OnPurchaseNonConsumable(args);
         }
 
         return PurchaseProcessingResult.Complete;
@@ -178,7 +133,7 @@ public class PurchaseManager : MonoBehaviour, IStoreListener
 
     public void OnPurchaseFailed(Product product, PurchaseFailureReason failureReason)
     {
-        Debug.Log("OnPurchaseFailed: " + (product != null ? product.definition.id : "null") + ", reason " + failureReason);
+        Debug.Log("OnPurchaseFailed: " + product.definition.id + ", reason " + failureReason);
         if (PurchaseFailed != null)
             PurchaseFailed(product, failureReason);
     }

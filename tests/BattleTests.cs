@@ -1,6 +1,7 @@
-// The battle (scene StartGame) through the player's scenes: level select, a campaign battle won and
-// one lost, the generator, the auras, speed, pause and X-mark, the end screen's buttons, generated
-// levels and survival, the ad offer; then the rules the battle rests on.
+// The battle (scene StartGame) through the player's scenes: level select, a campaign battle won,
+// the projectile, bolt and bash turrets at work, a battle lost, the generator, the auras, speed,
+// pause and X-mark, the end screen's buttons, generated levels and survival, the ad offer; then
+// the rules the battle rests on.
 using System.Linq;
 using System.Reflection;
 using Example;
@@ -13,12 +14,12 @@ public class BattleTests
     static GameController GC { get { return GameController.Instance; } }
     static DBUnits Units { get { return GameObject.FindGameObjectWithTag("DataBase").GetComponent<DBUnits>(); } }
     static string L(string key) { return LocalizationManager.instance.GetLocalizedValue(key); }
-    static T Get<T>(object o, string field) { return (T)o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o); }
+    internal static T Get<T>(object o, string field) { return (T)o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o); }
 
     static GamePlayer Menu() { return Play.Start(Play.NewFolder(), "wait 4\nclick ConfirmationPanel(Clone)/Accept\nwait 0.1"); }
 
     /// <summary>From the menu: the Level window (or the polygon), a level's button, accept, half a second of battle.</summary>
-    static string Battle(GamePlayer g, string button = "LevelChoice(Clone)", string open = "click Tabs/Level")
+    internal static string Battle(GamePlayer g, string button = "LevelChoice(Clone)", string open = "click Tabs/Level")
     {
         g.RunScript(open + "\nclick Levels/" + button + "\nclick ConfirmationPanel(Clone)/Accept\nwait 0.5");
         Assert.Equal("StartGame", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
@@ -30,6 +31,16 @@ public class BattleTests
     {
         for (int t = 0; t < limit && !g.Run("show").Contains("BattleEndScreen"); t += 5) g.Run("wait 5");
         return g.Run("show");
+    }
+
+    /// <summary>From the menu: level 1-1 won by five machine guns, one a lane; returns the end screen.</summary>
+    internal static string Win(GamePlayer g)
+    {
+        Battle(g);
+        g.RunScript(string.Concat(Enumerable.Range(0, 5).Select(z => "click TurretButtons/TurretButton(Clone)\ntap -5 " + z + "\n")) + "toggle HUD/Speed");
+        string s = ToTheEnd(g);
+        Assert.Contains("BattleEndScreen/Victory", s);
+        return s;
     }
 
     static string Place(params string[] turretsAndCells)
@@ -48,11 +59,13 @@ public class BattleTests
         Assert.DoesNotContain("Star", s);
         Assert.DoesNotContain("Arrow", s);
 
-        P.localPlayer.levelEndStars[0] = 2;
-        P.localPlayer.levelEndStars[9] = 1; // the planet's last level opens the next planet
+        for (int i = 0; i < 9; i++) P.localPlayer.levelEndStars[i] = 2;
         s = g.RunScript("click Tabs/Basic\nclick Tabs/Level\nshow");
         Assert.Contains("LevelChoice(Clone)/Star2: [star]", s);
         Assert.DoesNotContain("LevelChoice(Clone)/Star3", s);
+        Assert.DoesNotContain("Arrow", s); // the last level has none: the next planet stays shut
+        P.localPlayer.levelEndStars[9] = 1;
+        s = g.RunScript("click Tabs/Basic\nclick Tabs/Level\nshow");
         Assert.Contains("LevelChoice(Clone)#10/Star1: [star]", s);
         s = g.RunScript("click RightArrow\nshow");
         Assert.Contains("PlanetName: \"" + L("planet") + " 2\"", s);
@@ -110,6 +123,37 @@ public class BattleTests
         Assert.Contains("Balance: \"2000\"", s);
         Assert.Contains("Levels/LevelChoice(Clone)/Star1: [star]", s);
         Assert.Contains(string.Format(L("JournalWin"), exp, 1000), g.RunScript("click Tabs/Basic\nshow"));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void RocketsAndAntiAirBlastWhereTheyLandTheBoltFlashesAndTheBasherSlowsAndStuns()
+    {
+        GamePlayer g = Menu();
+        P.localPlayer.lastFightPlanet = 3;
+        foreach (int id in new[] { 30, 40, 50, 55, 60 }) P.turretIsResearched[id] = true; // 55: the slower's bash line
+        string s = Battle(g, "LevelChoice(Clone)#10"); // 4-10: Sappers and Drones come first
+        Assert.Contains("button turret 50 Basher: price 70", s.Split('\n'));
+        s = g.RunScript(Place("TurretButton(Clone)#2", "-5 1", "TurretButton(Clone)#3", "-5 3", "TurretButton(Clone)#4", "-5 2", "TurretButton(Clone)#5", "-5 0") + "show");
+        Assert.Contains("HUD/Energy: \"135\"", s);
+        var blasts = new System.Collections.Generic.HashSet<string>();
+        var bolts = new System.Collections.Generic.HashSet<GameObject>();
+        bool slowed = false, stunned = false;
+        for (int f = 0; f < 60 * 90 && !(blasts.Count == 2 && slowed && stunned && bolts.Any(b => !b.activeSelf)); f++) // at most 90 s
+        {
+            var hp = Units.UnitsDB.OfType<Enemy>().ToDictionary(e => e, e => e.unitHP);
+            var flying = Object.FindObjectsOfType<ProjectileController>().Where(p => !p.Explosion.activeSelf).ToArray();
+            Engine.RunFrame();
+            foreach (ProjectileController p in flying.Where(p => p.Explosion.activeSelf)) // landed in this frame: hurt what is near
+                if (hp.Keys.Any(e => e.unitHP < hp[e] && e.flying == (p.type == "aa") && Vector3.Distance(e.unitObj.transform.position, p.transform.position) <= 1.8f))
+                    blasts.Add(p.type);
+            bolts.UnionWith(Object.FindObjectsOfType<FPUniversalDespawner>().Select(b => b.gameObject));
+            slowed |= hp.Keys.Any(e => e.slowed);
+            stunned |= hp.Keys.Any(e => e.bashed);
+        }
+        Assert.Equal(new[] { "aa", "rocket" }, blasts.OrderBy(t => t));
+        Assert.True(slowed && stunned);
+        Assert.True(bolts.Single() != null && !bolts.Single().activeSelf); // the one bolt, back in its pool
         Assert.Empty(Engine.Exceptions);
     }
 
@@ -251,8 +295,13 @@ public class BattleTests
         Assert.Equal(22f, Level.currentSTR);
         g.RunScript(Place("TurretButton(Clone)", "-3 1", "TurretButton(Clone)", "-3 2", "TurretButton(Clone)", "-3 3") + "wait 3");
         Assert.Equal(22f * Mathf.Sqrt(1.5f) + 15f, Level.currentSTR, 3); // the second wave
-        s = ToTheEnd(g, 900);
-        int exp = Get<int>(GC, "temporaryExperience");
+        int exp = 0;
+        ShopTests.WithServer(server =>
+        {
+            s = ToTheEnd(g, 900);
+            exp = Get<int>(GC, "temporaryExperience");
+            ShopTests.Until(() => server.List("survival", "android", "Guest-Player").Contains("\"score\":\"" + exp + "\"")); // the new best, posted
+        });
         Assert.True(exp > 5);
         Assert.Contains("BattleEndScreen/Defeat", s);
         Assert.Contains("Crystals: \"" + string.Format(L("gotCrystals"), exp) + "\"", s);

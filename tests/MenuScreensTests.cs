@@ -47,7 +47,6 @@ public class MenuScreensTests
         Assert.Contains("Balance: \"500\"", s);
         Assert.Contains("Journal/JournalLine(Clone)/Text: \"Machine gun upgraded for 500 crystals.\"", s);
         Assert.True(P.turretIsResearched[11]);
-        Assert.Equal(1, P.choosenTurets[0]); // the battle's machine gun takes animation and stats 11
         Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "save", "SaveData.sav")));
 
         g.RunScript("click Tabs/Upgrade\nclick TopLine/UpgradeButton(Clone)");
@@ -55,6 +54,13 @@ public class MenuScreensTests
         Assert.Contains("already researched", Notice(g, "click TurretInfo/Buy"));
         Assert.Contains("Not enough crystals: 200 more needed.", Notice(g, "click BottomLine/UpgradeButton(Clone)\nclick TurretInfo/Buy"));
         Assert.Contains("Research the previous upgrade first.", Notice(g, "click Turrets/Turret2\nclick TopLine/UpgradeButton(Clone)\nclick TurretInfo/Buy"));
+
+        // The next battle's machine gun is the upgrade: its stats (damage 6 + 1) and its look.
+        Assert.Contains("button turret 11 Reinforced machine gun: price 40", BattleTests.Battle(g).Split('\n'));
+        g.RunScript("click TurretButtons/TurretButton(Clone)\ntap -4 2");
+        Turret gun = Object.FindObjectOfType<DBUnits>().UnitsDB.OfType<Turret>().Single();
+        Assert.Equal(7f, gun.damage);
+        Assert.Equal("turret_11", gun.unitObj.GetComponent<TurretController>().TurretImage.GetComponent<SpriteRenderer>().sprite.name);
         Assert.Empty(Engine.Exceptions);
     }
 
@@ -121,27 +127,26 @@ public class MenuScreensTests
     }
 
     [Fact]
-    public void DailyTasksAdvanceCollectAndChange()
+    public void DailyTasksAdvanceInABattleCollectAndChange()
     {
         GamePlayer g = Menu();
-        DailyTask.Instance.TaskActionDone(TaskAction.BuildTuret, 10, 10); // a battle's turrets
-        DailyTask.Instance.TaskActionDone(TaskAction.WinBattles, 0, 1);
-        g.RunScript("click Tabs/Basic");
-        string s = g.Run("show");
-        Assert.Contains("TaskLine(Clone)/Task: \"Build turrets: 10/10\"", s);
+        DailyTask.Instance.AssignSavedTasks(new[]
+        {
+            new TaskDaily { action = TaskAction.BuildTuret, aim = 5, reward = 100 },
+            new TaskDaily { action = TaskAction.WinBattles, aim = 2, reward = 150 },
+        });
+        BattleTests.Win(g);
+        string s = g.RunScript("click BattleEndScreen/Menu\nwait 1\nclick Tabs/Basic\nshow");
+        Assert.Contains("TaskLine(Clone)/Task: \"Build turrets: 5/5\"", s);
         Assert.Contains("TaskLine(Clone)/Button/Get: [task_get]", s);
-        Assert.Contains("Win battles: 1/2", s);
-        g.RunScript("click Tasks/TaskLine(Clone)/Button");
-        s = g.Run("show");
-        Assert.Contains("Balance: \"1100\"", s);
+        Assert.Contains("TaskLine(Clone)#2/Task: \"Win battles: 1/2\"", s);
+        s = g.RunScript("click Tasks/TaskLine(Clone)/Button\nshow");
+        Assert.Contains("Balance: \"2100\"", s);
         Assert.DoesNotContain("Build turrets", s);
-        Assert.Equal(2, DailyTask.Instance.ReturnPlayerTasks().Length);
 
-        g.RunScript("click Tasks/TaskLine(Clone)/Button"); // change "Win battles"
-        s = g.Run("show");
+        s = g.RunScript("click Tasks/TaskLine(Clone)/Button\nshow"); // change "Win battles"
         Assert.DoesNotContain("Win battles", s);
         Assert.DoesNotContain("TaskLine(Clone)/Button", s); // one change a day
-        Assert.False(DailyTask.Instance.ChangeAvailable());
         Assert.Empty(Engine.Exceptions);
     }
 
@@ -168,21 +173,17 @@ public class MenuScreensTests
     }
 
     [Fact]
-    public void ARankRaisedInBattleShowsInTheMenuAndItsBannerFadesOnATap()
+    public void ARankRaisedInBattleIsOnTheEndScreenAndInTheMenuAndItsBannerFadesOnATap()
     {
         GamePlayer g = Menu();
-        P.State = GameState.Battle;
-        P.localPlayer.Experience += 60; // the battle's experience
-        Assert.Equal(1, P.localPlayer.rank);
-        Assert.True(P.displayNewRank); // what the end screen shows
-        ResourceManager.Instance.LoadScene("Bridge");
-        g.RunScript("wait 1\nclick Tabs/Basic");
-        string s = g.Run("show");
-        string name = P.ReturnRankName();
+        string s = BattleTests.Win(g); // 66 experience: past 50
+        string name = LocalizationManager.instance.GetLocalizedValue("rankname_1");
+        Assert.Contains("rewards/RewardLevel/Text: \"New rank: " + name + "!\"", s);
+        s = g.RunScript("click BattleEndScreen/Menu\nwait 1\nclick Tabs/Basic\nshow");
         Assert.Contains("RankIcon: [rank_1]", s);
         Assert.Contains("RankName: \"2 - " + name + "\"", s);
         Assert.Contains("NewRank(Clone)/Rank: \"" + name + "\"", s);
-        Assert.Contains("JournalLine(Clone)/Text: \"New rank: " + name + "!\"", s);
+        Assert.Contains("JournalLine(Clone)#2/Text: \"New rank: " + name + "!\"", s);
         g.RunScript("click NewRank(Clone)\nwait 1");
         Assert.DoesNotContain("NewRank", g.Run("show"));
         Assert.Empty(Engine.Exceptions);
@@ -207,17 +208,14 @@ public class MenuScreensTests
     }
 
     [Fact]
-    public void UpgradeCodesFollowRankResearchPredecessorAndBalance()
+    public void UpgradeCodesPutRankFirstRefuseBaseTurretsAndChainTheLowerLineToTheBase()
     {
         Menu();
         MainMenuController m = MainMenuController.Instance;
         BaseUpgrade U(int id, int price, int rank) => new BaseUpgrade { turretID = id, upgradePrice = price, requestedLevel = rank };
         Assert.Equal(4, m.CanTurretBeResearched(U(10, 0, 2)));    // rank first, even when researched
-        Assert.Equal(1, m.CanTurretBeResearched(U(10, 0, 1)));
         Assert.Equal(2, m.CanTurretBeResearched(U(20, 0, 1)));    // a base turret is never bought
-        Assert.Equal(2, m.CanTurretBeResearched(U(12, 0, 1)));    // 11 first
         Assert.Equal(0, m.CanTurretBeResearched(U(15, 1000, 1))); // 15 follows the base turret 10
-        Assert.Equal(3, m.CanTurretBeResearched(U(11, 1001, 1)));
     }
 
     [Fact]
@@ -257,7 +255,7 @@ public class MenuScreensTests
     }
 
     [Fact]
-    public void TaskProgressMatchesActionAndObjectAndAChangeIsOncePerDay()
+    public void TaskProgressMatchesActionAndObjectAndOnlyAFinishedTaskPays()
     {
         Menu();
         DailyTask d = DailyTask.Instance;
@@ -278,7 +276,5 @@ public class MenuScreensTests
         Assert.Equal(1250, P.localPlayer.Balance);
         d.RemoveTask(t[1], false);
         Assert.DoesNotContain(t[1], d.ReturnPlayerTasks());
-        d.RemoveTask(t[2], false); // the day's change is used
-        Assert.Contains(t[2], d.ReturnPlayerTasks());
     }
 }

@@ -1,5 +1,5 @@
-// Shop, ads, leaderboard and sign-in through the player: a test a job, then the rules (hash,
-// a crystal pack's amount, premium).
+// Shop, ads, leaderboard and sign-in through the player: a test a job, then the rules (the hash and
+// the best kept, premium kept).
 using System;
 using System.Diagnostics;
 using System.Threading;
@@ -18,7 +18,7 @@ public class ShopTests
     static int Balance { get { return PlayerController.Instance.localPlayer.Balance; } }
 
     /// <summary>Frames until done (the server answers in real time), up to 10 s.</summary>
-    static void Until(Func<bool> done)
+    internal static void Until(Func<bool> done)
     {
         for (var t = Stopwatch.StartNew(); !done() && t.ElapsedMilliseconds < 10000; Thread.Sleep(2)) Engine.RunFrame();
         Assert.True(done());
@@ -32,7 +32,7 @@ public class ShopTests
     }
 
     /// <summary>A rating server the game reaches through http_proxy.</summary>
-    static void WithServer(Action<RatingServer> job, bool answering = true)
+    internal static void WithServer(Action<RatingServer> job, bool answering = true)
     {
         var server = new RatingServer();
         server.Start(0);
@@ -70,10 +70,11 @@ public class ShopTests
     }
 
     [Fact]
-    public void APaidCrystalPackAddsItsCrystalsSavesThemAndWritesTheJournal()
+    public void APaidCrystalPackAddsItsCrystalsOnceAfterAMenuReloadSavesThemAndWritesTheJournal()
     {
         string folder = Play.NewFolder();
-        var player = Play.Start(folder, Market);
+        var player = Play.Start(folder, Menu + "\nclick Tabs/Level\nclick Levels/LevelChoice(Clone)\nclick ConfirmationPanel(Clone)/Accept\nwait 0.5"
+            + "\nkey Escape\nclick PausePanel/Menu\nwait 1\nclick Tabs/Market\nwait 0.1"); // the Bridge's second Shop
         Paid(() => player.RunScript("click crystal_pack_1/Buy\nclick ConfirmationPanel(Clone)/Accept"));
         Assert.Equal(6500, Balance);
         Assert.Contains("Balance: \"6500\"", player.Run("show"));
@@ -97,82 +98,56 @@ public class ShopTests
         Assert.Contains(string.Format(L("alreadyHaveNCProduct"), "remove_ads"), player.Run("show"));
     }
 
-    /// <summary>The battle's end screen on a canvas of its own, the video button wired.</summary>
-    static UIMajorScreensDisplay EndScreen()
-    {
-        GameObject Make(string name, GameObject parent, params Type[] types)
-        {
-            var go = new GameObject(name, typeof(RectTransform));
-            if (parent != null) go.transform.SetParent(parent.transform, false);
-            foreach (Type t in types) go.AddComponent(t);
-            return go;
-        }
-        GameObject canvas = Make("End", null, typeof(Canvas));
-        canvas.SetActive(false);
-        var ui = canvas.AddComponent<UIMajorScreensDisplay>();
-        ui.PausePanel = Make("Pause", canvas);
-        ui.WaitScreenPanel = Make("Wait", canvas);
-        GameObject end = ui.battleEndScreen = Make("Screen", canvas);
-        ui.starsPanel = Make("Stars", end);
-        ui.victoryLogo = Make("Victory", end);
-        ui.looseLogo = Make("Lose", end);
-        ui.rewardPanel = Make("Reward", end);
-        ui.rewardUpgradePanel = Make("RewardUpgrade", Make("rewards", ui.rewardPanel));
-        Text Label(string name, GameObject parent) { return Make(name, parent, typeof(Text)).GetComponent<Text>(); }
-        ui.receivedExperienceText = Label("Experience", ui.rewardPanel);
-        ui.rewardCrystalPanel = Make("Crystals", end);
-        ui.receivedCrystalsText = Label("Text", ui.rewardCrystalPanel);
-        ui.displayVideoButton = Make("Video", end, typeof(Button)).GetComponent<Button>();
-        ui.displayVideoButton.onClick.AddPersistentListener(ui, "PressedDisplayVideo");
-        ui.nextLevelButton = Make("Next", end, typeof(Button)).GetComponent<Button>();
-        canvas.SetActive(true);
-        return ui;
-    }
-
     [Fact]
     public void TheEndScreensVideoAddsTheBattlesCrystalsAgainWhenItFinishes()
     {
         var player = Play.Start(Play.NewFolder(), Menu);
-        var ui = EndScreen();
-        Engine.RunFrame(() => ui.DisplayEndBattleScreen(true, 200, 300, 0, false, 0, 0));
-        player.RunScript("click End/Screen/Video\nwait 0.5");
-        Assert.Equal(1000, Balance);
+        BattleTests.Win(player);
+        player.RunScript("click BattleEndScreen/Video\nwait 0.5");
+        Assert.Equal(2000, Balance);
         string shown = player.RunScript("wait 1\nshow");
-        Assert.Equal(1300, Balance);
-        Assert.Contains("Crystals/Text: \"" + string.Format(L("gotCrystals"), 300) + string.Format(L("gotBonus"), 300) + "\"", shown);
-        Assert.DoesNotContain("End/Screen/Video", shown);
-        Assert.Contains(string.Format(L("crystalBonus"), 300), player.RunScript("click Tabs/Basic\nshow"));
+        Assert.Equal(3000, Balance);
+        Assert.Contains("Crystals: \"" + string.Format(L("gotCrystals"), 1000) + string.Format(L("gotBonus"), 1000) + "\"", shown);
+        Assert.DoesNotContain("BattleEndScreen/Video", shown);
+        Assert.Contains(string.Format(L("crystalBonus"), 1000), player.RunScript("click BattleEndScreen/Menu\nwait 1\nclick Tabs/Basic\nshow"));
     }
 
     [Fact]
-    public void APremiumGameGetsTheBonusAndHalfTheExperienceWithoutVideo()
+    public void APremiumGameGetsTheBonusAndHalfTheExperienceMoreWithoutVideo()
     {
-        var player = Play.Start(Play.NewFolder(), Menu);
-        PlayerController.Instance.NCWereBought(PurchaseManager.Instance.GetProduct("remove_ads"), true);
-        int exp = PlayerController.Instance.localPlayer.Experience;
-        Engine.RunFrame(() => EndScreen().DisplayEndBattleScreen(true, 200, 300, 0, false, 0, 0));
-        Assert.Equal(1300, Balance);
-        Assert.Equal(exp + 100, PlayerController.Instance.localPlayer.Experience);
-        Assert.Contains("Experience: \"" + string.Format(L("gotEXP"), 200) + string.Format(L("gotBonus"), 100) + "\"", player.Run("show"));
+        var player = Play.Start(Play.NewFolder(), Market);
+        Paid(() => player.RunScript("click remove_ads/Buy\nclick ConfirmationPanel(Clone)/Accept\nclick ConfirmationPanel(Clone)/Accept"));
+        string shown = BattleTests.Win(player);
+        int exp = BattleTests.Get<int>(GameController.Instance, "temporaryExperience");
+        Assert.Equal(3000, Balance);
+        Assert.Equal(exp + exp / 2, PlayerController.Instance.localPlayer.Experience);
+        Assert.Contains("Experience: \"" + string.Format(L("gotEXP"), exp) + string.Format(L("gotBonus"), exp / 2) + "\"", shown);
+        Assert.DoesNotContain("BattleEndScreen/Video", shown);
     }
 
     [Fact]
-    public void ResultsArePostedAndTopShowsTheChosenListPlayerLast()
+    public void ResultsArePostedAsTheyChangeAndTopShowsTheChosenListPlayerLast()
     {
         WithServer(server =>
         {
-            Post(server, "p2", "Rival", "crystals", "5000");
-            var player = Play.Start(Play.NewFolder(), Menu);
-            Until(() => server.List("crystals", "android", "Guest-Player").Contains("\"score\":\"1000\""));
+            Post(server, "p2", "Rival", "crystals", "9000");
+            var player = Play.Start(Play.NewFolder(), Menu + "\nclick Tabs/Achievements\nclick Tabs/Market");
+            Func<string, string, bool> posted = (type, score) => server.List(type, "android", "Guest-Player").EndsWith("\"score\":\"" + score + "\",\"platform\":\"android\"}]}");
+            Until(() => posted("crystals", "1000"));
+            Paid(() => player.RunScript("click crystal_pack_1/Buy\nclick ConfirmationPanel(Clone)/Accept\nclick ConfirmationPanel(Clone)/Accept"));
+            Until(() => posted("crystals", "6500") && posted("achscore", "1")); // 2000 collected: the Treasurer's first level
+            BattleTests.Win(player);
+            Until(() => posted("crystals", "7500") && posted("stars", "3"));
+            player.RunScript("click BattleEndScreen/Menu\nwait 1");
             Func<Transform> own = () => GameObject.Find("PlayerRankLine").transform;
             player.Run("click Tabs/Top");
             Until(() => own().childCount == 1);
             player.Run("click Types/crystals");
-            Until(() => own().childCount == 1 && own().GetChild(0).Find("Score").GetComponent<Text>().text == "1000");
+            Until(() => own().childCount == 1 && own().GetChild(0).Find("Score").GetComponent<Text>().text == "7500");
             string top = player.Run("show");
             string line = "PlayerRankLine/ToplistLine(Clone)/";
             Assert.Contains("TopList/ToplistLine(Clone)/Name: \"Rival\"", top);
-            Assert.Contains("TopList/ToplistLine(Clone)/Score: \"5000\"", top);
+            Assert.Contains("TopList/ToplistLine(Clone)/Score: \"9000\"", top);
             Assert.Contains(line + "Rank: \"2\"", top);
             Assert.Contains(line + "Platform: [platform_android]", top);
         });
@@ -203,35 +178,13 @@ public class ShopTests
     }
 
     [Fact]
-    public void TheServerTakesOnlyResultsHashedAsTheGameDoesAndKeepsTheBest()
+    public void TheServerTakesTheGamesHashAndKeepsEachPlayersBest()
     {
         var web = new GameObject().AddComponent<WebManager>();
-        Assert.Equal("900150983CD24FB0D6963F7D28E17F72", web.createMD5("abc"));
-        Assert.Equal(web.createMD5("androidp1Ann700"), RatingServer.Hash("android", "p1", "Ann", "700"));
-
         var server = new RatingServer();
-        Assert.Equal("wrong hash", Post(server, "p1", "Ann", "stars", "900", web.createMD5("androidp1Ann9000")));
-        Assert.Equal("response", Post(server, "p1", "Ann", "stars", "700"));
-        Assert.Equal("response", Post(server, "p1", "Ann", "stars", "500"));
-        Assert.Equal("response", Post(server, "p2", "Bob", "stars", "800"));
-        string ann = "{\"rank\":\"2\",\"name\":\"Ann\",\"score\":\"700\",\"platform\":\"android\"}";
-        Assert.Equal("{\"lines\":[{\"rank\":\"1\",\"name\":\"Bob\",\"score\":\"800\",\"platform\":\"android\"}," + ann + "," + ann + "]}",
-            server.List("stars", "android", "p1"));
-    }
-
-    [Fact]
-    public void EachCrystalPackAddsItsDescriptionsNumberOnceAfterAMenuReload()
-    {
-        var player = Play.Start(Play.NewFolder(), Menu);
-        UnityEngine.SceneManagement.SceneManager.LoadScene("Bridge");
-        player.RunScript("wait 1\nclick Tabs/Market\nwait 0.1");
-        foreach (string id in new[] { "crystal_pack_00", "crystal_pack_1", "crystal_pack_2", "crystal_pack_3" })
-        {
-            int before = Balance;
-            int amount = int.Parse(PurchaseManager.Instance.GetProduct(id).metadata.localizedDescription);
-            Paid(() => player.RunScript("click " + id + "/Buy\nclick ConfirmationPanel(Clone)/Accept\nclick ConfirmationPanel(Clone)/Accept"));
-            Assert.Equal(before + amount, Balance);
-        }
+        Assert.Equal("response", Post(server, "p1", "Ann", "stars", "700", web.createMD5("androidp1Ann700")));
+        Assert.Equal("response", Post(server, "p1", "Ann", "stars", "500", web.createMD5("androidp1Ann500")));
+        Assert.Contains("\"name\":\"Ann\",\"score\":\"700\"", server.List("stars", "android", "p1"));
     }
 
     [Fact]

@@ -15,10 +15,12 @@ public class StartTests
         string loader = player.Run("show");
         Assert.Contains("Canvas/Version: \"ver. 1.0\"", loader);
         Assert.Contains("Canvas/Title: \"" + L("initializing") + "\"", loader);
-        float fill = Object.FindObjectOfType<GameLoader>().progressBar.fillAmount;
-        Assert.InRange(fill, 0.3f, 0.5f);
+        float Fill(string screen) { return float.Parse(System.Text.RegularExpressions.Regex.Match(screen, "Canvas/ProgressBar: .* fill ([0-9.]+)").Groups[1].Value); }
+        float fill = Fill(loader);
+        Assert.InRange(fill, 0.32f, 0.51f); // 2 to 3 s to fill
+        Assert.Equal(2 * fill, Fill(player.RunScript("wait 1\nshow")), 1);
 
-        string menu = player.RunScript("wait 3\nshow");
+        string menu = player.RunScript("wait 1\nshow");
         Assert.Equal("Bridge", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
         Assert.Contains("Canvas/TopBar/Balance: \"1000\"", menu);
         Assert.Contains("Canvas/TopBar/RankName: \"1 - " + L("rankname_0") + "\"", menu);
@@ -34,7 +36,8 @@ public class StartTests
         var player = Play.Start(folder);
         Assert.Contains(L("tutorial_welcome"), player.Run("show"));
         Assert.Equal(3, DailyTask.Instance.ReturnPlayerTasks().Length);
-        player.RunScript("click ConfirmationPanel(Clone)/Accept\nclick Tasks/TaskLine(Clone)/Button\nwait 1");
+        player.RunScript("click ConfirmationPanel(Clone)/Accept\nclick Tasks/TaskLine(Clone)/Button\nclick Tabs/Character\nclick BodyParts/Hat"
+            + "\nclick Showcase/ClothesButton(Clone)\nclick Character/Buy\nclick ConfirmationPanel(Clone)/Accept\nclick Tabs/Basic\nwait 1");
         string before = player.Run("show");
         player.Run("quit");
         Assert.True(File.Exists(Path.Combine(folder, "save", "SaveData.sav")));
@@ -42,6 +45,8 @@ public class StartTests
         player = Play.Start(folder);
         string after = player.Run("show");
         Assert.Equal(before, after);
+        Assert.Contains("Canvas/TopBar/Balance: \"850\"", after);
+        Assert.Contains("Canvas/Windows/Basic/Journal/JournalLine(Clone)/Text: \"" + string.Format(L("JournalWearBought"), 150) + "\"", after);
         Assert.DoesNotContain(L("tutorial_welcome"), after);
     }
 

@@ -20,28 +20,18 @@ namespace UnityEngine.Advertisements
 
     public static class Advertisement
     {
-        /// <summary>How long an ad stays on screen, in unscaled seconds.</summary>
-        internal const float ShowSeconds = 1f;
-
-        private static string gameId;
         private static float showingLeft;
         private static Action<ShowResult> pendingCallback;
         private static AdvertisementRunner runner;
-        private static bool showing;
 
         public static bool isInitialized { get; private set; }
 
-        /// <summary>True while an ad is on screen. A show lives with its runner: if the runner was
-        /// destroyed (the whole game was torn down), the show is over.</summary>
-        public static bool isShowing
-        {
-            get { return showing && runner != null; }
-        }
+        /// <summary>True while an ad is on screen.</summary>
+        public static bool isShowing { get; private set; }
 
         public static void Initialize(string gameId)
         {
-            Advertisement.gameId = gameId;
-            isInitialized = !string.IsNullOrEmpty(gameId);
+            isInitialized = true;
         }
 
         /// <summary>An ad is ready for any placement (null is the default one) once initialized.</summary>
@@ -52,30 +42,9 @@ namespace UnityEngine.Advertisements
 
         public static void Show(string placementId, ShowOptions showOptions)
         {
-            Action<ShowResult> callback = showOptions != null ? showOptions.resultCallback : null;
-            if (showing && runner == null)
-            {
-                // The runner of an earlier show is gone with everything else: that show ended unreported.
-                showing = false;
-                pendingCallback = null;
-            }
-            if (!isInitialized || showing)
-            {
-                Debug.Log("Advertisement.Show(" + placementId + "): " + (showing ? "an ad is already showing" : "not initialized"));
-                if (callback != null)
-                    callback(ShowResult.Failed);
-                return;
-            }
-
-            Debug.Log("Advertisement: showing " + (placementId ?? "the default placement") + " for game " + gameId);
-            showing = true;
-            showingLeft = ShowSeconds;
-            pendingCallback = callback;
-            EnsureRunner();
-        }
-
-        private static void EnsureRunner()
-        {
+            isShowing = true;
+            showingLeft = 1f;
+            pendingCallback = showOptions.resultCallback;
             if (runner == null)
             {
                 GameObject go = new GameObject("~Advertisement");
@@ -87,17 +56,14 @@ namespace UnityEngine.Advertisements
         /// <summary>Counts the ad down by the frame's unscaled time, so a timeScale of 0 doesn't stop it.</summary>
         internal static void Tick(float unscaledDeltaTime)
         {
-            if (!showing)
+            if (!isShowing)
                 return;
             showingLeft -= unscaledDeltaTime;
             if (showingLeft > 0f)
                 return;
 
-            showing = false;
-            Action<ShowResult> callback = pendingCallback;
-            pendingCallback = null;
-            if (callback != null)
-                callback(ShowResult.Finished);
+            isShowing = false;
+            pendingCallback(ShowResult.Finished);
         }
     }
 

@@ -1,7 +1,7 @@
 // Stands in for the AssetBundleManager of Unity's AssetBundle demo (namespace AssetBundles): the
 // base AssetBundleLoadOperation (an IEnumerator, updated while a coroutine waits on it, that runs
-// until IsDone) and a small manager that knows the bundles opened through it, with reference
-// counts, and the errors of those that failed.
+// until IsDone) and a small manager that knows the bundles opened through it and the errors of
+// those that failed.
 // Compiled into the game's assembly, because it hands out the game's LoadedAssetBundle.
 using System.Collections;
 using System.Collections.Generic;
@@ -59,45 +59,29 @@ namespace AssetBundles
         }
 
         /// <summary>
-        /// Opens the bundle file at path under the name (or takes one more reference to it when it is
-        /// already loaded). On failure the error is recorded for GetLoadedAssetBundle and null returned.
+        /// Opens the bundle file at path under the name. On failure the error is recorded for
+        /// GetLoadedAssetBundle and null returned.
         /// </summary>
         public static LoadedAssetBundle LoadAssetBundle(string assetBundleName, string path)
         {
-            LoadedAssetBundle bundle;
-            if (loadedAssetBundles.TryGetValue(assetBundleName, out bundle))
-            {
-                bundle.m_ReferencedCount++;
-                return bundle;
-            }
-
             AssetBundle assetBundle = AssetBundle.LoadFromFile(path);
             if (assetBundle == null)
             {
                 loadingErrors[assetBundleName] = string.Format("Failed to load AssetBundle {0} from {1}", assetBundleName, path);
                 return null;
             }
-
-            loadingErrors.Remove(assetBundleName);
-            bundle = new LoadedAssetBundle(assetBundle);
+            LoadedAssetBundle bundle = new LoadedAssetBundle(assetBundle);
             loadedAssetBundles.Add(assetBundleName, bundle);
             return bundle;
         }
 
-        /// <summary>Drops one reference to the bundle; the last one unloads it.</summary>
+        /// <summary>Unloads the bundle (keeping the assets loaded from it) or forgets its error.</summary>
         public static void UnloadAssetBundle(string assetBundleName)
         {
             loadingErrors.Remove(assetBundleName);
-
             LoadedAssetBundle bundle;
-            if (!loadedAssetBundles.TryGetValue(assetBundleName, out bundle))
-                return;
-
-            if (--bundle.m_ReferencedCount > 0)
-                return;
-
-            loadedAssetBundles.Remove(assetBundleName);
-            bundle.OnUnload();
+            if (loadedAssetBundles.Remove(assetBundleName, out bundle))
+                bundle.OnUnload();
         }
     }
 }

@@ -9,39 +9,21 @@ public static class FastPoolManager
 {
     private static readonly Dictionary<int, FastPool> pools = new Dictionary<int, FastPool>();
 
-    /// <summary>The pool of this prefab; made when missing if createIfNotExists, else null.</summary>
+    /// <summary>The pool of this prefab, made when missing (the game always asks for that).</summary>
     public static FastPool GetPool(GameObject prefab, bool createIfNotExists = true)
     {
-        if (ReferenceEquals(prefab, null))
-            return null;
-
-        FastPool pool;
         int id = prefab.GetInstanceID();
-        if (pools.TryGetValue(id, out pool))
-            return pool;
-        if (!createIfNotExists)
-            return null;
-
-        // Pools of prefabs that have since been destroyed (with their scene) are dropped.
-        List<int> dead = new List<int>();
-        foreach (KeyValuePair<int, FastPool> entry in pools)
-        {
-            if (entry.Value.prefab == null)
-                dead.Add(entry.Key);
-        }
-        foreach (int key in dead)
-            pools.Remove(key);
-
-        pool = new FastPool(prefab);
-        pools.Add(id, pool);
+        FastPool pool;
+        // A pool whose prefab is destroyed belongs to an earlier object with the same id: replace it.
+        if (!pools.TryGetValue(id, out pool) || pool.prefab == null)
+            pools[id] = pool = new FastPool(prefab);
         return pool;
     }
 
-    /// <summary>The pool of the prefab with this instance id, or null when there is none.</summary>
+    /// <summary>The pool of the prefab with this instance id.</summary>
     public static FastPool GetPool(int prefabInstanceId)
     {
-        FastPool pool;
-        return pools.TryGetValue(prefabInstanceId, out pool) ? pool : null;
+        return pools[prefabInstanceId];
     }
 }
 
@@ -53,11 +35,7 @@ public class FastPool
     internal FastPool(GameObject prefab)
     {
         this.prefab = prefab;
-        ID = prefab.GetInstanceID();
     }
-
-    /// <summary>The instance id of the pool's prefab.</summary>
-    public int ID { get; private set; }
 
     /// <summary>
     /// An inactive clone from the cache, or a new one, placed at position and rotation (world) under
@@ -70,7 +48,7 @@ public class FastPool
         {
             GameObject candidate = cache[cache.Count - 1];
             cache.RemoveAt(cache.Count - 1);
-            // Clones destroyed meanwhile (or switched on by someone else) are not reused.
+            // Clones destroyed meanwhile (with their scene) or switched on again are not reused.
             if (candidate != null && !candidate.activeSelf)
                 obj = candidate;
         }
@@ -87,8 +65,6 @@ public class FastPool
     /// <summary>Deactivates the object and keeps it for the next FastInstantiate.</summary>
     public void FastDestroy(GameObject obj)
     {
-        if (obj == null)
-            return;
         obj.SetActive(false);
         if (!cache.Contains(obj))
             cache.Add(obj);
@@ -122,11 +98,7 @@ public class FPUniversalDespawner : MonoBehaviour
             return;
 
         counting = false;
-        FastPool pool = FastPoolManager.GetPool(TargetPoolID);
-        if (pool != null)
-            pool.FastDestroy(gameObject);
-        else
-            Destroy(gameObject);
+        FastPoolManager.GetPool(TargetPoolID).FastDestroy(gameObject);
     }
 
     private void OnDisable()

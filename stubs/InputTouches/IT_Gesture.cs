@@ -1,61 +1,31 @@
 // Stands in for Input.Touches' IT_Gesture: a MonoBehaviour that reads the engine's touches
 // (Input.touchCount / Input.GetTouch) each frame and raises the package's static gesture events
-// (taps, double and multi taps, long taps, drags, swipes) with its Tap, DragInfo and SwipeInfo.
-// Times are counted in unscaled time, distances in screen pixels.
+// with its Tap, DragInfo and SwipeInfo. A finger that moves more than 10 pixels from where it
+// touched down drags (and swipes if it lifts within 0.5 s, 100 pixels or more away); one held still
+// for 1 s long-taps; one lifted within 0.3 s taps. When the last finger lifts, one tap is a short
+// tap (a double tap too if it follows the last within 0.3 s, 10 pixels), several a multi-tap.
+// Times are unscaled seconds, distances screen pixels.
 using System.Collections.Generic;
 using UnityEngine;
 
 public class Tap
 {
-    public Tap(Vector2[] positions)
-    {
-        this.positions = positions;
-        Vector2 sum = Vector2.zero;
-        foreach (Vector2 p in positions)
-            sum += p;
-        pos = positions.Length > 0 ? sum / positions.Length : Vector2.zero;
-    }
+    public Tap(Vector2[] positions) { this.positions = positions; }
 
     /// <summary>Where each finger of the tap touched.</summary>
     public Vector2[] positions;
-
-    /// <summary>The middle of the tap's fingers.</summary>
-    public Vector2 pos;
 }
 
 public class DragInfo
 {
-    public DragInfo(Vector2 pos, Vector2 delta)
-    {
-        this.pos = pos;
-        this.delta = delta;
-    }
+    public DragInfo(Vector2 pos) { this.pos = pos; }
 
     /// <summary>Where the finger is now.</summary>
     public Vector2 pos;
-
-    /// <summary>How far it moved since the last drag event.</summary>
-    public Vector2 delta;
 }
 
 public class SwipeInfo
 {
-    public SwipeInfo(Vector2 startPoint, Vector2 endPoint, float duration)
-    {
-        this.startPoint = startPoint;
-        this.endPoint = endPoint;
-        this.duration = duration;
-        direction = (endPoint - startPoint).normalized;
-    }
-
-    public Vector2 startPoint;
-    public Vector2 endPoint;
-
-    /// <summary>Unit vector from start to end.</summary>
-    public Vector2 direction;
-
-    /// <summary>Seconds from touch down to lift.</summary>
-    public float duration;
 }
 
 public class IT_Gesture : MonoBehaviour
@@ -74,175 +44,81 @@ public class IT_Gesture : MonoBehaviour
     public static event DragHandler onDraggingEndE;
     public static event SwipeHandler onSwipeE;
 
-    private const float TapMaxTime = 0.3f;
-    private const float TapMaxMove = 10f;
-    private const float DoubleTapInterval = 0.3f;
-    private const float LongTapTime = 1f;
-    private const float SwipeMaxTime = 0.5f;
-    private const float SwipeMinDistance = 100f;
-
-    private class Finger
+    class Finger
     {
-        public Vector2 start;
-        public Vector2 last;
+        public Vector2 start, last;
         public float startTime;
-        public bool dragging;
-        public bool longTapped;
+        public bool dragging, longTapped;
     }
 
-    private readonly Dictionary<int, Finger> fingers = new Dictionary<int, Finger>();
+    readonly Dictionary<int, Finger> fingers = new Dictionary<int, Finger>();
+    readonly List<Vector2> taps = new List<Vector2>();
+    float clock;
+    float lastTapTime = float.NegativeInfinity;
+    Vector2 lastTapPos;
 
-    // The fingers that touched down together (from the first down to the last up).
-    private int groupSize;
-    private readonly List<Vector2> groupTaps = new List<Vector2>();
-    private bool groupSpoiled;
-
-    // Unscaled seconds since this component started counting.
-    private float clock;
-    private bool hasLastTap;
-    private float lastTapTime;
-    private Vector2 lastTapPos;
-
-    private void Update()
+    void Update()
     {
         clock += Time.unscaledDeltaTime;
-
-        HashSet<int> seen = new HashSet<int>();
-        int count = Input.touchCount;
-        for (int i = 0; i < count; i++)
+        for (int i = 0; i < Input.touchCount; i++)
         {
             Touch touch = Input.GetTouch(i);
-            seen.Add(touch.fingerId);
+            Vector2 pos = touch.position;
+            if (touch.phase == TouchPhase.Began)
+                fingers[touch.fingerId] = new Finger { start = pos, last = pos, startTime = clock };
+            Finger f = fingers[touch.fingerId];
 
-            Finger finger;
-            if (fingers.TryGetValue(touch.fingerId, out finger) && touch.phase == TouchPhase.Began)
+            if (!f.dragging && (pos - f.start).magnitude > 10f)
             {
-                // The finger id is reused by a new touch: the old one ended unseen.
-                EndFinger(touch.fingerId, finger, finger.last, true);
-                finger = null;
+                f.dragging = true;
+                if (onDraggingStartE != null) onDraggingStartE(new DragInfo(pos));
             }
-            if (finger == null)
+            else if (f.dragging && pos != f.last && onDraggingE != null)
+                onDraggingE(new DragInfo(pos));
+            f.last = pos;
+
+            float held = clock - f.startTime;
+            if (touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled)
             {
-                finger = new Finger { start = touch.position, last = touch.position, startTime = clock };
-                fingers.Add(touch.fingerId, finger);
-                groupSize++;
+                fingers.Remove(touch.fingerId);
+                if (f.dragging)
+                {
+                    if (onDraggingEndE != null) onDraggingEndE(new DragInfo(pos));
+                    if (held <= 0.5f && (pos - f.start).magnitude >= 100f && onSwipeE != null) onSwipeE(new SwipeInfo());
+                }
+                else if (!f.longTapped && held <= 0.3f)
+                    taps.Add(pos);
+                if (fingers.Count == 0)
+                    Taps();
             }
-
-            MoveFinger(finger, touch.position);
-
-            if (touch.phase == TouchPhase.Ended)
-                EndFinger(touch.fingerId, finger, touch.position, false);
-            else if (touch.phase == TouchPhase.Canceled)
-                EndFinger(touch.fingerId, finger, touch.position, true);
-            else if (!finger.dragging && !finger.longTapped && clock - finger.startTime >= LongTapTime)
+            else if (!f.dragging && !f.longTapped && held >= 1f)
             {
-                finger.longTapped = true;
-                if (onLongTapE != null)
-                    onLongTapE(new Tap(new[] { touch.position }));
+                f.longTapped = true;
+                if (onLongTapE != null) onLongTapE(new Tap(new[] { pos }));
             }
-        }
-
-        // Touches that vanished without ending are cancelled.
-        foreach (KeyValuePair<int, Finger> entry in new List<KeyValuePair<int, Finger>>(fingers))
-        {
-            if (!seen.Contains(entry.Key))
-                EndFinger(entry.Key, entry.Value, entry.Value.last, true);
         }
     }
 
-    private void OnDisable()
+    /// <summary>All fingers are up: one tap is a short tap (and maybe a double tap), several a multi-tap.</summary>
+    void Taps()
     {
-        fingers.Clear();
-        ResetGroup();
-        hasLastTap = false;
-    }
-
-    private void MoveFinger(Finger finger, Vector2 pos)
-    {
-        if (!finger.dragging)
+        if (taps.Count == 1)
         {
-            if ((pos - finger.start).magnitude > TapMaxMove)
+            Vector2 pos = taps[0];
+            if (onShortTapE != null) onShortTapE(pos);
+            if (clock - lastTapTime <= 0.3f && (pos - lastTapPos).magnitude <= 10f)
             {
-                finger.dragging = true;
-                Vector2 delta = pos - finger.last;
-                finger.last = pos;
-                if (onDraggingStartE != null)
-                    onDraggingStartE(new DragInfo(pos, delta));
+                lastTapTime = float.NegativeInfinity; // a third tap starts a new pair
+                if (onDoubleTapE != null) onDoubleTapE(pos);
             }
             else
-                finger.last = pos;
-        }
-        else if (pos != finger.last)
-        {
-            Vector2 delta = pos - finger.last;
-            finger.last = pos;
-            if (onDraggingE != null)
-                onDraggingE(new DragInfo(pos, delta));
-        }
-    }
-
-    private void EndFinger(int fingerId, Finger finger, Vector2 pos, bool cancelled)
-    {
-        fingers.Remove(fingerId);
-        float duration = clock - finger.startTime;
-
-        if (finger.dragging)
-        {
-            groupSpoiled = true;
-            if (onDraggingEndE != null)
-                onDraggingEndE(new DragInfo(pos, pos - finger.last));
-            if (!cancelled && duration <= SwipeMaxTime && (pos - finger.start).magnitude > SwipeMinDistance)
             {
-                if (onSwipeE != null)
-                    onSwipeE(new SwipeInfo(finger.start, pos, duration));
+                lastTapTime = clock;
+                lastTapPos = pos;
             }
         }
-        else if (!cancelled && !finger.longTapped && duration <= TapMaxTime)
-            groupTaps.Add(pos);
-        else
-            groupSpoiled = true;
-
-        if (fingers.Count == 0)
-            FinishGroup();
-    }
-
-    /// <summary>All fingers are up: one tapping finger is a short tap, several a multi-tap.</summary>
-    private void FinishGroup()
-    {
-        if (!groupSpoiled && groupTaps.Count == groupSize)
-        {
-            if (groupSize == 1)
-                ShortTap(groupTaps[0]);
-            else if (groupSize > 1 && onMultiTapE != null)
-                onMultiTapE(new Tap(groupTaps.ToArray()));
-        }
-        ResetGroup();
-    }
-
-    private void ShortTap(Vector2 pos)
-    {
-        if (onShortTapE != null)
-            onShortTapE(pos);
-
-        if (hasLastTap && clock - lastTapTime <= DoubleTapInterval && (pos - lastTapPos).magnitude <= TapMaxMove)
-        {
-            // A third tap starts a new pair.
-            hasLastTap = false;
-            if (onDoubleTapE != null)
-                onDoubleTapE(pos);
-        }
-        else
-        {
-            hasLastTap = true;
-            lastTapTime = clock;
-            lastTapPos = pos;
-        }
-    }
-
-    private void ResetGroup()
-    {
-        groupSize = 0;
-        groupTaps.Clear();
-        groupSpoiled = false;
+        else if (taps.Count > 1 && onMultiTapE != null)
+            onMultiTapE(new Tap(taps.ToArray()));
+        taps.Clear();
     }
 }

@@ -21,7 +21,6 @@ public class LTDescr
     internal float passed;
     internal bool pingPong;
     internal Action onComplete;
-    internal bool finished;
 
     internal LTDescr(int uniqueId, GameObject target, Kind kind, Vector3 from, Vector3 to, float time)
     {
@@ -80,7 +79,7 @@ public class LeanTween : MonoBehaviour
         for (int i = tweens.Count - 1; i >= 0; i--)
         {
             if (ReferenceEquals(tweens[i].target, gameObject))
-                Remove(i);
+                tweens.RemoveAt(i);
         }
     }
 
@@ -90,7 +89,7 @@ public class LeanTween : MonoBehaviour
         for (int i = tweens.Count - 1; i >= 0; i--)
         {
             if (tweens[i].uniqueId == uniqueId)
-                Remove(i);
+                tweens.RemoveAt(i);
         }
     }
 
@@ -102,32 +101,23 @@ public class LeanTween : MonoBehaviour
             DontDestroyOnLoad(go);
             runner = go.AddComponent<LeanTween>();
         }
-        LTDescr tween = new LTDescr(++lastId, gameObject, kind, from, to, Mathf.Max(0f, time));
+        LTDescr tween = new LTDescr(++lastId, gameObject, kind, from, to, time);
         tweens.Add(tween);
         return tween;
     }
 
-    private static void Remove(int index)
-    {
-        tweens[index].finished = true;
-        tweens.RemoveAt(index);
-    }
-
     private void Update()
     {
-        if (this != runner)
-            return;
-
         float dt = Time.deltaTime;
         // onComplete handlers may start or cancel tweens: work on a copy of the list.
         foreach (LTDescr tween in tweens.ToArray())
         {
-            if (tween.finished)
-                continue;
+            if (!tweens.Contains(tween))
+                continue; // cancelled by an earlier onComplete this frame
             if (tween.target == null || !tween.target.activeInHierarchy)
             {
                 // The object is gone or switched off: its tween stops.
-                cancel(tween.uniqueId);
+                tweens.Remove(tween);
                 continue;
             }
 
@@ -150,7 +140,7 @@ public class LeanTween : MonoBehaviour
             }
 
             tween.Apply(tween.to);
-            cancel(tween.uniqueId);
+            tweens.Remove(tween);
             if (tween.onComplete != null)
                 tween.onComplete();
         }

@@ -1,48 +1,24 @@
 // Stands in for Unity IAP (UnityEngine.Purchasing): a store with no billing behind it. Its products
-// come from the catalogue stubs/Purchasing/catalog.json (embedded as "catalog.json"). Initialization
+// come from the catalogue stubs/Purchasing/catalog.json (embedded as "catalog.json"); initializing
 // answers at once. Every purchase answers unpaid, at once (inside InitiatePurchase), with
-// OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined). Only a test may set
-// UnityPurchasing.AnswerPaid; then purchases go through ProcessPurchase and an owned non-consumable
-// keeps its receipt (in memory, for this store session).
+// OnPurchaseFailed(product, PaymentDeclined). Only a test may set UnityPurchasing.AnswerPaid; then
+// purchases go through ProcessPurchase and a non-consumable keeps its receipt for this session.
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
+using System.Linq;
 using Newtonsoft.Json.Linq;
 
 namespace UnityEngine.Purchasing
 {
-    public enum ProductType
-    {
-        Consumable,
-        NonConsumable,
-        Subscription
-    }
+    public enum ProductType { Consumable, NonConsumable }
 
-    public enum PurchaseProcessingResult
-    {
-        Complete,
-        Pending
-    }
+    public enum PurchaseProcessingResult { Complete }
 
-    public enum PurchaseFailureReason
-    {
-        PurchasingUnavailable,
-        ExistingPurchasePending,
-        ProductUnavailable,
-        SignatureInvalid,
-        UserCancelled,
-        PaymentDeclined,
-        DuplicateTransaction,
-        Unknown
-    }
+    public enum PurchaseFailureReason { PaymentDeclined }
 
-    public enum InitializationFailureReason
-    {
-        PurchasingUnavailable,
-        NoProductsAvailable,
-        AppNotKnown
-    }
+    /// <summary>(The stand-in never fails to initialize.)</summary>
+    public enum InitializationFailureReason { }
 
     public class ProductDefinition
     {
@@ -52,8 +28,8 @@ namespace UnityEngine.Purchasing
             this.type = type;
         }
 
-        public string id { get; private set; }
-        public ProductType type { get; private set; }
+        public string id { get; }
+        public ProductType type { get; }
     }
 
     public class ProductMetadata
@@ -65,9 +41,9 @@ namespace UnityEngine.Purchasing
             localizedDescription = description;
         }
 
-        public string localizedPriceString { get; private set; }
-        public string localizedTitle { get; private set; }
-        public string localizedDescription { get; private set; }
+        public string localizedPriceString { get; }
+        public string localizedTitle { get; }
+        public string localizedDescription { get; }
     }
 
     public class Product
@@ -76,41 +52,28 @@ namespace UnityEngine.Purchasing
         {
             this.definition = definition;
             this.metadata = metadata;
-            availableToPurchase = true;
         }
 
-        public ProductDefinition definition { get; private set; }
-        public ProductMetadata metadata { get; private set; }
-        public bool availableToPurchase { get; internal set; }
+        public ProductDefinition definition { get; }
+        public ProductMetadata metadata { get; }
         public bool hasReceipt { get; internal set; }
     }
 
     public class ProductCollection
     {
-        private readonly Dictionary<string, Product> byId = new Dictionary<string, Product>();
+        readonly List<Product> all;
 
-        internal ProductCollection(IEnumerable<Product> products)
-        {
-            foreach (Product p in products)
-                byId[p.definition.id] = p;
-        }
+        internal ProductCollection(List<Product> all) { this.all = all; }
 
         /// <summary>The product with that id, or null when the store has none.</summary>
-        public Product WithID(string id)
-        {
-            Product p;
-            return id != null && byId.TryGetValue(id, out p) ? p : null;
-        }
+        public Product WithID(string id) { return all.FirstOrDefault(p => p.definition.id == id); }
     }
 
     public class PurchaseEventArgs
     {
-        internal PurchaseEventArgs(Product purchasedProduct)
-        {
-            this.purchasedProduct = purchasedProduct;
-        }
+        internal PurchaseEventArgs(Product purchasedProduct) { this.purchasedProduct = purchasedProduct; }
 
-        public Product purchasedProduct { get; private set; }
+        public Product purchasedProduct { get; }
     }
 
     public interface IStoreListener
@@ -125,12 +88,9 @@ namespace UnityEngine.Purchasing
     {
         ProductCollection products { get; }
         void InitiatePurchase(Product product);
-        void InitiatePurchase(string productId);
     }
 
-    public interface IStoreExtension
-    {
-    }
+    public interface IStoreExtension { }
 
     public interface IExtensionProvider
     {
@@ -144,36 +104,17 @@ namespace UnityEngine.Purchasing
 
     public class StandardPurchasingModule
     {
-        private static StandardPurchasingModule instance;
-
-        private StandardPurchasingModule()
-        {
-        }
-
-        public static StandardPurchasingModule Instance()
-        {
-            if (instance == null)
-                instance = new StandardPurchasingModule();
-            return instance;
-        }
+        public static StandardPurchasingModule Instance() { return new StandardPurchasingModule(); }
     }
 
     public class ConfigurationBuilder
     {
         internal readonly List<ProductDefinition> products = new List<ProductDefinition>();
 
-        private ConfigurationBuilder()
-        {
-        }
-
-        public static ConfigurationBuilder Instance(StandardPurchasingModule module)
-        {
-            return new ConfigurationBuilder();
-        }
+        public static ConfigurationBuilder Instance(StandardPurchasingModule module) { return new ConfigurationBuilder(); }
 
         public ConfigurationBuilder AddProduct(string id, ProductType type)
         {
-            products.RemoveAll(d => d.id == id);
             products.Add(new ProductDefinition(id, type));
             return this;
         }
@@ -187,68 +128,26 @@ namespace UnityEngine.Purchasing
         /// </summary>
         public static bool AnswerPaid;
 
-        /// <summary>
-        /// Looks the builder's products up in the catalogue and answers the listener at once:
-        /// OnInitialized with those found, or OnInitializeFailed(NoProductsAvailable) if none is.
-        /// </summary>
+        /// <summary>Looks the builder's products up in the catalogue and answers OnInitialized at once.</summary>
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
-            if (listener == null)
-                throw new ArgumentNullException("listener");
-            if (builder == null)
-                throw new ArgumentNullException("builder");
-
-            Dictionary<string, JObject> catalog = ReadCatalog();
-            List<Product> found = new List<Product>();
-            foreach (ProductDefinition wanted in builder.products)
+            JObject catalog;
+            using (var reader = new StreamReader(typeof(UnityPurchasing).Assembly.GetManifestResourceStream("catalog.json")))
+                catalog = JObject.Parse(reader.ReadToEnd());
+            var products = builder.products.Select(d =>
             {
-                JObject entry;
-                if (!catalog.TryGetValue(wanted.id, out entry))
-                {
-                    Debug.Log("UnityPurchasing: product " + wanted.id + " is not in the store's catalogue");
-                    continue;
-                }
-                if (!string.Equals((string)entry["type"], wanted.type.ToString()))
-                    Debug.Log("UnityPurchasing: product " + wanted.id + " is added as " + wanted.type + " but listed as " + (string)entry["type"]);
-                ProductMetadata metadata = new ProductMetadata(
-                    (string)entry["price"] ?? string.Empty,
-                    (string)entry["title"] ?? string.Empty,
-                    (string)entry["description"] ?? string.Empty);
-                found.Add(new Product(wanted, metadata));
-            }
-
-            if (found.Count == 0)
-            {
-                listener.OnInitializeFailed(InitializationFailureReason.NoProductsAvailable);
-                return;
-            }
-            StubStore store = new StubStore(listener, new ProductCollection(found));
+                JToken entry = catalog["products"].First(e => (string)e["id"] == d.id);
+                return new Product(d, new ProductMetadata((string)entry["price"], (string)entry["title"], (string)entry["description"]));
+            }).ToList();
+            var store = new StubStore(listener, new ProductCollection(products));
             listener.OnInitialized(store, store);
-        }
-
-        private static Dictionary<string, JObject> ReadCatalog()
-        {
-            Assembly assembly = typeof(UnityPurchasing).Assembly;
-            using (Stream stream = assembly.GetManifestResourceStream("catalog.json"))
-            {
-                if (stream == null)
-                    throw new InvalidOperationException("The IAP catalogue resource catalog.json is missing");
-                using (StreamReader reader = new StreamReader(stream))
-                {
-                    JObject root = JObject.Parse(reader.ReadToEnd());
-                    Dictionary<string, JObject> result = new Dictionary<string, JObject>();
-                    foreach (JObject entry in (JArray)root["products"])
-                        result[(string)entry["id"]] = entry;
-                    return result;
-                }
-            }
         }
     }
 
     /// <summary>The store session handed to the listener: controller and extensions in one.</summary>
-    internal class StubStore : IStoreController, IExtensionProvider, IAppleExtensions
+    class StubStore : IStoreController, IExtensionProvider, IAppleExtensions
     {
-        private readonly IStoreListener listener;
+        readonly IStoreListener listener;
 
         internal StubStore(IStoreListener listener, ProductCollection products)
         {
@@ -256,52 +155,26 @@ namespace UnityEngine.Purchasing
             this.products = products;
         }
 
-        public ProductCollection products { get; private set; }
-
-        public void InitiatePurchase(string productId)
-        {
-            Product product = products.WithID(productId);
-            if (product == null)
-            {
-                Debug.Log("UnityPurchasing: no product " + productId + " to purchase");
-                return;
-            }
-            InitiatePurchase(product);
-        }
+        public ProductCollection products { get; }
 
         public void InitiatePurchase(Product product)
         {
-            if (product == null)
-                throw new ArgumentNullException("product");
-            if (!product.availableToPurchase || products.WithID(product.definition.id) != product)
-            {
-                listener.OnPurchaseFailed(product, PurchaseFailureReason.ProductUnavailable);
-                return;
-            }
             if (!UnityPurchasing.AnswerPaid)
             {
                 listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
                 return;
             }
-
-            // Paid: the product carries a receipt while it is processed. A consumable's is used up
-            // once the listener reports the purchase complete; a non-consumable keeps it.
+            // Paid: the product carries a receipt while it is processed; a consumable's is used up
+            // once the purchase is complete, a non-consumable keeps it.
             product.hasReceipt = true;
-            PurchaseProcessingResult result = listener.ProcessPurchase(new PurchaseEventArgs(product));
-            if (result == PurchaseProcessingResult.Complete && product.definition.type == ProductType.Consumable)
+            listener.ProcessPurchase(new PurchaseEventArgs(product));
+            if (product.definition.type == ProductType.Consumable)
                 product.hasReceipt = false;
         }
 
-        public T GetExtension<T>() where T : IStoreExtension
-        {
-            return this is T ? (T)(object)this : default(T);
-        }
+        public T GetExtension<T>() where T : IStoreExtension { return (T)(object)this; }
 
-        /// <summary>Nothing is ever bought through a real account here, so there is nothing to restore.</summary>
-        public void RestoreTransactions(Action<bool> callback)
-        {
-            if (callback != null)
-                callback(false);
-        }
+        /// <summary>Nothing is bought through a real account here: nothing to restore.</summary>
+        public void RestoreTransactions(Action<bool> callback) { callback(false); }
     }
 }

@@ -3,6 +3,7 @@
 // at volumeScale * SoundVolume; changing a volume rescales the looping music and sounds it
 // started. No fades: volumes are set at once.
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 namespace DigitalRuby.SoundManagerNamespace
@@ -12,7 +13,8 @@ namespace DigitalRuby.SoundManagerNamespace
         private static float musicVolume = 1f;
         private static float soundVolume = 1f;
 
-        // Looping music and looping sounds started here, with the volumeScale each was asked for.
+        // Looping music and looping sounds started here, with the volumeScale each was asked for. Keyed
+        // by reference: destroyed sources all compare equal to null.
         private static readonly Dictionary<AudioSource, float> music = new Dictionary<AudioSource, float>(ReferenceEqualityComparer.Instance);
         private static readonly Dictionary<AudioSource, float> loopingSounds = new Dictionary<AudioSource, float>(ReferenceEqualityComparer.Instance);
         // Sources that played one-shots through here (StopAll silences them too).
@@ -45,9 +47,7 @@ namespace DigitalRuby.SoundManagerNamespace
         /// </summary>
         public static void PlayLoopingMusic(AudioSource source, float volumeScale, float fadeSeconds, bool persist)
         {
-            if (source == null)
-                return;
-            foreach (AudioSource other in Live(music))
+            foreach (AudioSource other in music.Keys.ToList())
             {
                 if (!ReferenceEquals(other, source))
                 {
@@ -64,25 +64,15 @@ namespace DigitalRuby.SoundManagerNamespace
 
         public static void StopLoopingMusic(AudioSource source)
         {
-            if (ReferenceEquals(source, null))
-                return;
             music.Remove(source);
-            if (source != null)
-                source.Stop();
+            source.Stop();
         }
 
         /// <summary>Stops every music, looping sound and one-shot started here.</summary>
         public static void StopAll()
         {
-            foreach (AudioSource source in Live(music))
+            foreach (AudioSource source in music.Keys.Concat(loopingSounds.Keys).Concat(oneShotSources))
                 source.Stop();
-            foreach (AudioSource source in Live(loopingSounds))
-                source.Stop();
-            foreach (AudioSource source in oneShotSources)
-            {
-                if (source != null)
-                    source.Stop();
-            }
             music.Clear();
             loopingSounds.Clear();
             oneShotSources.Clear();
@@ -90,10 +80,7 @@ namespace DigitalRuby.SoundManagerNamespace
 
         internal static float PlayOneShot(AudioSource source, AudioClip clip, float volumeScale)
         {
-            if (source == null || clip == null)
-                return 0f;
             float volume = volumeScale * soundVolume;
-            oneShotSources.RemoveWhere(s => s == null);
             oneShotSources.Add(source);
             source.PlayOneShot(clip, volume);
             return volume;
@@ -101,8 +88,6 @@ namespace DigitalRuby.SoundManagerNamespace
 
         internal static void StopOneShot(AudioSource source, AudioClip clip, float volume)
         {
-            if (source == null || clip == null)
-                return;
             // An AudioSource can only stop its one-shots all together; a source that is looping
             // its own clip through here is left playing.
             if (!music.ContainsKey(source) && !loopingSounds.ContainsKey(source))
@@ -111,8 +96,6 @@ namespace DigitalRuby.SoundManagerNamespace
 
         internal static void PlayLoopingSound(AudioSource source, float volumeScale)
         {
-            if (source == null)
-                return;
             music.Remove(source);
             loopingSounds[source] = volumeScale;
             source.loop = true;
@@ -122,41 +105,21 @@ namespace DigitalRuby.SoundManagerNamespace
 
         internal static void StopLoopingSound(AudioSource source)
         {
-            if (ReferenceEquals(source, null))
-                return;
             loopingSounds.Remove(source);
-            if (source != null)
-                source.Stop();
-        }
-
-        /// <summary>The still existing sources of the table; entries of destroyed ones are dropped.</summary>
-        private static List<AudioSource> Live(Dictionary<AudioSource, float> table)
-        {
-            List<AudioSource> live = new List<AudioSource>();
-            List<AudioSource> dead = new List<AudioSource>();
-            foreach (AudioSource source in table.Keys)
-            {
-                if (source == null)
-                    dead.Add(source);
-                else
-                    live.Add(source);
-            }
-            foreach (AudioSource source in dead)
-                table.Remove(source);
-            return live;
+            source.Stop();
         }
 
         private static void Rescale(Dictionary<AudioSource, float> table, float volume)
         {
-            foreach (AudioSource source in Live(table))
-                source.volume = table[source] * volume;
+            foreach (KeyValuePair<AudioSource, float> entry in table)
+                entry.Key.volume = entry.Value * volume;
         }
     }
 
     /// <summary>The AudioSource calls of the package, played through SoundManager's volumes.</summary>
     public static class SoundManagerExtensions
     {
-        /// <summary>Plays clip once at volumeScale * SoundVolume and returns that volume (0 if nothing played).</summary>
+        /// <summary>Plays clip once at volumeScale * SoundVolume and returns that volume.</summary>
         public static float PlayOneShotSoundManaged(this AudioSource source, AudioClip clip, float volumeScale = 1f)
         {
             return SoundManager.PlayOneShot(source, clip, volumeScale);

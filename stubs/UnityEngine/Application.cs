@@ -81,6 +81,5 @@ namespace UnityEngine
         public static void LogError(object message) { Write("Error: ", message); }
         public static void LogException(Exception exception) { Write("Exception: ", exception); }
         public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
     }
 }

@@ -10,9 +10,6 @@ namespace UnityEngine
         public AudioClip clip;
         public bool loop;
         public float volume = 1f;
-        public float pitch = 1f;
-        public bool mute;
-        public bool playOnAwake = true;
         bool playing;
         bool paused;
 
@@ -21,9 +18,8 @@ namespace UnityEngine
         /// <summary>True while paused (Pause without UnPause).</summary>
         public bool isPaused { get { return paused; } }
 
-        /// <summary>The last clip PlayOneShot played, and how many it played.</summary>
+        /// <summary>The last clip PlayOneShot played.</summary>
         public AudioClip lastOneShot { get; private set; }
-        public int oneShotCount { get; private set; }
 
         public void Play() { playing = true; paused = false; }
         public void Stop() { playing = false; paused = false; }
@@ -35,7 +31,6 @@ namespace UnityEngine
         public void PlayOneShot(AudioClip clip, float volumeScale)
         {
             lastOneShot = clip;
-            oneShotCount++;
         }
     }
 
@@ -54,12 +49,9 @@ namespace UnityEngine
 
         public void SetBool(string name, bool value) { parameters[name] = value; }
         public void SetFloat(string name, float value) { parameters[name] = value; }
-        public void SetInteger(string name, int value) { parameters[name] = value; }
         public void SetTrigger(string name) { triggers.Add(name); }
-        public void ResetTrigger(string name) { triggers.Remove(name); }
         public bool GetBool(string name) { return parameters.TryGetValue(name, out object v) && v is bool b && b; }
         public float GetFloat(string name) { return parameters.TryGetValue(name, out object v) && v is float f ? f : 0f; }
-        public int GetInteger(string name) { return parameters.TryGetValue(name, out object v) && v is int i ? i : 0; }
         public void Play(string stateName) { state = stateName; }
     }
 
@@ -75,6 +67,5 @@ namespace UnityEngine
     {
         public Sprite sprite;
         public Color color = Color.white;
-        public bool flipX;
     }
 }

@@ -9,21 +9,16 @@ namespace UnityEngine
         public bool orthographic = true;
         public float orthographicSize = 5f;
         public float nearClipPlane = 0.3f;
-        public float farClipPlane = 1000f;
-        public float fieldOfView = 60f;
 
         public static Camera main
         {
             get
             {
-                return Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.CompareTag("MainCamera"));
+                return Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.enabled && c.CompareTag("MainCamera"));
             }
         }
 
         public float aspect { get { return (float)Screen.width / Screen.height; } }
-
-        public int pixelWidth { get { return Screen.width; } }
-        public int pixelHeight { get { return Screen.height; } }
 
         /// <summary>Pixels from the bottom left; z is the distance in front of the camera.</summary>
         public Vector3 WorldToScreenPoint(Vector3 position)
@@ -41,12 +36,6 @@ namespace UnityEngine
             float y = (position.y / Screen.height * 2f - 1f) * orthographicSize;
             Vector3 origin = transform.position + transform.rotation * new Vector3(x, y, nearClipPlane);
             return new Ray(origin, transform.forward);
-        }
-
-        public Vector3 ScreenToWorldPoint(Vector3 position)
-        {
-            Ray ray = ScreenPointToRay(position);
-            return ray.origin + ray.direction * (position.z - nearClipPlane);
         }
     }
 }

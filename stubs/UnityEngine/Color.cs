@@ -33,16 +33,9 @@ namespace UnityEngine
         }
 
         public static Color white => new Color(1f, 1f, 1f, 1f);
-        public static Color black => new Color(0f, 0f, 0f, 1f);
         public static Color gray => new Color(0.5f, 0.5f, 0.5f, 1f);
         public static Color grey => new Color(0.5f, 0.5f, 0.5f, 1f);
         public static Color red => new Color(1f, 0f, 0f, 1f);
-        public static Color green => new Color(0f, 1f, 0f, 1f);
-        public static Color blue => new Color(0f, 0f, 1f, 1f);
-        /// <summary>Fully transparent black.</summary>
-        public static Color clear => new Color(0f, 0f, 0f, 0f);
-        /// <summary>Unity's yellow, (1, 0.92, 0.016, 1).</summary>
-        public static Color yellow => new Color(1f, 0.92156863f, 0.015686275f, 1f);
 
         /// <summary>True when the colours are approximately equal (difference shorter than 1e-5).</summary>
         public static bool operator ==(Color lhs, Color rhs)

@@ -35,8 +35,6 @@ namespace UnityEngine
         public T[] GetComponents<T>() { return gameObjectField.GetComponents<T>(); }
         public T GetComponentInChildren<T>() { return gameObjectField.GetComponentInChildren<T>(); }
         public T GetComponentInChildren<T>(bool includeInactive) { return gameObjectField.GetComponentInChildren<T>(includeInactive); }
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return gameObjectField.GetComponentsInChildren<T>(includeInactive); }
-        public T GetComponentInParent<T>() { return gameObjectField.GetComponentInParent<T>(); }
     }
 
     public class Behaviour : Component
@@ -53,8 +51,6 @@ namespace UnityEngine
                 Engine.EnabledChanged(this);
             }
         }
-
-        public bool isActiveAndEnabled { get { return m_Enabled && gameObjectField != null && gameObjectField.activeInHierarchy; } }
     }
 
     public class MonoBehaviour : Behaviour
@@ -77,8 +73,6 @@ namespace UnityEngine
         }
 
         public void StopCoroutine(string methodName) { Coroutines.Stop(this, c => c.methodName == methodName); }
-        public void StopCoroutine(IEnumerator routine) { Coroutines.Stop(this, c => c.routine == routine); }
-        public void StopCoroutine(Coroutine routine) { Coroutines.Stop(this, c => c == routine); }
         public void StopAllCoroutines() { Coroutines.Stop(this, c => true); }
 
         /// <summary>Calls the named method time seconds (scaled) later.</summary>
@@ -88,7 +82,6 @@ namespace UnityEngine
 
         public void CancelInvoke() { Engine.CancelInvokes(this, null); }
         public void CancelInvoke(string methodName) { Engine.CancelInvokes(this, methodName); }
-        public bool IsInvoking(string methodName) { return Engine.IsInvoking(this, methodName); }
 
         public static void print(object message) { Debug.Log(message); }
     }

@@ -30,7 +30,6 @@ namespace UnityEngine
         internal bool done;
         public virtual bool isDone { get { return done; } }
         public virtual float progress { get { return done ? 1f : 0f; } }
-        public bool allowSceneActivation { get; set; } = true;
     }
 
     public sealed class Coroutine : YieldInstruction
@@ -42,6 +41,8 @@ namespace UnityEngine
         internal int waitFrame;
         internal float waitUntil = float.NegativeInfinity;
         internal Func<bool> waitFor;
+        /// <summary>The coroutine waiting for this one: it resumes as soon as this one ends.</summary>
+        internal Coroutine waiting;
 
         internal Coroutine() { }
     }
@@ -76,7 +77,12 @@ namespace UnityEngine
         {
             try
             {
-                if (!c.routine.MoveNext()) { c.done = true; return; }
+                if (!c.routine.MoveNext())
+                {
+                    c.done = true;
+                    if (c.waiting != null && !c.waiting.done) Step(c.waiting);
+                    return;
+                }
             }
             catch (Exception e)
             {
@@ -95,6 +101,7 @@ namespace UnityEngine
                     break;
                 case Coroutine other:
                     c.waitFor = () => other.done;
+                    other.waiting = c;
                     break;
                 case AsyncOperation op:
                     c.waitFor = () => op.isDone;
@@ -105,6 +112,7 @@ namespace UnityEngine
                 case IEnumerator nested:
                     Coroutine inner = Start(c.owner, nested, null);
                     c.waitFor = () => inner.done;
+                    if (!inner.done) inner.waiting = c;
                     break;
             }
         }

@@ -21,8 +21,9 @@ namespace UnityEngine
         public const float FrameTime = 1f / 60f;
 
         static readonly Dictionary<string, Action> sceneBuilders = new Dictionary<string, Action>();
-        static readonly Dictionary<string, Func<GameObject>> prefabBuilders = new Dictionary<string, Func<GameObject>>();
-        static readonly Dictionary<string, GameObject> prefabCache = new Dictionary<string, GameObject>();
+        // Resources paths are case-insensitive, as Unity's are.
+        static readonly Dictionary<string, Func<GameObject>> prefabBuilders = new Dictionary<string, Func<GameObject>>(StringComparer.OrdinalIgnoreCase);
+        static readonly Dictionary<string, GameObject> prefabCache = new Dictionary<string, GameObject>(StringComparer.OrdinalIgnoreCase);
 
         static readonly List<GameObject> objects = new List<GameObject>();
         static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
@@ -51,8 +52,6 @@ namespace UnityEngine
 
         /// <summary>A prefab that Resources.Load(path) gives; built on first use and kept.</summary>
         public static void RegisterPrefab(string path, Func<GameObject> build) { prefabBuilders[path] = build; }
-
-        public static bool HasPrefab(string path) { return prefabBuilders.ContainsKey(path); }
 
         public static IEnumerable<string> PrefabPaths { get { return prefabBuilders.Keys; } }
 
@@ -113,7 +112,6 @@ namespace UnityEngine
         internal static void Register(GameObject go)
         {
             go.isPrefab = prefabBuilding > 0;
-            go.sceneField = SceneManager.GetActiveScene();
             if (go.isPrefab) return;
             objects.Add(go);
             if (suspended > 0) toWake.Add(go);
@@ -334,18 +332,13 @@ namespace UnityEngine
             invocations.RemoveAll(i => i.target == target && (method == null || i.method == method));
         }
 
-        internal static bool IsInvoking(MonoBehaviour target, string method)
-        {
-            return invocations.Any(i => i.target == target && i.method == method);
-        }
-
         static void InvokePass()
         {
             foreach (Invocation i in invocations.ToArray())
             {
                 if (i.target == null) { invocations.Remove(i); continue; }
                 if (!invocations.Contains(i) || !i.target.gameObject.activeInHierarchy || Time.time < i.due) continue;
-                if (i.repeat > 0f) i.due += i.repeat;
+                if (i.repeat > 0f) do i.due += i.repeat; while (i.due <= Time.time);
                 else invocations.Remove(i);
                 Send(i.target, i.method);
             }
@@ -355,7 +348,11 @@ namespace UnityEngine
 
         internal static void RequestScene(string name, AsyncOperation operation)
         {
-            if (!sceneBuilders.ContainsKey(name)) throw new ArgumentException("Scene '" + name + "' couldn't be loaded: no builder for it.");
+            if (!sceneBuilders.ContainsKey(name))
+            {
+                Debug.LogError("Scene '" + name + "' couldn't be loaded: no builder for it.");
+                return;
+            }
             sceneToLoad = name;
             sceneOperation = operation;
             if (!inFrame) LoadPendingScene();
@@ -417,7 +414,6 @@ namespace UnityEngine
                     Pass("FixedUpdate");
                     Physics.Step();
                 }
-                Time.EndFixedSteps();
                 StartPass();
                 if (inputEvents != null)
                 {
@@ -480,6 +476,17 @@ namespace UnityEngine
                     toDestroyLater.Remove(later);
                     if (!toDestroy.Contains(later.Value)) toDestroy.Add(later.Value);
                 }
+            DestroyPending();
+            if (sceneToLoad != null)
+            {
+                LoadPendingScene();
+                // What the new scene's Awake destroyed (a duplicate singleton) goes before the next frame.
+                DestroyPending();
+            }
+        }
+
+        static void DestroyPending()
+        {
             while (toDestroy.Count > 0)
             {
                 Object[] batch = toDestroy.ToArray();
@@ -488,7 +495,6 @@ namespace UnityEngine
             }
             objects.RemoveAll(g => g.destroyed);
             behaviours.RemoveAll(b => b.destroyed);
-            if (sceneToLoad != null) LoadPendingScene();
         }
     }
 }

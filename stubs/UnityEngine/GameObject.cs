@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
@@ -16,7 +15,6 @@ namespace UnityEngine
         internal bool keptAcrossScenes;
         /// <summary>A prefab asset: never awake, never found, never updated.</summary>
         internal bool isPrefab;
-        internal Scene sceneField;
 
         public string tag = "Untagged";
         public int layer;
@@ -39,8 +37,6 @@ namespace UnityEngine
         public Transform transform { get { return transformField; } }
 
         public GameObject gameObject { get { return this; } }
-
-        public Scene scene { get { return keptAcrossScenes ? Scene.DontDestroy : sceneField; } }
 
         public bool activeSelf { get { return activeSelfField; } }
 
@@ -73,11 +69,6 @@ namespace UnityEngine
         {
             foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
                 if (GetComponent(r.m_Type0) == null) AddComponent(r.m_Type0);
-            if (type == typeof(RectTransform))
-            {
-                if (transformField is RectTransform rt) return rt;
-                return transformField.BecomeRect();
-            }
             var c = (Component)Activator.CreateInstance(type, true);
             c.gameObjectField = this;
             Serialization.FillEmptyFields(c);
@@ -121,43 +112,22 @@ namespace UnityEngine
                 Collect(child.gameObject, includeInactive, list);
         }
 
-        public T GetComponentInParent<T>()
-        {
-            for (Transform t = transformField; t != null; t = t.parentField)
-            {
-                T c = t.gameObject.GetComponent<T>();
-                if (c != null) return c;
-            }
-            return default(T);
-        }
-
-        /// <summary>An active object by name, or by path ("Canvas/Panel/Button") from a root.</summary>
+        /// <summary>An active object by name, or by path ("Panel/Button"; "/Canvas/Panel" starts at a root).</summary>
         public static GameObject Find(string name)
         {
-            if (name.Contains('/'))
+            bool fromRoot = name.StartsWith("/");
+            string[] parts = name.TrimStart('/').Split('/');
+            foreach (GameObject first in Engine.LiveObjects().Where(g => g.name == parts[0] && (!fromRoot || g.transform.parent == null)))
             {
-                string[] parts = name.Trim('/').Split('/');
-                foreach (GameObject root in Engine.LiveObjects().Where(g => g.transform.parent == null && g.name == parts[0]))
-                {
-                    Transform t = root.transform.Find(string.Join("/", parts.Skip(1)));
-                    if (parts.Length == 1) t = root.transform;
-                    if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
-                }
-                return null;
+                Transform t = parts.Length == 1 ? first.transform : first.transform.Find(string.Join("/", parts.Skip(1)));
+                if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
             }
-            return Engine.LiveObjects().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
+            return null;
         }
 
         public static GameObject FindGameObjectWithTag(string tag)
         {
             return Engine.LiveObjects().FirstOrDefault(g => g.tag == tag && g.activeInHierarchy);
-        }
-
-        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            return Engine.LiveObjects().Where(g => g.tag == tag && g.activeInHierarchy).ToArray();
         }
     }
 }

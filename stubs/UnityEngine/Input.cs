@@ -1,7 +1,6 @@
 // Part of the Unity engine stand-in: keyboard and touch input. There is no device: the player
 // queues key presses and touch frames, and each frame takes the next ones.
 using System.Collections.Generic;
-using System.Linq;
 
 namespace UnityEngine
 {
@@ -39,9 +38,6 @@ namespace UnityEngine
         /// <summary>The player's feed: the touches of one coming frame; each call is a frame.</summary>
         public static void QueueTouchFrame(params Touch[] touches) { touchQueue.Enqueue(touches); }
 
-        /// <summary>True while queued input waits for its frame.</summary>
-        public static bool HasPendingInput { get { return keyQueue.Count > 0 || touchQueue.Count > 0; } }
-
         internal static void Reset()
         {
             keyQueue.Clear(); touchQueue.Clear(); down.Clear(); current = new Touch[0];
@@ -56,15 +52,9 @@ namespace UnityEngine
         internal static void EndFrame() { down.Clear(); }
 
         public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
-        public static bool GetKey(KeyCode key) { return down.Contains(key); }
-        public static bool GetKeyUp(KeyCode key) { return false; }
         public static bool anyKeyDown { get { return down.Count > 0; } }
-        public static bool anyKey { get { return down.Count > 0; } }
-        public static bool GetMouseButtonDown(int button) { return down.Contains(KeyCode.Mouse0 + button); }
-        public static Vector3 mousePosition { get { return current.Length > 0 ? (Vector3)current[0].position : Vector3.zero; } }
 
         public static int touchCount { get { return current.Length; } }
         public static Touch GetTouch(int index) { return current[index]; }
-        public static Touch[] touches { get { return current.ToArray(); } }
     }
 }

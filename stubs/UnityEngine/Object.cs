@@ -50,8 +50,6 @@ namespace UnityEngine
         /// <summary>Destroys a GameObject (with its children) or a component at the end of the frame, or t seconds (scaled) later.</summary>
         public static void Destroy(Object obj, float t = 0f) { Engine.Destroy(obj, t); }
 
-        public static void DestroyImmediate(Object obj) { Engine.DestroyNow(obj); }
-
         /// <summary>Keeps the root of the target's GameObject when another scene is loaded.</summary>
         public static void DontDestroyOnLoad(Object target)
         {
@@ -68,7 +66,7 @@ namespace UnityEngine
 
         public static T[] FindObjectsOfType<T>() where T : Object { return FindObjectsOfType(typeof(T)).Cast<T>().ToArray(); }
 
-        /// <summary>Active objects and enabled components of the loaded scenes, in creation order.</summary>
+        /// <summary>Active objects and their components in the loaded scenes, in creation order.</summary>
         public static Object[] FindObjectsOfType(Type type)
         {
             var found = new List<Object>();
@@ -77,7 +75,7 @@ namespace UnityEngine
                 if (!go.activeInHierarchy) continue;
                 if (type.IsAssignableFrom(typeof(GameObject))) { found.Add(go); continue; }
                 foreach (Component c in go.components)
-                    if (type.IsInstanceOfType(c) && (!(c is Behaviour b) || b.enabled)) found.Add(c);
+                    if (type.IsInstanceOfType(c)) found.Add(c);
             }
             return found.ToArray();
         }
@@ -107,6 +105,4 @@ namespace UnityEngine
             return (T)Serialization.Instantiate(original, parent, true, position, rotation);
         }
     }
-
-    public enum HideFlags { None = 0 }
 }

@@ -33,7 +33,6 @@ namespace UnityEngine
         static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
 
         public static int NameToLayer(string layerName) { return Array.IndexOf(names, layerName); }
-        public static string LayerToName(int layer) { return layer >= 0 && layer < names.Length ? names[layer] : string.Empty; }
     }
 
     public abstract class Collider : Component
@@ -86,15 +85,9 @@ namespace UnityEngine
                 tMin = Mathf.Max(tMin, Mathf.Min(t1, t2));
                 tMax = Mathf.Min(tMax, Mathf.Max(t1, t2));
             }
-            if (tMax < tMin || tMax < 0f) return -1f;
-            float t = tMin >= 0f ? tMin : 0f;
-            return (transform.TransformPoint(o + d * t) - ray.origin).magnitude;
-        }
-
-        internal bool Contains(Vector3 worldPoint)
-        {
-            Vector3 p = transform.InverseTransformPoint(worldPoint) - center;
-            return Mathf.Abs(p.x) <= size.x / 2f && Mathf.Abs(p.y) <= size.y / 2f && Mathf.Abs(p.z) <= size.z / 2f;
+            // A ray that starts inside the box does not hit it, as in Unity.
+            if (tMax < tMin || tMin < 0f) return -1f;
+            return (transform.TransformPoint(o + d * tMin) - ray.origin).magnitude;
         }
     }
 
@@ -119,23 +112,16 @@ namespace UnityEngine
             float b = Vector3.Dot(oc, ray.direction);
             float c = oc.sqrMagnitude - Radius * Radius;
             float disc = b * b - c;
-            if (disc < 0f) return -1f;
+            // A ray that starts inside the sphere does not hit it, as in Unity.
+            if (disc < 0f || c < 0f) return -1f;
             float t = -b - Mathf.Sqrt(disc);
-            if (t < 0f) t = -b + Mathf.Sqrt(disc);
             return t < 0f ? -1f : t;
         }
-    }
-
-    public class Rigidbody : Component
-    {
-        public bool isKinematic;
-        public bool useGravity = true;
     }
 
     public static class Physics
     {
         public const int DefaultRaycastLayers = ~(1 << 2);
-        public const int IgnoreRaycastLayer = 1 << 2;
 
         static readonly HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
 
@@ -145,11 +131,6 @@ namespace UnityEngine
         {
             return Engine.LiveObjects().Where(g => g.activeInHierarchy)
                 .SelectMany(g => g.components.OfType<Collider>()).Where(c => c.Live).ToArray();
-        }
-
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo)
-        {
-            return Raycast(ray, out hitInfo, Mathf.Infinity, DefaultRaycastLayers);
         }
 
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
@@ -170,11 +151,6 @@ namespace UnityEngine
                 hitInfo = new RaycastHit { collider = c, distance = t, point = ray.GetPoint(t) };
             }
             return hitInfo.collider != null;
-        }
-
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity)
-        {
-            return Raycast(new Ray(origin, direction), out hitInfo, maxDistance, DefaultRaycastLayers);
         }
 
         static bool Overlap(Collider a, Collider b)

@@ -28,14 +28,11 @@ namespace UnityEngine
                     {
                         string[] parts = line.Split('\t');
                         if (parts.Length == 3 && parts[0].Length == 1)
-                            values[Unescape(parts[1])] = new KeyValuePair<char, string>(parts[0][0], Unescape(parts[2]));
+                            values[parts[1]] = new KeyValuePair<char, string>(parts[0][0], parts[2]);
                     }
                 return values;
             }
         }
-
-        static string Escape(string s) { return s.Replace("\\", "\\\\").Replace("\t", "\\t").Replace("\n", "\\n"); }
-        static string Unescape(string s) { return s.Replace("\\n", "\n").Replace("\\t", "\t").Replace("\\\\", "\\"); }
 
         static void Set(string key, char type, string value)
         {
@@ -53,7 +50,6 @@ namespace UnityEngine
 
         public static void SetInt(string key, int value) { Set(key, 'i', value.ToString(CultureInfo.InvariantCulture)); }
         public static void SetFloat(string key, float value) { Set(key, 'f', value.ToString("R", CultureInfo.InvariantCulture)); }
-        public static void SetString(string key, string value) { Set(key, 's', value ?? string.Empty); }
 
         public static int GetInt(string key, int defaultValue = 0)
         {
@@ -65,29 +61,11 @@ namespace UnityEngine
             return TryGet(key, 'f', out string v) ? float.Parse(v, CultureInfo.InvariantCulture) : defaultValue;
         }
 
-        public static string GetString(string key, string defaultValue = "")
-        {
-            return TryGet(key, 's', out string v) ? v : defaultValue;
-        }
-
-        public static bool HasKey(string key) { return Values.ContainsKey(key); }
-
-        public static void DeleteKey(string key)
-        {
-            if (Values.Remove(key)) Save();
-        }
-
-        public static void DeleteAll()
-        {
-            Values.Clear();
-            Save();
-        }
-
         public static void Save()
         {
             var lines = new List<string>();
             foreach (KeyValuePair<string, KeyValuePair<char, string>> kv in Values)
-                lines.Add(kv.Value.Key + "\t" + Escape(kv.Key) + "\t" + Escape(kv.Value.Value));
+                lines.Add(kv.Value.Key + "\t" + kv.Key + "\t" + kv.Value.Value);
             Directory.CreateDirectory(Path.GetDirectoryName(FilePath));
             File.WriteAllLines(FilePath, lines);
         }

@@ -128,9 +128,6 @@ namespace UnityEngine
                 a.w * ta + b.w * tb).normalized;
         }
 
-        /// <summary>Spherical interpolation along the shorter way, t clamped to [0, 1].</summary>
-        public static Quaternion Slerp(Quaternion a, Quaternion b, float t) => SlerpUnclamped(a, b, Mathf.Clamp01(t));
-
         /// <summary>Spherical interpolation along the shorter way, normalized.</summary>
         private static Quaternion SlerpUnclamped(Quaternion a, Quaternion b, float t)
         {

@@ -10,7 +10,7 @@ namespace UnityEngine
 {
     public static class Resources
     {
-        static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>();
+        static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
         static readonly string[] extensions = { ".txt", ".bytes", ".json", ".csv", ".png", ".wav" };
 
         static string Root { get { return Path.Combine(Application.dataPath, "Resources"); } }
@@ -53,12 +53,12 @@ namespace UnityEngine
         public static Object[] LoadAll(string path)
         {
             string prefix = path.TrimEnd('/') + "/";
-            var paths = new SortedSet<string>(Engine.PrefabPaths.Where(p => p.StartsWith(prefix, StringComparison.Ordinal)), StringComparer.Ordinal);
+            var paths = new SortedSet<string>(Engine.PrefabPaths.Where(p => p.StartsWith(prefix, StringComparison.OrdinalIgnoreCase)), StringComparer.OrdinalIgnoreCase);
             string folder = Path.Combine(Root, path);
             if (Directory.Exists(folder))
                 foreach (string file in Directory.GetFiles(folder, "*", SearchOption.AllDirectories))
                     if (extensions.Contains(Path.GetExtension(file).ToLowerInvariant()))
-                        paths.Add(Path.GetRelativePath(Root, file).Replace('\\', '/').Substring(0, Path.GetRelativePath(Root, file).Length - Path.GetExtension(file).Length));
+                        paths.Add(Path.ChangeExtension(Path.GetRelativePath(Root, file), null).Replace('\\', '/'));
             return paths.Select(Load).Where(o => o != null).ToArray();
         }
 

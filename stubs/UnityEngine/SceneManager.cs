@@ -9,15 +9,10 @@ namespace UnityEngine.SceneManagement
 
     public struct Scene
     {
-        internal static readonly Scene DontDestroy = new Scene { nameField = "DontDestroyOnLoad", handle = -1 };
-
         string nameField;
         int handle;
 
         public string name { get { return nameField; } }
-        public int buildIndex { get { return handle; } }
-        public bool isLoaded { get { return nameField != null; } }
-        public bool IsValid() { return nameField != null; }
 
         internal static Scene Make(string name, int handle) { return new Scene { nameField = name, handle = handle }; }
 
@@ -61,8 +56,6 @@ namespace UnityEngine.SceneManagement
         public static Scene GetActiveScene() { return active; }
 
         public static void LoadScene(string sceneName) { Engine.RequestScene(sceneName, null); }
-
-        public static void LoadScene(string sceneName, LoadSceneMode mode) { Engine.RequestScene(sceneName, null); }
 
         public static AsyncOperation LoadSceneAsync(string sceneName)
         {

@@ -15,7 +15,7 @@ namespace UnityEngine
 {
     internal static class Serialization
     {
-        const int DepthLimit = 7;
+        const int DepthLimit = 10;
         static readonly ConcurrentDictionary<Type, FieldInfo[]> fieldCache = new ConcurrentDictionary<Type, FieldInfo[]>();
 
         static bool IsSystem(Type t)
@@ -57,8 +57,7 @@ namespace UnityEngine
                 return chain.SelectMany(x => x.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     .Where(f => !f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute), false) && !f.IsDefined(typeof(CompilerGeneratedAttribute), false)
                                 && (f.IsPublic || f.IsDefined(typeof(SerializeField), false))
-                                && IsSerializableType(f.FieldType)
-                                && !(typeof(Transform).IsAssignableFrom(t) && f.DeclaringType == typeof(Transform)))
+                                && IsSerializableType(f.FieldType))
                     .ToArray();
             });
         }

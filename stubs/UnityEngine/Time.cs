@@ -11,10 +11,8 @@ namespace UnityEngine
 
         public static float time { get { return inFixedStep ? fixedClock : frameTime; } }
         public static float deltaTime { get { return inFixedStep ? fixedDeltaTime : lastDelta; } }
-        public static float unscaledTime { get { return unscaledClock; } }
         public static float unscaledDeltaTime { get { return lastUnscaledDelta; } }
         public static float realtimeSinceStartup { get { return unscaledClock; } }
-        public static float fixedTime { get { return fixedClock; } }
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static int frameCount { get; private set; }
 
@@ -50,7 +48,5 @@ namespace UnityEngine
             inFixedStep = true;
             return true;
         }
-
-        internal static void EndFixedSteps() { inFixedStep = false; }
     }
 }

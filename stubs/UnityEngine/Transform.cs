@@ -9,16 +9,16 @@ namespace UnityEngine
 
     public class Transform : Component, IEnumerable
     {
-        [SerializeField] internal Vector3 m_LocalPosition = Vector3.zero;
-        [SerializeField] internal Quaternion m_LocalRotation = Quaternion.identity;
-        [SerializeField] internal Vector3 m_LocalScale = Vector3.one;
+        // Copied by Instantiate itself (with the hierarchy), not as serialized fields.
+        internal Vector3 m_LocalPosition = Vector3.zero;
+        internal Quaternion m_LocalRotation = Quaternion.identity;
+        internal Vector3 m_LocalScale = Vector3.one;
         internal Transform parentField;
         internal readonly List<Transform> children = new List<Transform>();
 
         internal Transform() { }
 
         public Vector3 localPosition { get { return m_LocalPosition; } set { m_LocalPosition = value; } }
-        public Quaternion localRotation { get { return m_LocalRotation; } set { m_LocalRotation = value; } }
         public Vector3 localScale { get { return m_LocalScale; } set { m_LocalScale = value; } }
 
         public Vector3 localEulerAngles
@@ -68,9 +68,6 @@ namespace UnityEngine
             return new Vector3(Div(v.x, m_LocalScale.x), Div(v.y, m_LocalScale.y), Div(v.z, m_LocalScale.z));
         }
 
-        public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-        public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
-
         static float Div(float a, float b) { return b == 0f ? 0f : a / b; }
 
         public void Translate(Vector3 translation) { Translate(translation, Space.Self); }
@@ -79,8 +76,6 @@ namespace UnityEngine
         {
             position += relativeTo == Space.World ? translation : rotation * translation;
         }
-
-        public void Rotate(Vector3 eulers) { m_LocalRotation = m_LocalRotation * Quaternion.Euler(eulers); }
 
         public Transform parent
         {
@@ -125,8 +120,6 @@ namespace UnityEngine
             Engine.ActivationChanged(gameObject, was);
         }
 
-        public int GetSiblingIndex() { return parentField == null ? 0 : parentField.children.IndexOf(this); }
-
         public void SetSiblingIndex(int index)
         {
             if (parentField == null) return;
@@ -152,31 +145,8 @@ namespace UnityEngine
             return t;
         }
 
-        public bool IsChildOf(Transform p)
-        {
-            for (Transform t = this; t != null; t = t.parentField)
-                if (t == p) return true;
-            return false;
-        }
-
         /// <summary>Enumerates a copy of the children, so the loop may move or destroy them.</summary>
         public IEnumerator GetEnumerator() { return new List<Transform>(children).GetEnumerator(); }
-
-        /// <summary>Turns this Transform into a RectTransform in place (AddComponent&lt;RectTransform&gt;).</summary>
-        internal RectTransform BecomeRect()
-        {
-            var rt = new RectTransform();
-            rt.gameObjectField = gameObjectField;
-            rt.m_LocalPosition = m_LocalPosition;
-            rt.m_LocalRotation = m_LocalRotation;
-            rt.m_LocalScale = m_LocalScale;
-            rt.parentField = parentField;
-            if (parentField != null) parentField.children[parentField.children.IndexOf(this)] = rt;
-            foreach (Transform c in children) { c.parentField = rt; rt.children.Add(c); }
-            gameObjectField.components[gameObjectField.components.IndexOf(this)] = rt;
-            gameObjectField.transformField = rt;
-            return rt;
-        }
     }
 
     /// <summary>
@@ -188,12 +158,10 @@ namespace UnityEngine
         [SerializeField] Vector2 m_AnchorMin = new Vector2(0.5f, 0.5f);
         [SerializeField] Vector2 m_AnchorMax = new Vector2(0.5f, 0.5f);
         [SerializeField] Vector2 m_SizeDelta = new Vector2(100f, 100f);
-        [SerializeField] Vector2 m_Pivot = new Vector2(0.5f, 0.5f);
 
         public Vector2 anchorMin { get { return m_AnchorMin; } set { m_AnchorMin = value; } }
         public Vector2 anchorMax { get { return m_AnchorMax; } set { m_AnchorMax = value; } }
         public Vector2 sizeDelta { get { return m_SizeDelta; } set { m_SizeDelta = value; } }
-        public Vector2 pivot { get { return m_Pivot; } set { m_Pivot = value; } }
 
         public Vector2 anchoredPosition
         {
@@ -212,7 +180,7 @@ namespace UnityEngine
                     size = new Vector2(pr.width * (m_AnchorMax.x - m_AnchorMin.x), pr.height * (m_AnchorMax.y - m_AnchorMin.y)) + m_SizeDelta;
                 }
                 else size = new Vector2(Screen.width, Screen.height);
-                return new Rect(-m_Pivot.x * size.x, -m_Pivot.y * size.y, size.x, size.y);
+                return new Rect(-size.x / 2f, -size.y / 2f, size.x, size.y);
             }
         }
     }

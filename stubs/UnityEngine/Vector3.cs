@@ -9,8 +9,6 @@ namespace UnityEngine
     {
         /// <summary>Tolerance used by == and by normalization, as Unity's kEpsilon.</summary>
         private const float kEpsilon = 1e-5f;
-        /// <summary>Below this product of squared lengths Angle answers 0, as Unity does.</summary>
-        private const float kEpsilonNormalSqrt = 1e-15f;
 
         public float x;
         public float y;
@@ -23,14 +21,6 @@ namespace UnityEngine
             this.z = z;
         }
 
-        /// <summary>A vector with z = 0.</summary>
-        public Vector3(float x, float y)
-        {
-            this.x = x;
-            this.y = y;
-            z = 0f;
-        }
-
         public static Vector3 zero => new Vector3(0f, 0f, 0f);
         public static Vector3 one => new Vector3(1f, 1f, 1f);
         public static Vector3 up => new Vector3(0f, 1f, 0f);
@@ -38,7 +28,6 @@ namespace UnityEngine
         public static Vector3 left => new Vector3(-1f, 0f, 0f);
         public static Vector3 right => new Vector3(1f, 0f, 0f);
         public static Vector3 forward => new Vector3(0f, 0f, 1f);
-        public static Vector3 back => new Vector3(0f, 0f, -1f);
 
         /// <summary>Length of the vector.</summary>
         public float magnitude => (float)Math.Sqrt((double)x * x + (double)y * y + (double)z * z);
@@ -79,27 +68,6 @@ namespace UnityEngine
 
         /// <summary>Component-wise product.</summary>
         public static Vector3 Scale(Vector3 a, Vector3 b) => new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
-
-        /// <summary>Moves current toward target by at most maxDistanceDelta, never past it.</summary>
-        public static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDistanceDelta)
-        {
-            Vector3 to = target - current;
-            float sqDist = to.sqrMagnitude;
-            if (sqDist == 0f || (maxDistanceDelta >= 0f && sqDist <= maxDistanceDelta * maxDistanceDelta))
-                return target;
-            float dist = (float)Math.Sqrt(sqDist);
-            return current + to / dist * maxDistanceDelta;
-        }
-
-        /// <summary>Unsigned angle in degrees (0..180) between two directions; 0 if either is (near) zero.</summary>
-        public static float Angle(Vector3 from, Vector3 to)
-        {
-            float denominator = (float)Math.Sqrt((double)from.sqrMagnitude * to.sqrMagnitude);
-            if (denominator < kEpsilonNormalSqrt)
-                return 0f;
-            float dot = Mathf.Clamp(Dot(from, to) / denominator, -1f, 1f);
-            return (float)Math.Acos(dot) * Mathf.Rad2Deg;
-        }
 
         public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
         public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);

@@ -1,8 +1,7 @@
-// Part of the Unity engine stand-in: UnityEngine.WWW, the old download class, doing real HTTP
-// through the shared HttpClient of the current proxy setting (or reading a local file when the URL
-// has no scheme) while the game's frames run; a coroutine waits on it through keepWaiting.
+// Part of the Unity engine stand-in: UnityEngine.WWW, the old download class: real HTTP (GET, or
+// POST of a WWWForm) through StandInHttp's client, or a local file when the URL has no scheme,
+// run as a Task while the game's frames run; a coroutine waits on it through keepWaiting.
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Http;
@@ -14,170 +13,84 @@ namespace UnityEngine
 {
     public class WWW : CustomYieldInstruction, IDisposable
     {
-        private static readonly byte[] NoBytes = new byte[0];
+        readonly CancellationTokenSource abort = new CancellationTokenSource();
+        readonly Task<byte[]> request;
 
-        private readonly CancellationTokenSource abort = new CancellationTokenSource();
-        private readonly Task request;
-        // Written only by the request task before it finishes; read once isDone is true.
-        private byte[] result;
-        private string failure;
-        private bool disposed;
+        public WWW(string url) : this(url, (HttpContent)null) { }
 
-        public WWW(string url)
+        /// <summary>POSTs the form's fields, url-encoded.</summary>
+        public WWW(string url, WWWForm form) : this(url, new FormUrlEncodedContent(form.fields)) { }
+
+        WWW(string url, HttpContent post)
         {
-            request = Task.Run(() => Run(url, null, null, abort.Token));
+            HttpClient http = StandInHttp.Client;
+            request = Task.Run(() => Run(http, url, post));
         }
 
-        /// <summary>POSTs the form's fields to the URL.</summary>
-        public WWW(string url, WWWForm form)
-        {
-            byte[] body = form != null ? form.data : NoBytes;
-            Dictionary<string, string> headers = form != null ? form.headers : null;
-            request = Task.Run(() => Run(url, body, headers, abort.Token));
-        }
+        public override bool keepWaiting => !request.IsCompleted;
 
-        public bool isDone => request.IsCompleted;
+        /// <summary>The body received (read once done).</summary>
+        public byte[] bytes => request.Result;
 
-        public override bool keepWaiting => !isDone;
-
-        /// <summary>The body received; empty until the download is done.</summary>
-        public byte[] bytes => isDone ? (result ?? NoBytes) : NoBytes;
-
-        /// <summary>The body as UTF-8 text; empty until the download is done.</summary>
         public string text => Encoding.UTF8.GetString(bytes);
 
-        /// <summary>Null on success (and while running); "404 Not Found" style text for an HTTP
-        /// error status; the failure's message otherwise.</summary>
-        public string error => isDone ? failure : null;
+        /// <summary>Null on success; "404 Not Found" for an HTTP error status; the failure's message otherwise.</summary>
+        public string error { get; private set; }
 
         /// <summary>Aborts a download still running.</summary>
-        public void Dispose()
-        {
-            if (disposed) return;
-            disposed = true;
-            if (!request.IsCompleted) abort.Cancel();
-        }
+        public void Dispose() { abort.Cancel(); }
 
-        private async Task Run(string url, byte[] postData, Dictionary<string, string> headers, CancellationToken token)
+        async Task<byte[]> Run(HttpClient http, string url, HttpContent post)
         {
             try
             {
-                if (StandInHttp.IsLocal(url))
+                if (StandInHttp.IsLocal(url)) return await File.ReadAllBytesAsync(url, abort.Token);
+                var message = new HttpRequestMessage(post == null ? HttpMethod.Get : HttpMethod.Post, url) { Content = post };
+                using (HttpResponseMessage response = await http.SendAsync(message, abort.Token))
                 {
-                    result = await File.ReadAllBytesAsync(StandInHttp.LocalPath(url), token).ConfigureAwait(false);
-                    return;
+                    if ((int)response.StatusCode >= 400) error = StandInHttp.StatusLine(response);
+                    return await response.Content.ReadAsByteArrayAsync(abort.Token);
                 }
-                using (var message = new HttpRequestMessage(postData != null ? HttpMethod.Post : HttpMethod.Get, url))
-                using (var timeout = CancellationTokenSource.CreateLinkedTokenSource(token))
-                {
-                    if (postData != null)
-                    {
-                        message.Content = new ByteArrayContent(postData);
-                    }
-                    if (headers != null)
-                    {
-                        foreach (var header in headers)
-                        {
-                            if (message.Content != null && header.Key.StartsWith("Content-", StringComparison.OrdinalIgnoreCase))
-                            {
-                                message.Content.Headers.Remove(header.Key);
-                                message.Content.Headers.TryAddWithoutValidation(header.Key, header.Value);
-                            }
-                            else
-                            {
-                                message.Headers.TryAddWithoutValidation(header.Key, header.Value);
-                            }
-                        }
-                    }
-                    timeout.CancelAfter(StandInHttp.Timeout);
-                    using (HttpResponseMessage response = await StandInHttp.Client.SendAsync(message, HttpCompletionOption.ResponseContentRead, timeout.Token).ConfigureAwait(false))
-                    {
-                        result = await response.Content.ReadAsByteArrayAsync(timeout.Token).ConfigureAwait(false);
-                        int status = (int)response.StatusCode;
-                        if (status >= 400)
-                        {
-                            failure = StandInHttp.StatusLine(response);
-                        }
-                    }
-                }
-            }
-            catch (OperationCanceledException) when (token.IsCancellationRequested)
-            {
-                failure = "Request aborted";
-            }
-            catch (OperationCanceledException)
-            {
-                failure = "Request timeout";
             }
             catch (Exception e)
             {
-                failure = e.Message;
+                error = e.Message;
+                return new byte[0];
             }
         }
     }
 
-    /// <summary>
-    /// The HTTP client WWW and UnityWebRequest share, one per proxy setting: its proxy comes from
-    /// the standard http_proxy / https_proxy / all_proxy / no_proxy variables as they are at the
-    /// request (HttpClient.DefaultProxy reads them only once a process, and tests change them).
-    /// </summary>
+    /// <summary>What WWW and UnityWebRequest share: the HTTP client and the local-file rule.</summary>
     internal static class StandInHttp
     {
-        /// <summary>How long a server may stay silent (before its answer, or between parts of the
-        /// body) before the request fails.</summary>
-        internal static readonly TimeSpan Timeout = TimeSpan.FromSeconds(10);
+        static string clientProxy;
+        static HttpClient client;
 
-        private static readonly object gate = new object();
-        private static string clientSetting;
-        private static HttpClient client;
-
+        /// <summary>
+        /// A client through the proxy the http_proxy variable names (none when unset), made again
+        /// when the variable changes: .NET reads it only once a process, and tests change it.
+        /// Called on the game's thread.
+        /// </summary>
         internal static HttpClient Client
         {
             get
             {
-                // The standard http_proxy setting, read at each request (.NET reads it once per process).
-                string proxy = Environment.GetEnvironmentVariable("http_proxy") ?? Environment.GetEnvironmentVariable("HTTP_PROXY");
-                lock (gate)
+                string proxy = Environment.GetEnvironmentVariable("http_proxy");
+                if (client == null || proxy != clientProxy)
                 {
-                    if (client == null || clientSetting != proxy)
-                    {
-                        // A client of an earlier setting is left to the requests still using it.
-                        var handler = new HttpClientHandler { UseProxy = !string.IsNullOrEmpty(proxy), AllowAutoRedirect = true };
-                        if (handler.UseProxy) handler.Proxy = new System.Net.WebProxy(proxy.Contains("://") ? proxy : "http://" + proxy);
-                        // Timeouts are applied per request (see Timeout), so the client itself never gives up.
-                        client = new HttpClient(handler) { Timeout = System.Threading.Timeout.InfiniteTimeSpan };
-                        clientSetting = proxy;
-                    }
-                    return client;
+                    var handler = new HttpClientHandler { UseProxy = !string.IsNullOrEmpty(proxy) };
+                    if (handler.UseProxy) handler.Proxy = new WebProxy(proxy);
+                    client = new HttpClient(handler) { Timeout = TimeSpan.FromSeconds(10) };
+                    clientProxy = proxy;
                 }
+                return client;
             }
         }
 
-        /// <summary>A URL without a scheme is a local file path, as is a file:// URL.</summary>
-        internal static bool IsLocal(string url)
-        {
-            return !url.Contains("://") || url.StartsWith("file://", StringComparison.OrdinalIgnoreCase);
-        }
+        /// <summary>A URL without a scheme is a local file path.</summary>
+        internal static bool IsLocal(string url) { return !url.Contains("://"); }
 
-        internal static string LocalPath(string url)
-        {
-            if (url.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
-            {
-                return new Uri(url).LocalPath;
-            }
-            return url;
-        }
-
-        /// <summary>"404 Not Found" from a response.</summary>
-        internal static string StatusLine(HttpResponseMessage response)
-        {
-            int status = (int)response.StatusCode;
-            string reason = response.ReasonPhrase;
-            if (string.IsNullOrEmpty(reason))
-            {
-                reason = Enum.IsDefined(typeof(HttpStatusCode), response.StatusCode) ? response.StatusCode.ToString() : "Error";
-            }
-            return status + " " + reason;
-        }
+        /// <summary>"404 Not Found".</summary>
+        internal static string StatusLine(HttpResponseMessage response) { return (int)response.StatusCode + " " + response.ReasonPhrase; }
     }
 }

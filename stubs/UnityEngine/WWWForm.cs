@@ -1,46 +1,16 @@
-// Part of the Unity engine stand-in: UnityEngine.WWWForm, the form data WWW posts
-// (fields only, sent as application/x-www-form-urlencoded).
+// Part of the Unity engine stand-in: UnityEngine.WWWForm, the form fields WWW posts
+// (url-encoded, in the order added).
 using System.Collections.Generic;
-using System.Net;
-using System.Text;
 
 namespace UnityEngine
 {
     public class WWWForm
     {
-        private readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
+        internal readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
 
         public void AddField(string fieldName, string value)
         {
-            fields.Add(new KeyValuePair<string, string>(fieldName ?? string.Empty, value ?? string.Empty));
-        }
-
-        public void AddField(string fieldName, int i)
-        {
-            AddField(fieldName, i.ToString(System.Globalization.CultureInfo.InvariantCulture));
-        }
-
-        /// <summary>The fields url-encoded as name=value pairs joined by '&amp;', in the order added.</summary>
-        public byte[] data
-        {
-            get
-            {
-                var sb = new StringBuilder();
-                foreach (var pair in fields)
-                {
-                    if (sb.Length > 0) sb.Append('&');
-                    sb.Append(WebUtility.UrlEncode(pair.Key)).Append('=').Append(WebUtility.UrlEncode(pair.Value));
-                }
-                return Encoding.UTF8.GetBytes(sb.ToString());
-            }
-        }
-
-        public Dictionary<string, string> headers
-        {
-            get
-            {
-                return new Dictionary<string, string> { { "Content-Type", "application/x-www-form-urlencoded" } };
-            }
+            fields.Add(new KeyValuePair<string, string>(fieldName, value));
         }
     }
 }

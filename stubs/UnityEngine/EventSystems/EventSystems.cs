@@ -16,7 +16,6 @@ namespace UnityEngine.EventSystems
         /// <summary>True when the click ends a drag (a scroll); the player's clicks are plain taps.</summary>
         public bool dragging { get; set; }
         public Vector2 position { get; set; }
-        public int clickCount { get; set; } = 1;
     }
 
     /// <summary>Base of the UI components: a MonoBehaviour.</summary>

@@ -12,7 +12,6 @@ namespace UnityEngine.Events
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-    public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
 
     public enum PersistentListenerMode { EventDefined, Void, Object, Int, Float, String, Bool }
 
@@ -76,8 +75,6 @@ namespace UnityEngine.Events
             m_PersistentCalls.Add(call);
         }
 
-        public int GetPersistentEventCount() { return m_PersistentCalls.Count; }
-
         protected void InvokeAll(object[] args, Delegate[] runtime)
         {
             foreach (PersistentCall call in m_PersistentCalls.ToArray())
@@ -100,8 +97,6 @@ namespace UnityEngine.Events
         readonly List<UnityAction> listeners = new List<UnityAction>();
 
         public void AddListener(UnityAction call) { listeners.Add(call); }
-        public void RemoveListener(UnityAction call) { listeners.Remove(call); }
-        public void RemoveAllListeners() { listeners.Clear(); }
         public void Invoke() { InvokeAll(new object[0], listeners.ToArray()); }
     }
 
@@ -111,8 +106,6 @@ namespace UnityEngine.Events
         readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
 
         public void AddListener(UnityAction<T0> call) { listeners.Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { listeners.Remove(call); }
-        public void RemoveAllListeners() { listeners.Clear(); }
         public void Invoke(T0 arg0) { InvokeAll(new object[] { arg0 }, listeners.ToArray()); }
     }
 }

@@ -10,25 +10,20 @@ namespace UnityEngine
     public class Canvas : Behaviour
     {
         public int sortingOrder;
-        public bool overrideSorting;
     }
 
     public class CanvasGroup : Behaviour
     {
         public float alpha = 1f;
         public bool interactable = true;
-        public bool blocksRaycasts = true;
     }
 }
 
 namespace UnityEngine.UI
 {
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-
     public abstract class Graphic : UIBehaviour
     {
         public Color color = Color.white;
-        public bool raycastTarget = true;
 
         public RectTransform rectTransform { get { return transform as RectTransform; } }
     }
@@ -38,8 +33,6 @@ namespace UnityEngine.UI
     public class Text : MaskableGraphic
     {
         [SerializeField] string m_Text = string.Empty;
-        public int fontSize = 14;
-        public TextAnchor alignment;
 
         public string text
         {
@@ -54,7 +47,6 @@ namespace UnityEngine.UI
 
         public Sprite sprite;
         public Type type;
-        public bool preserveAspect;
         [SerializeField] float m_FillAmount = 1f;
 
         /// <summary>Clamped to 0..1, as Unity does.</summary>
@@ -74,8 +66,6 @@ namespace UnityEngine.UI
             get { return m_Interactable; }
             set { m_Interactable = value; }
         }
-
-        public bool IsInteractable() { return m_Interactable && enabled; }
     }
 
     public class Button : Selectable
@@ -112,7 +102,6 @@ namespace UnityEngine.UI
         public SliderEvent onValueChanged = new SliderEvent();
         public float minValue = 0f;
         public float maxValue = 1f;
-        public bool wholeNumbers;
         [SerializeField] float m_Value;
 
         /// <summary>Clamped to minValue..maxValue; a new value raises onValueChanged.</summary>
@@ -122,7 +111,6 @@ namespace UnityEngine.UI
             set
             {
                 float v = Mathf.Clamp(value, minValue, maxValue);
-                if (wholeNumbers) v = Mathf.Round(v);
                 if (v == m_Value) return;
                 m_Value = v;
                 onValueChanged.Invoke(v);
@@ -155,11 +143,8 @@ namespace UnityEngine.UI
 
     public class GridLayoutGroup : LayoutGroup
     {
-        public enum Constraint { Flexible, FixedColumnCount, FixedRowCount }
-
         public Vector2 cellSize = new Vector2(100f, 100f);
         public Vector2 spacing = Vector2.zero;
-        public Constraint constraint;
         public int constraintCount = 2;
     }
 }
