@@ -56,9 +56,7 @@ public class StartTests
         string folder = Play.NewFolder();
         Directory.CreateDirectory(Path.Combine(folder, "save"));
         using (var file = File.Create(Path.Combine(folder, "save", "SaveData.sav")))
-#pragma warning disable SYSLIB0011
             new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Serialize(file, new System.Collections.ArrayList { 5000 });
-#pragma warning restore SYSLIB0011
         Play.Start(folder);
         Assert.Contains(Engine.Exceptions, e => e is System.Runtime.Serialization.SerializationException);
         Assert.Equal(0, PlayerController.Instance.localPlayer.Balance);
