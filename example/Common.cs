@@ -42,7 +42,7 @@ namespace Example
             for (int i = 0; i < battle.Length; i++) sc.BattleSources[i] = Source(go, "Battle_" + battle[i], "Sounds/battle/" + battle[i]);
             var walking = new AudioSource[23];
             for (int i = 0; i < walking.Length; i++) walking[i] = Source(go, "Walk_" + i);
-            typeof(SoundControl).GetField("EnemiesWalkingSources", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(sc, walking);
+            BridgeScene.SetField(sc, "EnemiesWalkingSources", walking);
             var music = new GameObject("Music");
             music.transform.SetParent(go.transform, false);
             sc.mainMusicSourceObject = music;
