@@ -19,16 +19,11 @@ public class LocalizedImage : MonoBehaviour {
 	}
 
 	void OnEnable () {
-		LocalizationManager.OnLanguageChanged -= Refresh;
 		LocalizationManager.OnLanguageChanged += Refresh;
 		Refresh ();
 	}
 
 	void OnDisable () {
-		LocalizationManager.OnLanguageChanged -= Refresh;
-	}
-
-	void OnDestroy () {
 		LocalizationManager.OnLanguageChanged -= Refresh;
 	}
 

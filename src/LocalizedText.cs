@@ -21,16 +21,11 @@ public class LocalizedText : MonoBehaviour {
 	}
 
 	void OnEnable () {
-		LocalizationManager.OnLanguageChanged -= Refresh;
 		LocalizationManager.OnLanguageChanged += Refresh;
 		Refresh ();
 	}
 
 	void OnDisable () {
-		LocalizationManager.OnLanguageChanged -= Refresh;
-	}
-
-	void OnDestroy () {
 		LocalizationManager.OnLanguageChanged -= Refresh;
 	}
 
