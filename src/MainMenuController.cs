@@ -89,7 +89,9 @@ public class MainMenuController : MonoBehaviour
 
     private BaseUpgrade[] topUpgradeData = new BaseUpgrade[5];
     private BaseUpgrade[] downUpgradeData = new BaseUpgrade[5];
-    private Dictionary<Achieve, int> previousLevelOfAchieves;
+    // Static: the canvas is made anew each time the Bridge loads, the levels seen before a battle
+    // must outlive it.
+    private static Dictionary<Achieve, int> previousLevelOfAchieves;
 
     private BaseUpgrade turretToUpgrade;
 
@@ -414,8 +416,8 @@ public class MainMenuController : MonoBehaviour
     {
         Dictionary<Achieve, int> _now = playerControllerScript.AchievementsLevel();
         bool check = false;
-        // On the first call there is no snapshot, so nothing counts as new; the current levels
-        // only become the baseline.
+        // On the first call of a run of the game there is no snapshot, so nothing counts as new;
+        // the current levels only become the baseline.
         if (previousLevelOfAchieves != null)
         {
             foreach (KeyValuePair<Achieve, int> item in _now)

@@ -95,19 +95,21 @@ public class MenuScreensTests
     }
 
     [Fact]
-    public void AchievementsLightTheirLevelsAndANewLevelIsJournalledCountedAndPosted()
+    public void AchievementsRaisedInABattleOrInTheMenuAreJournalledCountedAndPosted()
     {
         GamePlayer g = Menu();
         DailyTask.Instance.AssignSavedTasks(new[] { new TaskDaily { action = TaskAction.GetAchievement, aim = 2, reward = 300 } });
-        g.RunScript("click Tabs/Achievements");
-        P.localPlayer.destroyedEnemies = 150;
-        P.ReturnBalanceChange(1000); // a win's crystals: 2000 collected
+        g.RunScript("click Tabs/Achievements\nclick Tabs/Basic");
+        BattleTests.Win(g); // 2000 crystals collected: Treasurer's first level
+        g.RunScript("click BattleEndScreen/Menu\nwait 1\nclick Tabs/Achievements");
+        Assert.Equal(1, DailyTask.Instance.ReturnPlayerTasks()[0].result);
+        P.localPlayer.destroyedEnemies = 1000; // 100, 1000, 10000: Exterminator's second level
         g.RunScript("click Tabs/Achievements");
         var grids = MainMenuController.Instance.achivementsGrid;
-        Assert.Equal(Color.white, grids[0].transform.GetChild(0).GetComponent<Image>().color);
-        Assert.NotEqual(Color.white, grids[1].transform.GetChild(0).GetComponent<Image>().color);
+        Assert.Equal(Color.white, grids[1].transform.GetChild(0).GetComponent<Image>().color);
+        Assert.NotEqual(Color.white, grids[2].transform.GetChild(0).GetComponent<Image>().color);
         Assert.Equal(2, DailyTask.Instance.ReturnPlayerTasks()[0].result);
-        Assert.Equal(2, P.GetAchieveScore()); // the score SendResults(1) posts
+        Assert.Equal(1 + 3, P.GetAchieveScore()); // 2^level - 1 each: the score SendResults(1) posts
 
         g.RunScript("click Bronze/AchievementIcon(Clone)");
         string s = g.Run("show");
@@ -118,11 +120,11 @@ public class MenuScreensTests
         Assert.DoesNotContain("AchievementDisplay", g.Run("show"));
 
         // The journal: the newest three events, localized with their values.
-        P.JournalInfoScript.AddJournalInfo("JournalWin", new[] { "120", "1000" });
         g.RunScript("click Tabs/Basic");
         string[] lines = g.Run("show").Split('\n').Where(l => l.Contains("JournalLine")).ToArray();
-        Assert.Equal(new[] { "Victory! Experience: 120, crystals: 1000.", "New achievement: Treasurer!", "New achievement: Exterminator!" },
-            lines.Select(l => l.Substring(l.IndexOf('"')).Trim().Trim('"')));
+        string[] texts = lines.Select(l => l.Substring(l.IndexOf('"')).Trim().Trim('"')).ToArray();
+        Assert.Equal(new[] { "New achievement: Exterminator!", "New achievement: Treasurer!" }, texts.Take(2));
+        Assert.Matches(@"^Victory! Experience: \d+, crystals: 1000\.$", texts[2]);
         Assert.Empty(Engine.Exceptions);
     }
 
