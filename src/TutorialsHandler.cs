@@ -5,8 +5,9 @@ using UnityEngine.SceneManagement;
 /// <summary>
 /// Shows each tutorial once, in the main menu, when the game has made it ready. Which tutorials are
 /// ready and which were shown is kept in PlayerPrefs ("tutorial_state_&lt;name&gt;": 1 ready, 2
-/// shown), so a shown one never comes back after the game is started again. One is shown at a
-/// time, as an info panel with the localized text "tutorial_&lt;name&gt;".
+/// shown), so a shown one never comes back after the game is started again; a new profile (its
+/// "welcome" made ready) starts them all over. One is shown at a time, as an info panel with the
+/// localized text "tutorial_&lt;name&gt;".
 /// </summary>
 public class TutorialsHandler : MonoBehaviour {
 
@@ -42,6 +43,7 @@ public class TutorialsHandler : MonoBehaviour {
 
 	/// <summary>
 	/// Marks the tutorial ready to be shown (unless it was shown already) and tries to show it.
+	/// "welcome" comes with a new profile, so it first clears which tutorials were shown.
 	/// </summary>
 	public void TutorialReady (string _name) {
 		if (string.IsNullOrEmpty (_name)) return;
@@ -50,6 +52,7 @@ public class TutorialsHandler : MonoBehaviour {
 			order.Add (_name);
 			states[_name] = PlayerPrefs.GetInt (prefsPrefix + _name, 0);
 		}
+		if (_name == "welcome") foreach (string tutorial in order) SetState (tutorial, 0);
 		if (states[_name] == 0) {
 			SetState (_name, stateReady);
 		}

@@ -132,7 +132,7 @@ public class StartTests
         player.Run("click ResetConfirmation/Accept");
         Assert.True(player.HasQuit);
         Assert.False(File.Exists(Path.Combine(folder, "save", "SaveData.sav")));
-        Play.Start(folder);
+        Assert.Contains(L("tutorial_welcome"), Play.Start(folder).Run("show"));
         Assert.Equal(1000, PlayerController.Instance.localPlayer.Balance);
     }
 }
