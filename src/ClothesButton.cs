@@ -50,6 +50,7 @@ public class ClothesButton : MonoBehaviour, IPointerClickHandler
 				case WearType.Ear:
 				case WearType.Eyelids:
 				case WearType.Eyes:
+				case WearType.Mouth:
 					isMandatoryClothes = false;
 					break;
 				default:

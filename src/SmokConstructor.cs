@@ -298,8 +298,8 @@ public class SmokConstructor : MonoBehaviour
 			}
 
 			var temporaryWeaeredClothes = new List<int>(PlayerControllerScript.WearedClothes);
-			WearStandardClothes();
 			PlayerControllerScript.WearedClothes.Clear();
+			WearStandardClothes();
 			for (int i = 0; i < temporaryWeaeredClothes.Count; i++)
 			{
 				PressedSomeWear(temporaryWeaeredClothes[i]);

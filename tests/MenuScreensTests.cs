@@ -68,13 +68,13 @@ public class MenuScreensTests
     public void WardrobeCartsBuysAndDiscardsUnboughtWear()
     {
         GamePlayer g = Menu();
-        g.RunScript("click Tabs/Character\nclick BodyParts/Hat\nclick Showcase/ClothesButton(Clone)\nclick BodyParts/Body\nclick Showcase/ClothesButton(Clone)");
+        g.RunScript("click Tabs/Character\nclick BodyParts/Hat\nclick Showcase/ClothesButton(Clone)\nclick BodyParts/Body\nclick Showcase/ClothesButton(Clone)#2\nclick Showcase/ClothesButton(Clone)#2");
         string s = g.Run("show");
         Assert.Contains("Smork/Hat: [wear_cap]", s);
-        Assert.Contains("Smork/Body: [wear_body_green]", s); // a mandatory slot stays worn
-        Assert.Contains("CartSum: \"150\"", s);
+        Assert.Contains("Smork/Body: [wear_body_blue]", s); // a mandatory slot stays worn
+        Assert.Contains("CartSum: \"450\"", s);
         g.RunScript("click Character/Buy");
-        Assert.Contains("Buy the selected clothes for 150 crystals?", g.Run("show"));
+        Assert.Contains("Buy the selected clothes for 450 crystals?", g.Run("show"));
         g.RunScript("click ConfirmationPanel(Clone)/Decline\nclick Tabs/Basic");
         Assert.Contains("You have unpaid clothes on.", g.Run("show"));
         g.RunScript("click ConfirmationPanel(Clone)/Accept");
@@ -82,6 +82,13 @@ public class MenuScreensTests
         Assert.Equal(MenuWindows.Basic, MainMenuController.Instance.Window);
         Assert.DoesNotContain("Smork/Hat", s);
         Assert.DoesNotContain(11, P.WearedClothes);
+        s = g.RunScript("click Tabs/Character\nclick BodyParts/Body\nshow");
+        Assert.Contains("Smork/Body: [wear_body_green]", s);
+        Assert.Contains("Showcase/ClothesButton(Clone)/Action/Text: \"Worn\"", s); // the standard body is worn again
+        s = g.RunScript("click BodyParts/Mouth\nclick Showcase/ClothesButton(Clone)\nshow");
+        Assert.Contains("Smork/Mouth: [wear_mouth_smile]", s);
+        Assert.Contains("Showcase/ClothesButton(Clone)/Action/Text: \"Worn\"", s); // the mouth stays on
+        g.RunScript("click Tabs/Basic");
 
         P.localPlayer.Balance = 100;
         Assert.Contains("Not enough crystals: 50 more needed.", Notice(g, "click Tabs/Character\nclick BodyParts/Hat\nclick Showcase/ClothesButton(Clone)\nclick Character/Buy"));
