@@ -46,7 +46,6 @@ namespace Example
             GameObject top = Ui.Panel(b.canvas, "TopBar");
             SetField(menu, "balanceText", Ui.Text(top, "Balance"));
             menu.topRankDisplayIcon = Ui.Image(top, "RankIcon");
-            menu.characterPanelNameDisplay = Ui.Text(top, "RankName");
             var rankIcons = new Sprite[25];
             for (int i = 0; i < rankIcons.Length; i++) rankIcons[i] = Art.Sprite("rank_" + i);
             SetField(menu, "rankIcons", rankIcons);
@@ -123,6 +122,7 @@ namespace Example
             MainMenuController menu = b.menu;
             GameObject w = b.windows[0];
             menu.smorkBridgePlacement = Ui.Panel(w, "Character");
+            menu.characterPanelNameDisplay = Ui.Text(w, "RankName");
             menu.tasksPanel = Ui.Panel(w, "Tasks");
             menu.taskUIPrefab = Common.Prefab("TaskLine", go =>
             {
@@ -233,10 +233,8 @@ namespace Example
             // The language button calls the PlayerController that lives on (this scene's copy on a first start).
             PlayerController player = PlayerController.Instance != null ? PlayerController.Instance : b.player;
             Ui.Button(w, "Language", "language").On(sound, "PlayClick").On(player, "ChangeLanguage");
-            GameObject reset = Object.Instantiate(Common.ConfirmationPanel(), b.canvas.transform, false);
-            reset.name = "ResetConfirmation";
-            reset.SetActive(false);
-            Ui.Button(w, "Reset", "reset").On(sound, "PlayClick").Shows(reset, true).On(reset.GetComponent<ConfirmationPanelScript>(), "RestartInit");
+            // A new question each press, as the game asks its others (the panel destroys itself when it closes).
+            Ui.Button(w, "Reset", "reset").On(sound, "PlayClick").onClick.AddListener(() => b.menu.CallConfirmationWindow().RestartInit());
         }
     }
 }

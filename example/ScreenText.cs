@@ -1,6 +1,7 @@
 // Part of the player: the screen as text. Every active UI element under the canvases with
 // something to show (its text, its image's sprite, a button's state, a toggle or a slider) is
-// one line, named by its path; siblings of the same name are told apart by "#2", "#3"...
+// one line, named by its path; siblings of the same name are told apart by "#2", "#3"... Then one
+// line for the music, then the battle field.
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
@@ -58,6 +59,11 @@ namespace Example
                 string line = Describe(e.Value);
                 if (line.Length > 0) sb.Append(e.Key).Append(':').Append(line).AppendLine();
             }
+            // The music SoundControl plays: its clip, whether it plays, its volume.
+            AudioSource music = SoundControl.Instance != null ? SoundControl.Instance.mainMusicSource : null;
+            if (music != null)
+                sb.Append("music ").Append(music.clip != null ? music.clip.name : "none").Append(music.isPlaying ? ", playing" : ", stopped")
+                  .Append(", volume ").Append(music.volume.ToString("0.##", CultureInfo.InvariantCulture)).AppendLine();
             sb.Append(Field.Describe());
             return sb.ToString();
         }

@@ -383,6 +383,8 @@ public class SoundControl : MonoBehaviour {
 	{
 		if (this.musicVolume != _value) {
 			if (this.musicVolume == 0 || _value == 0) {
+				// The music the toggle starts takes SoundManager's volume: set it first, not 0.
+				SoundManager.MusicVolume = _value;
 				MusicToggleChanged (_value == 0);
 			}
 		}

@@ -23,7 +23,7 @@ public class StartTests
         string menu = player.RunScript("wait 1\nshow");
         Assert.Equal("Bridge", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
         Assert.Contains("Canvas/TopBar/Balance: \"1000\"", menu);
-        Assert.Contains("Canvas/TopBar/RankName: \"1 - " + L("rankname_0") + "\"", menu);
+        Assert.Contains("Canvas/Windows/Basic/RankName: \"1 - " + L("rankname_0") + "\"", menu);
         Assert.Contains("Canvas/Tabs/Basic: [tab_active]", menu);
         Assert.Equal(3, menu.Split('\n').Count(l => l.StartsWith("Canvas/Windows/Basic/Tasks/") && l.EndsWith("/Task: ") == false && l.Contains("/Task:")));
         Assert.DoesNotContain("Canvas/Windows/Play", menu);
@@ -94,6 +94,7 @@ public class StartTests
         string now = LocalizationManager.Localization;
         Assert.NotEqual(before, now);
         Assert.Contains("Canvas/Tabs/Help/Text: \"" + L("tab_help") + "\"", player.Run("show"));
+        Assert.Contains("Basic/RankName: \"1 - " + L("rankname_0") + "\"", player.RunScript("click Tabs/Basic\nshow"));
         player.Run("quit");
         Play.Start(folder);
         Assert.Equal(now, LocalizationManager.Localization);
@@ -109,11 +110,11 @@ public class StartTests
         Assert.True(music.isPlaying && music.loop);
         player.RunScript("slide Help/Music 0\nslide Help/Sound 0.4");
         Assert.True(SoundControl.Instance.MusicIsOff);
-        Assert.False(music.isPlaying);
+        Assert.Contains("music mainmenu, stopped", player.Run("show"));
         Assert.Equal(0.4f, SoundControl.Instance.SoundVolume);
         player.Run("slide Help/Music 0.6");
         Assert.False(SoundControl.Instance.MusicIsOff);
-        Assert.True(music.isPlaying);
+        Assert.Matches(@"music mainmenu, playing, volume 0\.[1-9]", player.Run("show")); // not silent
         player.Run("quit");
         Play.Start(folder);
         Assert.Equal(0.6f, SoundControl.Instance.MusicVolume);
@@ -129,7 +130,7 @@ public class StartTests
         player.RunScript("quit");
         player = Play.Start(folder, "wait 4\nclick Tabs/Help\nclick Help/Reset");
         Assert.Contains(L("RESET_text"), player.Run("show"));
-        player.Run("click ResetConfirmation/Accept");
+        player.Run("click ConfirmationPanel(Clone)/Accept");
         Assert.True(player.HasQuit);
         Assert.False(File.Exists(Path.Combine(folder, "save", "SaveData.sav")));
         Assert.Contains(L("tutorial_welcome"), Play.Start(folder).Run("show"));
