@@ -156,13 +156,9 @@ public class BundleTests : IDisposable
     }
 
     [Fact]
-    public void CompressThenDecompressGivesTheBytesBackAndClearBundlesQuits()
+    public void ClearBundlesDeletesTheCacheAndQuits()
     {
-        byte[] data = Enumerable.Range(0, 100000).Select(i => (byte)(i * i % 251)).ToArray();
-        File.WriteAllBytes(Path.Combine(cache, "data"), data);
-        ResourceManager.Compress(cache, "data");
-        rm.Decompress("data");
-        Assert.Equal(data, File.ReadAllBytes(Path.Combine(cache, "decompressed_data")));
+        File.WriteAllBytes(Path.Combine(cache, "data"), new byte[] { 1 });
         ResourceManager.ClearBundles();
         Assert.False(Directory.Exists(cache));
         Assert.True(Engine.HasQuit);

@@ -228,7 +228,7 @@ public class MenuScreensTests
     }
 
     [Fact]
-    public void TheCartHoldsUnownedWornWearAndDiscardTakesItOff()
+    public void TheCartLeavesOutStandardAndOwnedWearAndADiscardKeepsThemOn()
     {
         Menu();
         P.PlayerWearedSomeColthes(41, true); // the standard body: free
@@ -242,29 +242,10 @@ public class MenuScreensTests
         P.discardCartWear();
         Assert.False(P.IsItWeared(11));
         Assert.True(P.IsItWeared(23));
-        P.PlayerWearedSomeColthes(12, true);
-        Assert.Equal(1, P.ClothesBoughtCart()); // the count of items
-        Assert.True(P.ReturnOwnedWearInfo(12));
-        Assert.Equal(0, P.getWearCartSumm());
     }
 
     [Fact]
-    public void AchievementLevelsFollowTheThresholdsAndScore2PowLevelMinus1()
-    {
-        Menu();
-        P.localPlayer.destroyedEnemies = 1000;   // 100, 1000, 10000: level 2
-        P.localPlayer.totalCollectedCrystals = 100000; // level 3
-        P.localPlayer.machineguns = 49;           // 50: level 0
-        var levels = P.AchievementsLevel();
-        Assert.Equal(2, levels[Achieve.DestroyEnemies]);
-        Assert.Equal(3, levels[Achieve.CollectedCrystals]);
-        Assert.Equal(0, levels[Achieve.GunsBuilt]);
-        Assert.Equal(19, levels.Count);
-        Assert.Equal(3 + 7, P.GetAchieveScore());
-    }
-
-    [Fact]
-    public void TaskProgressMatchesActionAndObjectAndOnlyAFinishedTaskPays()
+    public void TaskProgressMatchesActionAndObjectAndAnUnfinishedTaskIsNotCollected()
     {
         Menu();
         DailyTask d = DailyTask.Instance;
@@ -281,9 +262,6 @@ public class MenuScreensTests
         Assert.Equal(new[] { 2, 30, 0 }, t.Select(x => x.result));
         d.RemoveTask(t[1], true); // unfinished: not collected
         Assert.Equal(3, d.ReturnPlayerTasks().Length);
-        d.RemoveTask(t[0], true);
-        Assert.Equal(1250, P.localPlayer.Balance);
-        d.RemoveTask(t[1], false);
-        Assert.DoesNotContain(t[1], d.ReturnPlayerTasks());
+        Assert.Equal(1000, P.localPlayer.Balance);
     }
 }

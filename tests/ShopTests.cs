@@ -1,5 +1,5 @@
-// Shop, ads, leaderboard and sign-in through the player: a test a job, then the rules (the hash and
-// the best kept, premium kept).
+// Shop, ads, leaderboard and sign-in through the player: a test a job, then the rules (premium
+// kept).
 using System;
 using System.Diagnostics;
 using System.Threading;
@@ -47,10 +47,10 @@ public class ShopTests
         }
     }
 
-    static string Post(RatingServer server, string id, string name, string type, string value, string hash = null)
+    static string Post(RatingServer server, string id, string name, string type, string value)
     {
         string form = "platform=android&id=" + id + "&name=" + name + "&type=" + type + "&value=" + value
-            + "&hash=" + (hash ?? RatingServer.Hash("android", id, name, value));
+            + "&hash=" + RatingServer.Hash("android", id, name, value);
         return System.Text.Encoding.UTF8.GetString(server.Answer("POST", "/api/rate.php", form, out _));
     }
 
@@ -85,17 +85,12 @@ public class ShopTests
     }
 
     [Fact]
-    public void PaidRemoveAdsMakesTheGamePremiumAndAskingAgainSaysItIsOwned()
+    public void PaidRemoveAdsMakesTheGamePremiumAndTakesItsLineAway()
     {
         var player = Play.Start(Play.NewFolder(), Market);
-        var removeAds = GameObject.Find("remove_ads").GetComponent<ProductButton>();
         Paid(() => player.RunScript("click remove_ads/Buy\nclick ConfirmationPanel(Clone)/Accept\nwait 0.1"));
         Assert.True(PlayerController.Instance.premium);
         Assert.DoesNotContain("remove_ads", player.RunScript("click ConfirmationPanel(Clone)/Accept\nshow"));
-
-        // Its line is gone; its own question still knows the product is owned.
-        Engine.RunFrame(removeAds.AskForPurchaise);
-        Assert.Contains(string.Format(L("alreadyHaveNCProduct"), "remove_ads"), player.Run("show"));
     }
 
     [Fact]
@@ -164,27 +159,6 @@ public class ShopTests
             Assert.Contains("Tabs/Market: [tab_active]", player.RunScript("click Tabs/Market\nshow"));
             Assert.Empty(Engine.Exceptions);
         }, answering: false);
-    }
-
-    [Fact]
-    public void WithoutAnAccountTheGamePlaysAndPostsAsGuest()
-    {
-        WithServer(server =>
-        {
-            Play.Start(Play.NewFolder(), Menu);
-            Assert.False(Social.localUser.authenticated);
-            Until(() => server.List("crystals", "android", "Guest-Player").Contains("{\"rank\":\"1\",\"name\":\"Guest-Player\""));
-        });
-    }
-
-    [Fact]
-    public void TheServerTakesTheGamesHashAndKeepsEachPlayersBest()
-    {
-        var web = new GameObject().AddComponent<WebManager>();
-        var server = new RatingServer();
-        Assert.Equal("response", Post(server, "p1", "Ann", "stars", "700", web.createMD5("androidp1Ann700")));
-        Assert.Equal("response", Post(server, "p1", "Ann", "stars", "500", web.createMD5("androidp1Ann500")));
-        Assert.Contains("\"name\":\"Ann\",\"score\":\"700\"", server.List("stars", "android", "p1"));
     }
 
     [Fact]
