@@ -171,12 +171,12 @@ public class DailyTask : MonoBehaviour {
 			if (newTask == null) return;
 			playerTasks[index] = newTask;
 			lastTaskRemoveTime = DateTime.Now;
-			if (SoundControl.Instance != null) SoundControl.Instance.PlayUISounds (SoundsType.TaskRefuse);
+			SoundControl.Instance.PlayUISounds (SoundsType.TaskRefuse);
 		} else {
 			return;
 		}
 
-		if (MainMenuController.Instance != null) MainMenuController.Instance.UpdateDailyTasks ();
+		MainMenuController.Instance.UpdateDailyTasks ();
 		PlayerController.Instance.TryToSave ();
 	}
 

@@ -42,7 +42,7 @@ public class SystemSelector : MonoBehaviour {
 	/// Moves to the next planet (only when it is open) or the previous one, and redraws.
 	/// </summary>
 	public void RequestedSystemChange (bool _right) {
-		if (planets == null || planets.Length == 0) return;
+		if (planets.Length == 0) return;
 		currentPlanet = ClampPlanet (currentPlanet);
 		if (_right) {
 			if (!PlayerController.Instance.NextPlanetAvailable (currentPlanet, planets.Length)) return;
@@ -62,7 +62,7 @@ public class SystemSelector : MonoBehaviour {
 		ClearButtons ();
 		for (int i = 0; i < polygonLevels; i++)
 			AddButton (i, -(i + 1), 0);
-		if (planetNameText != null) planetNameText.text = Localized ("polygon");
+		planetNameText.text = Localized ("polygon");
 		SetArrows (false, false);
 	}
 
@@ -78,24 +78,24 @@ public class SystemSelector : MonoBehaviour {
 		int mapId = survivalMap;
 		if (_levelId < 0)
 			mapId = polygonMap;
-		else if (_levelId != survivalLevel && planets != null && _levelId < planets.Length * levelsPerPlanet)
+		else if (_levelId != survivalLevel && _levelId < planets.Length * levelsPerPlanet)
 			mapId = planets[_levelId / levelsPerPlanet];
 		return PlayerController.Instance.getBackground (mapId);
 	}
 
 	void ShowPlanet () {
 		ClearButtons ();
-		if (planets == null || planets.Length == 0) {
+		if (planets.Length == 0) {
 			SetArrows (false, false);
 			return;
 		}
 		int[] stars = PlayerController.Instance.localPlayer.levelEndStars;
 		for (int i = 0; i < levelsPerPlanet; i++) {
 			int levelId = currentPlanet * levelsPerPlanet + i;
-			int levelStars = stars != null && levelId < stars.Length ? stars[levelId] : 0;
+			int levelStars = levelId < stars.Length ? stars[levelId] : 0;
 			AddButton (i, levelId, levelStars);
 		}
-		if (planetNameText != null) planetNameText.text = Localized ("planet") + " " + (currentPlanet + 1);
+		planetNameText.text = Localized ("planet") + " " + (currentPlanet + 1);
 		SetArrows (currentPlanet > 0, PlayerController.Instance.NextPlanetAvailable (currentPlanet, planets.Length));
 	}
 
@@ -112,16 +112,16 @@ public class SystemSelector : MonoBehaviour {
 	}
 
 	void SetArrows (bool _left, bool _right) {
-		if (leftArrow != null) leftArrow.SetActive (_left);
-		if (rightArrow != null) rightArrow.SetActive (_right);
+		leftArrow.SetActive (_left);
+		rightArrow.SetActive (_right);
 	}
 
 	int ClampPlanet (int _planet) {
-		if (planets == null || planets.Length == 0) return 0;
+		if (planets.Length == 0) return 0;
 		return Mathf.Clamp (_planet, 0, planets.Length - 1);
 	}
 
 	static string Localized (string _key) {
-		return LocalizationManager.instance != null ? LocalizationManager.instance.GetLocalizedValue (_key) : _key;
+		return LocalizationManager.instance.GetLocalizedValue (_key);
 	}
 }

@@ -24,11 +24,11 @@ public class TurretInfo : MonoBehaviour {
 	/// Empties the panel and hides it; called each time the menu opens.
 	/// </summary>
 	public void FirstInit () {
-		if (turretImage != null) turretImage.sprite = null;
-		SetText (nameText, string.Empty);
-		SetText (priceText, string.Empty);
-		SetText (rankText, string.Empty);
-		SetText (researchedText, string.Empty);
+		turretImage.sprite = null;
+		nameText.text = string.Empty;
+		priceText.text = string.Empty;
+		rankText.text = string.Empty;
+		researchedText.text = string.Empty;
 		gameObject.SetActive (false);
 	}
 
@@ -36,30 +36,21 @@ public class TurretInfo : MonoBehaviour {
 	/// Shows the panel for _upgrade: a base turret (id n*10) or one of its upgrades (n*10+1..8).
 	/// </summary>
 	public void Init (BaseUpgrade _upgrade) {
-		if (_upgrade == null) {
-			FirstInit ();
-			return;
-		}
 		gameObject.SetActive (true);
 		int id = _upgrade.turretID;
-		bool[] researchedList = PlayerController.Instance.turretIsResearched;
-		bool researched = researchedList != null && id >= 0 && id < researchedList.Length && researchedList[id];
+		bool researched = PlayerController.Instance.turretIsResearched[id];
 
-		if (turretImage != null) turretImage.sprite = researched ? _upgrade.activeSprite : _upgrade.inactiveSprite;
+		turretImage.sprite = researched ? _upgrade.activeSprite : _upgrade.inactiveSprite;
 		string turretName = Localized ("Turret_" + id / 10);
 		if (id % 10 != 0) turretName += " " + (id % 10);
-		SetText (nameText, turretName);
-		SetText (priceText, _upgrade.upgradePrice.ToString ());
-		SetText (rankText, Localized ("rank") + " " + _upgrade.requestedLevel);
-		SetText (researchedText, Localized (researched ? "researched" : "notResearched"));
-		if (buyButton != null) buyButton.Init (MainMenuController.Instance, _upgrade);
-	}
-
-	static void SetText (Text _text, string _value) {
-		if (_text != null) _text.text = _value;
+		nameText.text = turretName;
+		priceText.text = _upgrade.upgradePrice.ToString ();
+		rankText.text = Localized ("rank") + " " + _upgrade.requestedLevel;
+		researchedText.text = Localized (researched ? "researched" : "notResearched");
+		buyButton.Init (MainMenuController.Instance, _upgrade);
 	}
 
 	static string Localized (string _key) {
-		return LocalizationManager.instance != null ? LocalizationManager.instance.GetLocalizedValue (_key) : _key;
+		return LocalizationManager.instance.GetLocalizedValue (_key);
 	}
 }

@@ -74,7 +74,7 @@ public class TutorialsHandler : MonoBehaviour {
 		openPanel = MainMenuController.Instance.CallConfirmationWindow ();
 		openPanel.infoInit (LocalizationManager.instance.GetLocalizedValue ("tutorial_" + next), -1);
 		SetState (next, stateShown);
-		if (SoundControl.Instance != null) SoundControl.Instance.PlayUISounds (SoundsType.TutorInfo);
+		SoundControl.Instance.PlayUISounds (SoundsType.TutorInfo);
 	}
 
 	bool HasReady () {

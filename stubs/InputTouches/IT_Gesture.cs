@@ -73,7 +73,7 @@ public class IT_Gesture : MonoBehaviour
                 f.dragging = true;
                 if (onDraggingStartE != null) onDraggingStartE(new DragInfo(pos));
             }
-            else if (f.dragging && pos != f.last && onDraggingE != null)
+            else if (f.dragging && (pos.x != f.last.x || pos.y != f.last.y) && onDraggingE != null)
                 onDraggingE(new DragInfo(pos));
             f.last = pos;
 

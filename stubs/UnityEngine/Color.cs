@@ -15,15 +15,6 @@ namespace UnityEngine
         public float b;
         public float a;
 
-        /// <summary>An opaque colour (alpha 1).</summary>
-        public Color(float r, float g, float b)
-        {
-            this.r = r;
-            this.g = g;
-            this.b = b;
-            a = 1f;
-        }
-
         public Color(float r, float g, float b, float a)
         {
             this.r = r;

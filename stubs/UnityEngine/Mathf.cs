@@ -34,17 +34,6 @@ namespace UnityEngine
 
         public static float Min(float a, float b) => a < b ? a : b;
         public static int Min(int a, int b) => a < b ? a : b;
-        /// <summary>Smallest of the values; 0 when there are none.</summary>
-        public static float Min(params float[] values)
-        {
-            if (values == null || values.Length == 0)
-                return 0f;
-            float m = values[0];
-            for (int i = 1; i < values.Length; i++)
-                if (values[i] < m)
-                    m = values[i];
-            return m;
-        }
 
         public static float Clamp(float value, float min, float max)
         {

@@ -1,13 +1,13 @@
-// Stand-in for Unity's Quaternion: rotations with Unity's conventions (Z-X-Y Euler order, forward = +z,
-// dot-product equality), computed here in plain arithmetic.
+// Stand-in for Unity's Quaternion: rotations with Unity's conventions (Z-X-Y Euler order, forward = +z),
+// computed here in plain arithmetic.
 using System;
 
 namespace UnityEngine
 {
     /// <summary>A rotation, as Unity's Quaternion (x, y, z vector part, w scalar part).</summary>
-    public struct Quaternion : IEquatable<Quaternion>
+    public struct Quaternion
     {
-        /// <summary>Quaternions whose dot product exceeds 1 - kEpsilon count as equal, as in Unity.</summary>
+        /// <summary>Rotations whose dot product exceeds 1 - kEpsilon are 0 degrees apart, as in Unity.</summary>
         private const float kEpsilon = 0.000001f;
 
         public float x;
@@ -40,13 +40,9 @@ namespace UnityEngine
 
         /// <summary>
         /// The rotation as Euler angles in degrees, each in [0, 360): rotating about z, then x, then y
-        /// gives it. Setting it sets the rotation from such angles.
+        /// gives it.
         /// </summary>
-        public Vector3 eulerAngles
-        {
-            get => ToEuler(this);
-            set => this = Euler(value);
-        }
+        public Vector3 eulerAngles => ToEuler(this);
 
         /// <summary>Dot product of two quaternions.</summary>
         public static float Dot(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
@@ -189,17 +185,6 @@ namespace UnityEngine
                 v.y + q.w * ty + (q.z * tx - q.x * tz),
                 v.z + q.w * tz + (q.x * ty - q.y * tx));
         }
-
-        /// <summary>True when the rotations are (nearly) the same quaternion: dot product above 1 - 1e-6.</summary>
-        public static bool operator ==(Quaternion a, Quaternion b) => Dot(a, b) > 1f - kEpsilon;
-
-        public static bool operator !=(Quaternion a, Quaternion b) => !(a == b);
-
-        /// <summary>Exact component equality.</summary>
-        public bool Equals(Quaternion other) =>
-            x.Equals(other.x) && y.Equals(other.y) && z.Equals(other.z) && w.Equals(other.w);
-        public override bool Equals(object obj) => obj is Quaternion other && Equals(other);
-        public override int GetHashCode() => HashCode.Combine(x, y, z, w);
 
         /// <summary>Rotation whose columns (images of +x, +y, +z) are the given orthonormal axes.</summary>
         private static Quaternion FromBasis(Vector3 r, Vector3 u, Vector3 f)

@@ -39,12 +39,6 @@ namespace UnityEngine
             set { m_LocalRotation = parentField == null ? value : Quaternion.Inverse(parentField.rotation) * value; }
         }
 
-        public Vector3 eulerAngles
-        {
-            get { return rotation.eulerAngles; }
-            set { rotation = Quaternion.Euler(value); }
-        }
-
         public Vector3 lossyScale
         {
             get { return parentField == null ? m_LocalScale : Vector3.Scale(parentField.lossyScale, m_LocalScale); }

@@ -123,7 +123,6 @@ namespace UnityEngine.UI
         [Serializable] public class ScrollEvent : UnityEvent<float> { }
 
         public ScrollEvent onValueChanged = new ScrollEvent();
-        public float size = 0.2f;
         [SerializeField] float m_Value;
 
         public float value
