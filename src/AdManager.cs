@@ -92,20 +92,19 @@ public class AdManager : MonoBehaviour
     private void AdCallbackhandler(ShowResult result)
     {
 
-        // Any result other than Finished reports false. No callback is stored if none was set
-        // first, so calling it here would then throw.
+        // Any result other than Finished reports false, to the stored callback if there is one.
         switch (result)
         {
             //В случае успешного просмотра видео мы возвращаем TRUE в наш обработчик.
             //А в иных случаях возвращаем FALSE. Иного варианта кроме как COMPLETED, SKIPPED и FAILED - не бывает.
             case ShowResult.Finished:
-                resultCallback(true);
+                resultCallback?.Invoke(true);
                 break;
             case ShowResult.Skipped:
-                resultCallback(false);
+                resultCallback?.Invoke(false);
                 break;
             case ShowResult.Failed:
-                resultCallback(false);
+                resultCallback?.Invoke(false);
                 Debug.Log("Video display mistake");
                 break;
         }

@@ -571,11 +571,14 @@ public class ResourceManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Deletes all cached bundles and quits, so the next start downloads everything again.
+    /// Deletes all cached bundles, if any, and quits, so the next start downloads everything again.
     /// </summary>
     public static void ClearBundles()
     {
-        Directory.Delete(Path.Combine(Application.persistentDataPath, "bundles"), true);
+        if (Directory.Exists(Path.Combine(Application.persistentDataPath, "bundles")))
+        {
+            Directory.Delete(Path.Combine(Application.persistentDataPath, "bundles"), true);
+        }
         Application.Quit();
     }
 }

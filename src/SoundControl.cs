@@ -133,6 +133,9 @@ public class SoundControl : MonoBehaviour {
 
 	void OnDestroy()
 	{
+		if (SoundControl.Instance != this) {
+			return;
+		}
 		SoundControl.Instance = null;
 		SceneManager.sceneLoaded -= OnSceneLoaded;
 	}
@@ -163,7 +166,10 @@ public class SoundControl : MonoBehaviour {
 	void OnSceneLoaded(Scene scene, LoadSceneMode mode)
 	{
 		sceneName = scene.name;
-		SoundManager.PlayLoopingMusic (GetMainMusic(), SoundManager.MusicVolume, 0.8f, false);
+		GetMainMusic ();
+		if (!musicIsOff) {
+			SoundManager.PlayLoopingMusic (mainMusicSource, SoundManager.MusicVolume, 0.8f, false);
+		}
 	}
 
 	public void PlayTurretShootSound(int _turrID, AudioSource AS)

@@ -321,6 +321,8 @@ public class BattleTests
         string s = g.RunScript("wait 2\nshow");
         Assert.Contains("HUD/Energy: \"280\"", s);
         Assert.True(Units.GetComponent<DBLevel>().levelStartTime > 0);
+        AdManager.Instance.ShowAd(); // an ad with no callback waiting for it
+        g.Run("wait 2");
         Assert.Empty(Engine.Exceptions);
     }
 

@@ -116,9 +116,14 @@ public class StartTests
         Assert.False(SoundControl.Instance.MusicIsOff);
         Assert.Matches(@"music mainmenu, playing, volume 0\.[1-9]", player.Run("show")); // not silent
         player.Run("quit");
-        Play.Start(folder);
+        player = Play.Start(folder);
         Assert.Equal(0.6f, SoundControl.Instance.MusicVolume);
         Assert.Equal(0.4f, SoundControl.Instance.SoundVolume);
+        Object.Destroy(new GameObject("SoundControl").AddComponent<SoundControl>().gameObject); // a second one goes
+        player.Run("wait 0.1");
+        Assert.True(SoundControl.Instance != null);
+        Play.Start(folder, "wait 4\nclick Tabs/Help\nslide Help/Music 0\nquit");
+        Assert.Contains("music mainmenu, stopped", Play.Start(folder).Run("show")); // off stays off
     }
 
     [Fact]
