@@ -96,8 +96,8 @@ public class Aura : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// On exit, a turret's buff is reset to zero and an enemy's healing stops. The tag check here
-	/// uses the aura's own tag.
+	/// On exit, the unit leaves the targets, a turret's buff is reset to zero and an enemy's healing
+	/// stops. The tag check here uses the aura's own tag.
 	/// </summary>
 	void OnTriggerExit(Collider other) {
 
@@ -106,6 +106,8 @@ public class Aura : MonoBehaviour {
 
 		if (other.tag != this.tag)
 			return;
+
+		this.targets.Remove(other.gameObject);
 
 		if (other.tag == "Turret")
 		{
@@ -135,7 +137,7 @@ public class Aura : MonoBehaviour {
 
 		// Every unit in targets that still exists gets the exit handling, so buffs and heals are
 		// cleared when the aura goes away.
-		foreach (GameObject unit in this.targets)
+		foreach (GameObject unit in new List<GameObject>(this.targets))
 		{
 			if (unit != null)
 				this.OnTriggerExit(unit.GetComponent<Collider>());

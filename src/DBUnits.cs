@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 
@@ -277,7 +278,7 @@ public class DBUnits : MonoBehaviour
 
     public void DestroyUnits(int type = 0) // 0 - all, 1 - only enemies 2 - only turrets
     {       
-        foreach (BaseUnit unit in UnitsDB)
+        foreach (BaseUnit unit in UnitsDB.ToArray())
         {
             if (unit is Turret && type == 1)
             {
@@ -289,9 +290,9 @@ public class DBUnits : MonoBehaviour
                 continue;
             }
                 
+            UnitsDB.Remove(unit);
             unit.Die();
         }
-        UnitsDB.Clear();
     }
 
     public void GetStatsFromDB() // filling base with all characteristics for enemies and turrets
@@ -315,11 +316,11 @@ public class DBUnits : MonoBehaviour
 
             obj.uID = int.Parse(splittedLine[0]);
             obj.uName = splittedLine[1];
-            obj.unitHP = float.Parse(splittedLine[2]);
-            obj.damage = float.Parse(splittedLine[3]);
-            obj.attackSpeed = float.Parse(splittedLine[4]);
-            obj.fireDistance = float.Parse(splittedLine[5]);
-            obj.uSpeed = float.Parse(splittedLine[6]);
+            obj.unitHP = float.Parse(splittedLine[2], CultureInfo.InvariantCulture);
+            obj.damage = float.Parse(splittedLine[3], CultureInfo.InvariantCulture);
+            obj.attackSpeed = float.Parse(splittedLine[4], CultureInfo.InvariantCulture);
+            obj.fireDistance = float.Parse(splittedLine[5], CultureInfo.InvariantCulture);
+            obj.uSpeed = float.Parse(splittedLine[6], CultureInfo.InvariantCulture);
             obj.playerDmg = int.Parse(splittedLine[7]);
             obj.type = splittedLine[8];
             obj.experience = int.Parse(splittedLine[9]);
@@ -361,10 +362,10 @@ public class DBUnits : MonoBehaviour
                 continue;
 
             obj.uName = splittedLine[1];
-            obj.unitHP += float.Parse(splittedLine[2]);
-            obj.damage += float.Parse(splittedLine[3]);
-            obj.attackSpeed += float.Parse(splittedLine[4]);
-            obj.fireDistance += float.Parse(splittedLine[5]);
+            obj.unitHP += float.Parse(splittedLine[2], CultureInfo.InvariantCulture);
+            obj.damage += float.Parse(splittedLine[3], CultureInfo.InvariantCulture);
+            obj.attackSpeed += float.Parse(splittedLine[4], CultureInfo.InvariantCulture);
+            obj.fireDistance += float.Parse(splittedLine[5], CultureInfo.InvariantCulture);
             obj.canShootBack = bool.Parse(splittedLine[6]);
             obj.type = splittedLine[7];
             obj.price = int.Parse(splittedLine[8]);

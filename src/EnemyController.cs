@@ -160,7 +160,7 @@ public class EnemyController : MonoBehaviour {
 
 		if (fall)
 		{
-			thisTransform.Translate(Vector3.down * 1.3f/1.5f * Time.fixedDeltaTime);
+			thisTransform.Translate(Vector3.down * 1.3f/1.5f * Time.deltaTime);
 		}
 
 	}
@@ -279,6 +279,7 @@ public class EnemyController : MonoBehaviour {
         if(Level.currentSTR > 1000)
         this.maxHealth = thisUnit.unitHP * (Level.currentSTR / 1000);
 		else this.maxHealth = thisUnit.unitHP;
+		thisUnit.unitHP = this.maxHealth;
 
 		// Текущее здоровье
 		this.currentHealth = maxHealth;
@@ -310,7 +311,7 @@ public class EnemyController : MonoBehaviour {
 
 		healthBar.transform.position = new Vector3(gameObject.transform.Find("GameObject").position.x,
 		                                          gameObject.transform.Find("GameObject").position.y,
-		                                          gameObject.transform.Find("GameObject").up.z);
+		                                          gameObject.transform.Find("GameObject").position.z + 0.6f * gameObject.transform.Find("GameObject").up.z);
 
 		SliderRect = healthBar.transform.Find("slider").GetComponent<Transform>();
 
@@ -419,8 +420,8 @@ public class EnemyController : MonoBehaviour {
 
         PositionChanger.MovePosition(Image,2);
 
-		// Pushing the shot timer forward and cancelling polling keep a dying enemy from firing or
-		// re-evaluating.
+		// Pushing the shot timer forward and cancelling polling (and a stun's restart of it) keep a
+		// dying enemy from firing or re-evaluating.
 		nextShootingTime = nextShootingTime + 10;
 		moveAllowed		 = false;        
 
@@ -428,6 +429,7 @@ public class EnemyController : MonoBehaviour {
 
     	anim.SetTrigger("die");
     	CancelInvoke();
+    	StopCoroutine("Bash");
     	unitStatus = Status.Die;
 
 		// Отображение полоски здоровья

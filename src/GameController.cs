@@ -42,10 +42,11 @@ public class GameController : MonoBehaviour
         get => playerHealth;
         set
         {
+            bool alive = playerHealth > 0;
             playerHealth = value;
-            // When health reaches zero or below, units and the level are stopped, GameEnd runs,
-            // and health is then held at 0 so the HUD never shows a negative value.
-            if (playerHealth <= 0)
+            // When health first reaches zero or below, units and the level are stopped, GameEnd
+            // runs once, and health is then held at 0 so the HUD never shows a negative value.
+            if (playerHealth <= 0 && alive)
             {
                 dBUnitsScript.DestroyHealthBars();
                 dBUnitsScript.DestroyUnits(2);
@@ -53,6 +54,8 @@ public class GameController : MonoBehaviour
                 GameEnd(false);
                 playerHealth = 0;
             }
+            else if (playerHealth < 0)
+                playerHealth = 0;
 
             if (hudScript != null)
                 hudScript.ReceivePlayerCurrentHealth(playerHealth);

@@ -159,10 +159,10 @@ public class GameInputManager : MonoBehaviour
                 float hitPointX = hit.point.x;
                 float hitPointZ = hit.point.z;
                 turretImg.transform.position = Camera.main.WorldToScreenPoint(new Vector3(hitPointX, 0.05f, hitPointZ));
-                // Grid bounds in world space are x from -9.5 to -0.5 and z from 0 to 5. The guide
+                // Grid bounds in world space are x from -9.5 to -0.5 and z from 0 to 4.5. The guide
                 // lines snap to a cell; for example, x = -3.2 becomes (int)(-3.7) = -3, since the
                 // cast truncates toward zero.
-                if (hit.collider.transform.tag == "Terrain" && hitPointX < -0.5 && hitPointX > -9.5 && hitPointZ >= 0 && hitPointZ < 5)
+                if (hit.collider.transform.tag == "Terrain" && hitPointX < -0.5 && hitPointX > -9.5 && hitPointZ >= 0 && hitPointZ < 4.5)
                 {
                     VerticalLine.SetActive(true);
                     HorizontalLine.SetActive(true);

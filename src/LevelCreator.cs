@@ -20,11 +20,12 @@ public class LevelCreator
         {
             Save(CreateSave(buff));
         }
+        reader.Close();
     }
 
     /// <summary>
     /// Returns the row whose ID matches. If none does, it returns the last row read, or null for an
-    /// empty file.
+    /// empty file or a last row too short to read.
     /// </summary>
     public LevelSave GetLevelSave(int id)
     {
@@ -34,8 +35,8 @@ public class LevelCreator
         while ((buff = reader.ReadLine()) != null)
         {
             res = CreateSave(buff);
-            if (res.levelID == id)
-                return res;
+            if (res != null && res.levelID == id)
+                break;
         }
         reader.Close();
         return res;
@@ -43,18 +44,21 @@ public class LevelCreator
 
     /// <summary>
     /// Row format is id:startEnergy:maxStr:duration:p0:p1... with colon separators. Fields that
-    /// fail to parse stay 0, and more than 23 priorities would overflow the array.
+    /// fail to parse stay 0, priorities past the 23rd are ignored, and a row of fewer than four
+    /// fields (a blank line) gives null.
     /// </summary>
     static LevelSave CreateSave(string save)
     {
         LevelSave lSave = new LevelSave();
         string[] tmp = save.Split(':');
+        if (tmp.Length < 4)
+            return null;
         int.TryParse(tmp[0], out lSave.levelID);
         int.TryParse(tmp[1], out lSave.startEnergy);
         int.TryParse(tmp[2], out lSave.maxStr);
         int.TryParse(tmp[3], out lSave.levelDuration);
         int[] towArr = new int[23];
-        for (int i = 4; i < tmp.Length; i++)
+        for (int i = 4; i < tmp.Length && i - 4 < towArr.Length; i++)
             int.TryParse(tmp[i], out towArr[i - 4]);
         lSave.priorities = towArr;
         return lSave;

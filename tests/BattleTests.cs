@@ -2,6 +2,7 @@
 // the projectile, bolt and bash turrets at work, a battle lost, the generator, the auras, speed,
 // pause and X-mark, the end screen's buttons, generated levels and survival, the ad offer; then
 // the rules the battle rests on.
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using Example;
@@ -88,7 +89,10 @@ public class BattleTests
     public void LevelOneOneIsWonByTurretsOnTheLanesAndPaysItsRewards()
     {
         GamePlayer g = Menu();
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE"); // a phone whose decimals take a comma
         string s = Battle(g);
+        CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+        Assert.Equal(3.5f, Units.ReturnTurret(10).fireDistance); // TurretsConfig's "3.5"
         Assert.Contains("HUD/Level: \"" + L("level") + "  1-1\"", s);
         Assert.Contains("HUD/Energy: \"250\"", s);
         Assert.Contains("HUD/Health: \"100\"", s);
@@ -263,6 +267,15 @@ public class BattleTests
         Assert.DoesNotContain("cell -3 2", s);
         Assert.Equal(1, P.localPlayer.diggedTurrets);
         Assert.False(GC.xMarkActive);
+
+        g.RunScript(Place("TurretButton(Clone)", "-3 1"));
+        Units.InstantiateEnemy(0, new Vector3(-1f, 0f, 3f));
+        GC.ReceiveDamageToPlayer(100);
+        GC.ReceiveDamageToPlayer(5); // a second hit after the end
+        g.Run("wait 2");
+        Assert.Equal(2f, P.localPlayer.speedUpTime, 1); // the speed-up is counted once
+        Assert.Empty(Units.UnitsDB.OfType<Turret>());
+        Assert.NotEmpty(Units.UnitsDB.OfType<Enemy>()); // the enemies left on the field are still tracked
         Assert.Empty(Engine.Exceptions);
     }
 
@@ -408,6 +421,9 @@ public class BattleTests
             UnitStats u = Resources.Load<GameObject>("Enemies/" + ((int)m.x + 1)).GetComponent<UnitStats>();
             Assert.True(u.Str() <= next);
         }
+        Level.currentSTR = 2000f; // a wave of twice 1000 doubles an enemy's health
+        Units.InstantiateEnemy(1, new Vector3(-2f, 0f, 0f));
+        Assert.Equal(100f, Units.UnitsDB.OfType<Enemy>().Last().unitHP);
         Assert.Empty(Engine.Exceptions);
     }
 
