@@ -20,6 +20,8 @@ public class ClothesChange : MonoBehaviour {
 
 	public void PressedPanelChangeButton()
 	{
+		activeCharacteristicsMenu = !activeCharacteristicsMenu;
+		clothesPanel.SetActive(!activeCharacteristicsMenu);
 		if (!activeCharacteristicsMenu)
 		{
 			constructorOnButton.sprite = smorkConstructorOff;

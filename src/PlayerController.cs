@@ -391,10 +391,9 @@ public class PlayerController : MonoBehaviour {
 
 	public Achievement IsNewAchieveReceived(){
 		Achievement _result = null;
-		// LastReceivedAchives maps an achievement index to the last level that was announced. An
-		// achievement is announced only when an entry for it already exists and its level has
-		// changed. The first achievement found returns at once, so a single call reports at most
-		// one.
+		// LastReceivedAchives maps an achievement index to the last level that was announced (none
+		// counts as 0). An achievement is announced when its level differs from that one. The
+		// first achievement found returns at once, so a single call reports at most one.
 		if(LastReceivedAchives == null) LastReceivedAchives = new Dictionary<int, int>();
 		Achievement[] achievs = gameObject.GetComponent<AchievementsInfo>().Achievements;
 		int achievLenght = achievs.Length;
@@ -413,7 +412,8 @@ public class PlayerController : MonoBehaviour {
 				_result_level = 1;
 			int _lastResult = 0;
 		
-		if(_result_level > 0 && LastReceivedAchives.TryGetValue(i, out _lastResult)){
+		LastReceivedAchives.TryGetValue(i, out _lastResult);
+		if(_result_level > 0){
 			if(_lastResult != _result_level)
 			{
 				
@@ -691,7 +691,7 @@ public class PlayerController : MonoBehaviour {
 		_levelDict.Add("ad_shown", GameController.ShowMeAds);
 		_levelDict.Add("player_level", localPlayer.rank);
 		_levelDict.Add("first_play", _money == 1000);
-		_levelDict.Add("turrets_count", ReturnTurretsUpgradeCount());
+		_levelDict.Add("turrets_count", ReturnTurretsCount());
 		_levelDict.Add("upgrades_count", ReturnTurretsUpgradeCount());
 		AnalEvents.SendEvent(_eventName, _levelDict);
 	}
@@ -877,9 +877,8 @@ public class PlayerController : MonoBehaviour {
 		}
 			
 		if(JournalInfoScript != null && JournalInfoScript.JournalLines.Count > 0){
-			save.journalInfo = new JournalInfo.info[JournalInfoScript.JournalLines.Count];
-			// Up to three journal lines are copied. If the journal is longer, the rest of the
-			// array stays null.
+			save.journalInfo = new JournalInfo.info[Math.Min(JournalInfoScript.JournalLines.Count, 3)];
+			// Up to three journal lines are copied.
 			for(int i = 0; i < JournalInfoScript.JournalLines.Count && i < 3; i++)
 				save.journalInfo[i] = JournalInfoScript.JournalLines[i];
 		}
@@ -1015,9 +1014,15 @@ public class PlayerController : MonoBehaviour {
 		bf.Binder = new SaveFileBinder();
 		if(File.Exists(GetSaveFilePath())) {
 			FileStream file = File.Open(GetSaveFilePath(), FileMode.Open);
-			// The save is applied before the stream is closed. If deserialization throws, the file
-			// stays open and the exception goes up through Awake.
-			PlayerSave save = (PlayerSave) bf.Deserialize(file);
+			// The save is applied before the stream is closed. A save that can't be read (corrupt,
+			// or holding a type the binder refuses) counts as none: a new profile starts.
+			PlayerSave save;
+			try {
+				save = (PlayerSave) bf.Deserialize(file);
+			} catch(Exception) {
+				file.Close();
+				return false;
+			}
 			ApplySave(save);
 			file.Close();
 			return true;

@@ -4,7 +4,7 @@ using UnityEngine;
 
 
 /// <summary>
-/// Player progress record written through Unity serialization.
+/// Player progress record, written to the save file with BinaryFormatter.
 /// </summary>
 [Serializable]
 public class PlayerSave
@@ -61,10 +61,6 @@ public class PlayerSave
     public int[] levelEndStars;
 	[SerializeField]
     public TaskDaily[] playersTasks;
-	/// <summary>
-	/// DateTime fields are not serialized by Unity, so task timing does not persist through this
-	/// record.
-	/// </summary>
 	[SerializeField]
     public DateTime lastTaskAddTime;
 	[SerializeField]
@@ -80,9 +76,6 @@ public class PlayerSave
     [SerializeField]
     public int lastSelectedPlanet;
     
-    /// <summary>
-    /// Unity's serializer skips Dictionary fields, so this map is not saved with the rest.
-    /// </summary>
     [SerializeField]
     public Dictionary<int, int> LastReceivedAchieves;
 }

@@ -110,6 +110,8 @@ public class MenuScreensTests
         BattleTests.Win(g); // 2000 crystals collected: Treasurer's first level
         g.RunScript("click BattleEndScreen/Menu\nwait 1\nclick Tabs/Achievements");
         Assert.Equal(1, DailyTask.Instance.ReturnPlayerTasks()[0].result);
+        Assert.Equal(Achieve.CollectedCrystals, P.IsNewAchieveReceived().ID); // a first level is new once
+        Assert.Null(P.IsNewAchieveReceived());
         P.localPlayer.destroyedEnemies = 1000; // 100, 1000, 10000: Exterminator's second level
         g.RunScript("click Tabs/Achievements");
         var grids = MainMenuController.Instance.achivementsGrid;

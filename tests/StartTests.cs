@@ -57,9 +57,10 @@ public class StartTests
         Directory.CreateDirectory(Path.Combine(folder, "save"));
         using (var file = File.Create(Path.Combine(folder, "save", "SaveData.sav")))
             new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Serialize(file, new System.Collections.ArrayList { 5000 });
-        Play.Start(folder);
-        Assert.Contains(Engine.Exceptions, e => e is System.Runtime.Serialization.SerializationException);
-        Assert.Equal(0, PlayerController.Instance.localPlayer.Balance);
+        string shown = Play.Start(folder).Run("show");
+        Assert.Contains(L("tutorial_welcome"), shown); // a new profile instead
+        Assert.Equal(1000, PlayerController.Instance.localPlayer.Balance);
+        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
