@@ -92,25 +92,27 @@ public class AdManager : MonoBehaviour
     private void AdCallbackhandler(ShowResult result)
     {
 
-        // Any result other than Finished reports false, to the stored callback if there is one.
+        // Any result other than Finished reports false, to the stored callback if there is one. It is
+        // taken first, so a callback that throws still leaves room for the next request.
+        Action<bool> callback = resultCallback;
+        //разрушаем отданный коллбек.
+        resultCallback = null;
         switch (result)
         {
             //В случае успешного просмотра видео мы возвращаем TRUE в наш обработчик.
             //А в иных случаях возвращаем FALSE. Иного варианта кроме как COMPLETED, SKIPPED и FAILED - не бывает.
             case ShowResult.Finished:
-                resultCallback?.Invoke(true);
+                callback?.Invoke(true);
                 break;
             case ShowResult.Skipped:
-                resultCallback?.Invoke(false);
+                callback?.Invoke(false);
                 break;
             case ShowResult.Failed:
-                resultCallback?.Invoke(false);
+                callback?.Invoke(false);
                 Debug.Log("Video display mistake");
                 break;
         }
 
-        //разрушаем отданный коллбек.
-        resultCallback = null;
         Debug.Log("Ad Video finished, result - " + result);
     }
 

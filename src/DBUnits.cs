@@ -209,9 +209,9 @@ public class DBUnits : MonoBehaviour
 
         SoundControl.Instance.PlayBattleSounds(SoundsType.RocketExplodeSound);
 
-        for (int i = 0; i < UnitsDB.Count; i++)
+        // Over a copy: a unit the blast kills leaves UnitsDB at once.
+        foreach (BaseUnit unit in UnitsDB.ToArray())
         {
-            BaseUnit unit = UnitsDB[i];
             if (unit is Enemy)
             {
                 float dist = Vector3.Distance(unit.unitObj.transform.position, _epicenter);

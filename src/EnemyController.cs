@@ -113,8 +113,9 @@ public class EnemyController : MonoBehaviour {
 
 				}
 
-				// Вылетание за границу экрана с утроном игроку
-				if (thisTransform.position.x < -13)
+				// Вылетание за границу экрана с утроном игроку (a dying flyer that falls past it is
+				// already gone from the units)
+				if (moveAllowed && thisTransform.position.x < -13)
 				   { 
 				       // Делаем вылет юнита за экран
 				       DBUnitsScript.DestroyUnit(thisUnit,false);

@@ -220,7 +220,7 @@ public class GameInputManager : MonoBehaviour
         // Uses the same rounding as the drag guides, so the turret lands in the cell that was
         // highlighted; the valid cells are x from -9 to -1 and z from 0 to 4.
         int hitPointX = (int)(hit.point.x - .5f);
-        int hitPointZ = (int)(hit.point.z + .5f);
+        int hitPointZ = Mathf.FloorToInt(hit.point.z + .5f);
         if (hitPointX < -0 & hitPointX > -10 && hitPointZ >= 0 && hitPointZ < 5)
         {
             SoundControl.Instance.PlayBattleSounds(SoundsType.SetTurretOnFieldSound);

@@ -697,7 +697,7 @@ public class PlayerController : MonoBehaviour {
 	}
 
 	public bool NextLevelAvailable() {
-		if(currentLevel < 0 || currentLevel == 666) return false;
+		if(currentLevel < 0 || currentLevel == 666 || currentLevel + 1 >= localPlayer.levelEndStars.Length) return false;
 		bool _res = false;
 		if(localPlayer.levelEndStars[currentLevel] > 0)
 			_res = true;
@@ -843,6 +843,7 @@ public class PlayerController : MonoBehaviour {
 		save.svDestroyedEnemies = localPlayer.destroyedEnemies;
 
 		save.svTotalCollectedCrystals = localPlayer.totalCollectedCrystals;
+		save.svDiggedTurrets = localPlayer.diggedTurrets;
 
 		save.svTotalCollectedEnergy = localPlayer.totalCollectedEnergy;
 
@@ -895,6 +896,7 @@ public class PlayerController : MonoBehaviour {
 		localPlayer.rank = _save.svRank;
 		localPlayer.destroyedEnemies = _save.svDestroyedEnemies;
 		localPlayer.totalCollectedCrystals = _save.svTotalCollectedCrystals;
+		localPlayer.diggedTurrets = _save.svDiggedTurrets;
 		localPlayer.totalCollectedEnergy = _save.svTotalCollectedEnergy;
 		if(LocalizationManager.Localization != _save.localization)
 			ChangeLanguage();

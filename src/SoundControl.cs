@@ -168,7 +168,7 @@ public class SoundControl : MonoBehaviour {
 		sceneName = scene.name;
 		GetMainMusic ();
 		if (!musicIsOff) {
-			SoundManager.PlayLoopingMusic (mainMusicSource, SoundManager.MusicVolume, 0.8f, false);
+			SoundManager.PlayLoopingMusic (mainMusicSource, 1f, 0.8f, false);
 		}
 	}
 
@@ -475,7 +475,7 @@ public class SoundControl : MonoBehaviour {
 			if (mainMusicSource.clip == null) {
 				GetMainMusic ();
 			}
-			mainMusicSource.PlayLoopingMusicManaged (SoundManager.MusicVolume, 0.8f, false);
+			mainMusicSource.PlayLoopingMusicManaged (1f, 0.8f, false);
 		} else {
 			SoundManager.StopLoopingMusic (mainMusicSource);
 		}

@@ -100,7 +100,8 @@ public class BattleTests
         s = g.RunScript("tap -4 2\nclick TurretButtons/TurretButton(Clone)\ntap 0.5 2\nshow");
         Assert.DoesNotContain("turret 10", s.Replace("button turret", ""));
         Assert.Contains("HUD/Energy: \"250\"", s);
-        s = g.RunScript("tap -4 2\nshow");
+        s = g.RunScript("tap -4 -0.8\ntap -4 2\nshow"); // below the field first: no cell there
+        Assert.DoesNotContain("cell -4 0", s);
         Assert.Contains("turret 10 Machine gun (gun) cell -4 2 health 60", s);
         Assert.Contains("HUD/Energy: \"210\"", s);
         s = g.RunScript(Place("TurretButton(Clone)", "-4 0", "TurretButton(Clone)", "-4 1", "TurretButton(Clone)", "-4 3", "TurretButton(Clone)", "-4 4", "TurretButton(Clone)", "-7 2") + "show");
@@ -199,6 +200,9 @@ public class BattleTests
         s = g.RunScript("wait 2\nclick BattleEndScreen/Menu\nwait 1\nshow");
         Assert.Equal("Bridge", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
         Assert.Equal(MenuWindows.Level, MainMenuController.Instance.Window);
+        P.CurrentLevel = 139;
+        P.localPlayer.levelEndStars[139] = 1;
+        Assert.False(P.NextLevelAvailable()); // the campaign's last level has none
         Assert.Empty(Engine.Exceptions);
     }
 
@@ -381,6 +385,9 @@ public class BattleTests
         Assert.All(hits.Where((d, i) => i % 2 == 1), d => Assert.Equal(10f, d)); // rockets are never dodged
         Assert.InRange(hits.Count(d => d == 0f), 2, 20); // about 15% of the 50 gun hits
         Assert.All(hits.Where(d => d != 0f), d => Assert.Equal(10f, d));
+        Enemy[] pair = Spawn(g, (0, -3f, 1f), (0, -3f, 1f));
+        Units.ApplyAreaDamage(pair[0].unitObj.transform.position, 100f, "rocket"); // kills the first: the second is hit too
+        Assert.All(pair, u => Assert.True(u.unitHP <= 0f));
         e[0].GotDamage(1.5f, "slow", 15f);
         e[3].GotDamage(1.5f, "slow", 15f);
         Assert.True(e[0].slowed);
@@ -400,6 +407,16 @@ public class BattleTests
         Assert.Same(e[2], t[1].ReturnEnemyUnit()); // anti-air takes the flyer
         Assert.Same(e[4], t[2].ReturnEnemyUnit()); // the slower: its lane, ahead of it
         Assert.Same(e[3], t[3].ReturnEnemyUnit()); // rockets skip the nearer flyer
+
+        // The last enemy, a Drone, flies past the edge after a speed-up of 2: the win counts it once.
+        typeof(GameController).GetField("totalSpeedUp", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(GC, 2f);
+        Units.GetComponent<DBLevel>().StopLevel();
+        Units.GetComponent<DBLevel>().moboList.Clear();
+        Units.GetComponent<Level>().generated = true; // every wave made and spawned
+        Units.DestroyUnits(1);
+        Spawn(g, (9, -12.9f, 1f));
+        g.Run("wait 3");
+        Assert.Equal(2f, P.localPlayer.speedUpTime);
         Assert.Empty(Engine.Exceptions);
     }
 

@@ -39,6 +39,7 @@ public class StartTests
         player.RunScript("click ConfirmationPanel(Clone)/Accept\nclick Tasks/TaskLine(Clone)/Button\nclick Tabs/Character\nclick BodyParts/Hat"
             + "\nclick Showcase/ClothesButton(Clone)\nclick Character/Buy\nclick ConfirmationPanel(Clone)/Accept\nclick Tabs/Basic\nwait 1");
         string before = player.Run("show");
+        PlayerController.Instance.localPlayer.diggedTurrets = 3;
         player.Run("quit");
         Assert.True(File.Exists(Path.Combine(folder, "save", "SaveData.sav")));
 
@@ -48,6 +49,7 @@ public class StartTests
         Assert.Contains("Canvas/TopBar/Balance: \"850\"", after);
         Assert.Contains("Canvas/Windows/Basic/Journal/JournalLine(Clone)/Text: \"" + string.Format(L("JournalWearBought"), 150) + "\"", after);
         Assert.DoesNotContain(L("tutorial_welcome"), after);
+        Assert.Equal(3, PlayerController.Instance.localPlayer.diggedTurrets);
     }
 
     [Fact]
@@ -118,6 +120,7 @@ public class StartTests
         Assert.Matches(@"music mainmenu, playing, volume 0\.[1-9]", player.Run("show")); // not silent
         player.Run("quit");
         player = Play.Start(folder);
+        Assert.Contains("music mainmenu, playing, volume 0.6", player.Run("show")); // the slider's volume, not its square
         Assert.Equal(0.6f, SoundControl.Instance.MusicVolume);
         Assert.Equal(0.4f, SoundControl.Instance.SoundVolume);
         Object.Destroy(new GameObject("SoundControl").AddComponent<SoundControl>().gameObject); // a second one goes
