@@ -66,14 +66,14 @@ public class ResourceManager : MonoBehaviour
     /// </summary>
     public AssetBundle LoadSharedBundle(string name)
     {
-        string text = name + "." + GetQualityString();
-        string decompressedBundleFullPath = GetDecompressedBundleFullPath(text);
+        string bundleName = name + "." + GetQualityString();
+        string decompressedBundleFullPath = GetDecompressedBundleFullPath(bundleName);
         if (!File.Exists(decompressedBundleFullPath))
         {
-            Decompress(text);
+            Decompress(bundleName);
         }
         SharedBundle = AssetBundle.LoadFromFile(decompressedBundleFullPath);
-        Debug.LogWarning("LOADED BUNDLE " + text);
+        Debug.LogWarning("LOADED BUNDLE " + bundleName);
         return SharedBundle;
     }
 
@@ -138,8 +138,8 @@ public class ResourceManager : MonoBehaviour
     private void RequestAtlas(string tag, Action<SpriteAtlas> callback)
     {
         Debug.LogWarning("REQUEST ATLAS TAG " + tag);
-        SpriteAtlas arg = LoadedAssetBundles[0].LoadAsset<SpriteAtlas>(tag);
-        callback(arg);
+        SpriteAtlas atlas = LoadedAssetBundles[0].LoadAsset<SpriteAtlas>(tag);
+        callback(atlas);
     }
 
     public void LoadAllBundles(string name)
@@ -170,16 +170,16 @@ public class ResourceManager : MonoBehaviour
         Debug.Log(Time.realtimeSinceStartup);
         // Asset pack name is the lowercased scene name plus "_assets." and the quality, e.g.
         // "level1_assets.hd".
-        string text = name.ToLower() + "_assets." + GetQualityString();
-        string decompressedBundleFullPath = GetDecompressedBundleFullPath(text);
+        string bundleName = name.ToLower() + "_assets." + GetQualityString();
+        string decompressedBundleFullPath = GetDecompressedBundleFullPath(bundleName);
         if (!File.Exists(decompressedBundleFullPath))
         {
-            Decompress(text);
+            Decompress(bundleName);
         }
         AssetBundle assetBundle = AssetBundle.LoadFromFile(decompressedBundleFullPath);
         if (assetBundle == null)
         {
-            Debug.LogError(text + " is Null");
+            Debug.LogError(bundleName + " is Null");
         }
         else
         {
@@ -187,11 +187,11 @@ public class ResourceManager : MonoBehaviour
         }
         Debug.LogWarning("LOADED BUNDLE " + decompressedBundleFullPath);
         Debug.Log(Time.realtimeSinceStartup);
-        text = name.ToLower();
-        decompressedBundleFullPath = GetDecompressedBundleFullPath(text);
+        bundleName = name.ToLower();
+        decompressedBundleFullPath = GetDecompressedBundleFullPath(bundleName);
         if (!File.Exists(decompressedBundleFullPath))
         {
-            Decompress(text);
+            Decompress(bundleName);
         }
         assetBundle = AssetBundle.LoadFromFile(decompressedBundleFullPath);
         if (assetBundle == null)
@@ -228,24 +228,24 @@ public class ResourceManager : MonoBehaviour
         bool result = true;
         for (int i = 0; i < blist.Count; i++)
         {
-            BundleType value = blist[i];
-            if (File.Exists(GetBundleFullPath(value.Name)) && CalculateMD5(GetBundleFullPath(value.Name)) == value.Hash)
+            BundleType bundle = blist[i];
+            if (File.Exists(GetBundleFullPath(bundle.Name)) && CalculateMD5(GetBundleFullPath(bundle.Name)) == bundle.Hash)
             {
-                value.Downloaded = true;
+                bundle.Downloaded = true;
             }
             else
             {
-                value.Downloaded = false;
+                bundle.Downloaded = false;
                 result = false;
-                if (File.Exists(GetBundleFullPath(value.Name)))
+                if (File.Exists(GetBundleFullPath(bundle.Name)))
                 {
-                    File.Delete(GetBundleFullPath(value.Name));
+                    File.Delete(GetBundleFullPath(bundle.Name));
                 }
-                Debug.Log("Bundle " + value.Name + " not exist or bad hash");
+                Debug.Log("Bundle " + bundle.Name + " not exist or bad hash");
             }
-            // Needed because value is a copy; without this store the Downloaded flag would be
+            // Needed because bundle is a copy; without this store the Downloaded flag would be
             // lost.
-            blist[i] = value;
+            blist[i] = bundle;
         }
         return result;
     }
@@ -257,8 +257,7 @@ public class ResourceManager : MonoBehaviour
     /// </summary>
     private void ClearUnusedAssets(ref List<BundleType> blist)
     {
-        BundleType[] array = blist.ToArray();
-        foreach (var item in array)
+        foreach (var item in blist.ToArray())
         {
             if (item.Variant != string.Empty && item.Variant != GetQualityString())
             {
@@ -307,7 +306,7 @@ public class ResourceManager : MonoBehaviour
         }
         BundlesInfo OldBundlesInfo = null;
         BundlesInfo NewBundlesInfo = null;
-        bool OldBundlesIsOk = false;
+        bool BundlesHashesAreOk = false;
         bool OldBundlesVersionIsOk = true;
         if (File.Exists(GetBundleFullPath("oldassets.json")))
         {
@@ -319,9 +318,9 @@ public class ResourceManager : MonoBehaviour
         {
             if (OldBundlesInfo != null)
             {
-                OldBundlesIsOk = CheckBundlesHashes(ref OldBundlesInfo.bundles);
+                BundlesHashesAreOk = CheckBundlesHashes(ref OldBundlesInfo.bundles);
             }
-            Result(OldBundlesIsOk, 0);
+            Result(BundlesHashesAreOk, 0);
         }
         else
         {
@@ -342,7 +341,7 @@ public class ResourceManager : MonoBehaviour
             if (NewBundlesInfo != null)
             {
                 DownloadURI = NewBundlesInfo.AssetServerUrl;
-                OldBundlesIsOk = CheckBundlesHashes(ref NewBundlesInfo.bundles);
+                BundlesHashesAreOk = CheckBundlesHashes(ref NewBundlesInfo.bundles);
                 if (OldBundlesInfo != null)
                 {
                     // Runs after the hash check so a bundle whose version changed is reset to not
@@ -351,7 +350,7 @@ public class ResourceManager : MonoBehaviour
                 }
             }
             File.Delete(GetBundleFullPath("newassets.json"));
-            if (OldBundlesIsOk && OldBundlesVersionIsOk)
+            if (BundlesHashesAreOk && OldBundlesVersionIsOk)
             {
                 Result(true, 1);
                 yield break;
@@ -374,8 +373,8 @@ public class ResourceManager : MonoBehaviour
                 yield return null;
             }
             // Rechecks the downloaded compressed files, which Decompress keeps.
-            OldBundlesIsOk = CheckBundlesHashes(ref NewBundlesInfo.bundles);
-            if (!OldBundlesIsOk)
+            BundlesHashesAreOk = CheckBundlesHashes(ref NewBundlesInfo.bundles);
+            if (!BundlesHashesAreOk)
             {
                 Result(false, 4);
                 yield break;
@@ -420,7 +419,6 @@ public class ResourceManager : MonoBehaviour
             Directory.CreateDirectory(Path.GetDirectoryName(path));
         }
         www.downloadHandler = new DownloadHandlerFile(path);
-        DownloadHandler handle = www.downloadHandler;
         DownLoadError = false;
         DownLoadErrorString = string.Empty;
         UnityWebRequestAsyncOperation ao = www.SendWebRequest();
@@ -445,7 +443,7 @@ public class ResourceManager : MonoBehaviour
     /// Counts finished bundles plus the fraction of the current one, e.g. index 2 with 0.5 progress
     /// of 5 gives 0.5. Divides by zero when DownloadCountWanted is 0.
     /// </summary>
-    public float FullDownloadProgress => ((float)CurrentDownloadIndex + CurrentDownloadProgress) / (float)DownloadCountWanted;
+    public float FullDownloadProgress => (CurrentDownloadIndex + CurrentDownloadProgress) / DownloadCountWanted;
 
     /// <summary>
     /// With an empty name returns the bundles folder itself; otherwise the "compressed_" prefixed
@@ -453,22 +451,22 @@ public class ResourceManager : MonoBehaviour
     /// </summary>
     private string GetBundleFullPath(string name = "")
     {
-        string text = Path.Combine(Application.persistentDataPath, BundlesFolder);
+        string path = Path.Combine(Application.persistentDataPath, BundlesFolder);
         if (name != string.Empty)
         {
-            text = Path.Combine(text, "compressed_" + name);
+            path = Path.Combine(path, "compressed_" + name);
         }
-        return text;
+        return path;
     }
 
     private string GetDecompressedBundleFullPath(string name = "")
     {
-        string text = Path.Combine(Application.persistentDataPath, BundlesFolder);
+        string path = Path.Combine(Application.persistentDataPath, BundlesFolder);
         if (name != string.Empty)
         {
-            text = Path.Combine(text, "decompressed_" + name);
+            path = Path.Combine(path, "decompressed_" + name);
         }
-        return text;
+        return path;
     }
 
     /// <summary>
@@ -507,7 +505,6 @@ public class ResourceManager : MonoBehaviour
             Directory.CreateDirectory(Path.GetDirectoryName(path));
         }
         www.downloadHandler = new DownloadHandlerFile(path);
-        DownloadHandler handle = www.downloadHandler;
         DownLoadError = false;
         DownLoadErrorString = string.Empty;
         UnityWebRequestAsyncOperation ao = www.SendWebRequest();
@@ -538,13 +535,13 @@ public class ResourceManager : MonoBehaviour
     /// Replaces any old decompressed file. The compressed file is kept: Init waits for it after a
     /// download and checks its hash, and every later run checks it against assets.json.
     /// </summary>
-    public void Decompress(string path)
+    public void Decompress(string name)
     {
-        if (File.Exists(GetDecompressedBundleFullPath(path)))
+        if (File.Exists(GetDecompressedBundleFullPath(name)))
         {
-            File.Delete(GetDecompressedBundleFullPath(path));
+            File.Delete(GetDecompressedBundleFullPath(name));
         }
-        LZMAtools.DecompressLZMAFileToFile(GetBundleFullPath(path), GetDecompressedBundleFullPath(path));
+        LZMAtools.DecompressLZMAFileToFile(GetBundleFullPath(name), GetDecompressedBundleFullPath(name));
     }
 
     public static void Compress(string path, string name)
