@@ -53,7 +53,7 @@ public class Aura : MonoBehaviour {
 		if (other.tag != thisUnit.tag) // находим только своих
 			return;
 
-		bool flag = true;
+		bool noTypeMatched = true;
 
 		// targetTypes is a colon-separated list, and a unit is affected only if its UnitStats type
 		// matches one entry. Units without UnitStats never match.
@@ -67,13 +67,13 @@ public class Aura : MonoBehaviour {
 
 			if (targetType == stats.type)
 			{
-				flag = false;
+				noTypeMatched = false;
 				break;
 			}
 
 		}
 
-		if (flag)
+		if (noTypeMatched)
 			return;
 
 		this.targets.Add(other.gameObject);

@@ -72,8 +72,7 @@ public class BaseUnit
     {
 
         float curHealth = unitHP;
-        float damage = dmg; 
-        curHealth -= damage;
+        curHealth -= dmg;
 		if (curHealth<0) curHealth = 0;
         unitHP = curHealth;
 

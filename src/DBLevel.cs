@@ -125,8 +125,8 @@ public class DBLevel : MonoBehaviour
     }
     public void SpawnNewEnemy(Vector3 enemyParams)
     {
-        int obj = (int)enemyParams.x;
+        int enemyIndex = (int)enemyParams.x;
         int line = (int)enemyParams.y;
-        dbUnitsScript.InstantiateEnemy(obj, spawnLines[line]);
+        dbUnitsScript.InstantiateEnemy(enemyIndex, spawnLines[line]);
     }
 }

@@ -50,7 +50,7 @@ public class DBUnits : MonoBehaviour
 
     public void AssignTurretButton(Turret turret)
     {
-        GameObject turretButton = Instantiate(TurretButon) as GameObject;
+        GameObject turretButton = Instantiate(TurretButon);
         TurretButtonList.Add(turretButton);
         ButtonAction buttonAction = turretButton.GetComponent<ButtonAction>();
         buttonAction.Init(turret);
@@ -139,7 +139,7 @@ public class DBUnits : MonoBehaviour
         PlayerController.Instance.PlayerBuiltSomeTurret(TurretToPlace.ID);
         DailyTask.Instance.TaskActionDone(TaskAction.BuildTuret, TurretToPlace.ID, 1);
         Turret tmp = TurretToPlace.Copy();
-        GameObject newTurret = Instantiate(tmp.unitObj, pressedPos, Quaternion.identity) as GameObject;
+        GameObject newTurret = Instantiate(tmp.unitObj, pressedPos, Quaternion.identity);
         newTurret.SetActive(true);
         tmp.unitObj = newTurret;
         newTurret.GetComponent<TurretController>().InitTurret(tmp, canvas, DbUnitsScript, mainCam);
@@ -162,7 +162,7 @@ public class DBUnits : MonoBehaviour
         {
             if (enemyAppearence[i] > 0)
             {
-                GameObject curr = Instantiate(Resources.Load<GameObject>("Enemies/" + (i + 1))) as GameObject;
+                GameObject curr = Instantiate(Resources.Load<GameObject>("Enemies/" + (i + 1)));
                 curr.SetActive(false);
                 EnemyPrefArray.Add(curr);
             }
@@ -302,7 +302,7 @@ public class DBUnits : MonoBehaviour
         TextAsset f = Resources.Load("EnemiesConfig") as TextAsset;
         System.IO.StreamReader stream = new System.IO.StreamReader(new System.IO.MemoryStream(f.bytes));
 
-        UnitStats obj = null;
+        UnitStats stats = null;
         string pushedLine;
 
         foreach (GameObject enm in EnemyPrefArray)
@@ -310,20 +310,20 @@ public class DBUnits : MonoBehaviour
             pushedLine = stream.ReadLine();
             string[] splittedLine = pushedLine.Split(':');
 
-            obj = enm.GetComponent<UnitStats>();
-            if (obj == null)
+            stats = enm.GetComponent<UnitStats>();
+            if (stats == null)
                 continue;
 
-            obj.uID = int.Parse(splittedLine[0]);
-            obj.uName = splittedLine[1];
-            obj.unitHP = float.Parse(splittedLine[2], CultureInfo.InvariantCulture);
-            obj.damage = float.Parse(splittedLine[3], CultureInfo.InvariantCulture);
-            obj.attackSpeed = float.Parse(splittedLine[4], CultureInfo.InvariantCulture);
-            obj.fireDistance = float.Parse(splittedLine[5], CultureInfo.InvariantCulture);
-            obj.uSpeed = float.Parse(splittedLine[6], CultureInfo.InvariantCulture);
-            obj.playerDmg = int.Parse(splittedLine[7]);
-            obj.type = splittedLine[8];
-            obj.experience = int.Parse(splittedLine[9]);
+            stats.uID = int.Parse(splittedLine[0]);
+            stats.uName = splittedLine[1];
+            stats.unitHP = float.Parse(splittedLine[2], CultureInfo.InvariantCulture);
+            stats.damage = float.Parse(splittedLine[3], CultureInfo.InvariantCulture);
+            stats.attackSpeed = float.Parse(splittedLine[4], CultureInfo.InvariantCulture);
+            stats.fireDistance = float.Parse(splittedLine[5], CultureInfo.InvariantCulture);
+            stats.uSpeed = float.Parse(splittedLine[6], CultureInfo.InvariantCulture);
+            stats.playerDmg = int.Parse(splittedLine[7]);
+            stats.type = splittedLine[8];
+            stats.experience = int.Parse(splittedLine[9]);
         }
         stream.Close();
 
@@ -331,7 +331,7 @@ public class DBUnits : MonoBehaviour
 
         f = Resources.Load("TurretsConfig") as TextAsset;
         stream = new System.IO.StreamReader(new System.IO.MemoryStream(f.bytes));
-        obj = null;
+        stats = null;
 
         while ((pushedLine = stream.ReadLine()) != null)
         {
@@ -341,10 +341,10 @@ public class DBUnits : MonoBehaviour
                 continue;
             if (sID%10 == 0)
             {
-                GameObject turretObj = Instantiate(Resources.Load<GameObject>("Turrets/" + sID / 10)) as GameObject;
+                GameObject turretObj = Instantiate(Resources.Load<GameObject>("Turrets/" + sID / 10));
                 int chosenAnim = PlayerController.Instance.choosenTurets[sID / 10 - 1] + sID;
                 Debug.Log(chosenAnim);
-                GameObject Image = Instantiate(Resources.Load<GameObject>("Turrets/animations/" + chosenAnim), Vector3.zero, PositionChanger.CamRotation) as GameObject;
+                GameObject Image = Instantiate(Resources.Load<GameObject>("Turrets/animations/" + chosenAnim), Vector3.zero, PositionChanger.CamRotation);
                 Image.transform.SetParent(turretObj.transform);
                 Image.transform.localPosition = Vector3.zero;
                 Image.transform.localScale = Vector3.one;
@@ -352,24 +352,24 @@ public class DBUnits : MonoBehaviour
                 turretObj.SetActive(false);
                 TurretsPrefArray.Add(turretObj);
                 
-                obj = turretObj.GetComponent<UnitStats>();
-                obj.turretImg = Image.GetComponent<SpriteRenderer>().sprite;
-                obj.uID = chosenAnim;
+                stats = turretObj.GetComponent<UnitStats>();
+                stats.turretImg = Image.GetComponent<SpriteRenderer>().sprite;
+                stats.uID = chosenAnim;
                 
             }
                             
-            if (obj == null)
+            if (stats == null)
                 continue;
 
-            obj.uName = splittedLine[1];
-            obj.unitHP += float.Parse(splittedLine[2], CultureInfo.InvariantCulture);
-            obj.damage += float.Parse(splittedLine[3], CultureInfo.InvariantCulture);
-            obj.attackSpeed += float.Parse(splittedLine[4], CultureInfo.InvariantCulture);
-            obj.fireDistance += float.Parse(splittedLine[5], CultureInfo.InvariantCulture);
-            obj.canShootBack = bool.Parse(splittedLine[6]);
-            obj.type = splittedLine[7];
-            obj.price = int.Parse(splittedLine[8]);
-            obj.openLVL = int.Parse(splittedLine[9]);
+            stats.uName = splittedLine[1];
+            stats.unitHP += float.Parse(splittedLine[2], CultureInfo.InvariantCulture);
+            stats.damage += float.Parse(splittedLine[3], CultureInfo.InvariantCulture);
+            stats.attackSpeed += float.Parse(splittedLine[4], CultureInfo.InvariantCulture);
+            stats.fireDistance += float.Parse(splittedLine[5], CultureInfo.InvariantCulture);
+            stats.canShootBack = bool.Parse(splittedLine[6]);
+            stats.type = splittedLine[7];
+            stats.price = int.Parse(splittedLine[8]);
+            stats.openLVL = int.Parse(splittedLine[9]);
         }
         stream.Close();
     }

@@ -35,28 +35,28 @@ public class Enemy : BaseUnit
     /// </summary>
     public Enemy Copy()
 	{
-        Enemy toCopy = new Enemy(this.speed, this.damageToPlayer, this.flying, this.enemyTransperency);
+        Enemy copy = new Enemy(this.speed, this.damageToPlayer, this.flying, this.enemyTransperency);
 
-		toCopy.ID = this.ID;
-		toCopy.name = this.name;
-		toCopy.unitHP = this.unitHP;
-		toCopy.attackSpeed = this.attackSpeed;
-		toCopy.damage = this.damage;
-		toCopy.fireDistance = this.fireDistance;
-		toCopy.unitObj = this.unitObj;
-		toCopy.inPool = true;
-		toCopy.DBUnitsScript = this.DBUnitsScript;
-        toCopy.enemyTransperency = this.enemyTransperency;
-		toCopy.canShootBack = true;
-        toCopy.stopDistance = this.stopDistance;
-		toCopy.bashed = this.bashed;
-        toCopy.canShootBack = this.canShootBack;
-        toCopy.shootingOnlyOneLine = this.shootingOnlyOneLine;
-		toCopy.experience = this.experience;
-		toCopy.type = this.type;
-		toCopy.prefab = this.prefab;
+		copy.ID = this.ID;
+		copy.name = this.name;
+		copy.unitHP = this.unitHP;
+		copy.attackSpeed = this.attackSpeed;
+		copy.damage = this.damage;
+		copy.fireDistance = this.fireDistance;
+		copy.unitObj = this.unitObj;
+		copy.inPool = true;
+		copy.DBUnitsScript = this.DBUnitsScript;
+        copy.enemyTransperency = this.enemyTransperency;
+		copy.canShootBack = true;
+        copy.stopDistance = this.stopDistance;
+		copy.bashed = this.bashed;
+        copy.canShootBack = this.canShootBack;
+        copy.shootingOnlyOneLine = this.shootingOnlyOneLine;
+		copy.experience = this.experience;
+		copy.type = this.type;
+		copy.prefab = this.prefab;
 
-        return toCopy;
+        return copy;
 	}
 
     /// <summary>

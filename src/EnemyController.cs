@@ -306,7 +306,7 @@ public class EnemyController : MonoBehaviour {
 
 		Vector3 screen_point = mainCm.WorldToScreenPoint(barPosition);
 		healthBarPrefab			= uScript.healthBarsSet;
-		healthBar = Instantiate(healthBarPrefab, screen_point, Quaternion.identity) as GameObject;
+		healthBar = Instantiate(healthBarPrefab, screen_point, Quaternion.identity);
 		healthBar.transform.SetParent(Unt.unitObj.transform);
 		healthBar.transform.SetAsFirstSibling();
 
@@ -314,7 +314,7 @@ public class EnemyController : MonoBehaviour {
 		                                          gameObject.transform.Find("GameObject").position.y,
 		                                          gameObject.transform.Find("GameObject").position.z + 0.6f * gameObject.transform.Find("GameObject").up.z);
 
-		SliderRect = healthBar.transform.Find("slider").GetComponent<Transform>();
+		SliderRect = healthBar.transform.Find("slider");
 
 		SliderRect.transform.localPosition = new Vector3(0,0,-0.001f);
 

@@ -95,7 +95,7 @@ public class GameController : MonoBehaviour
     }
 
 
-    private float gamespeed = 1f;
+    private float gamespeed = NormalGameSpeed;
     [SerializeField] private Toggle GameSpeedChanger;
     public static float NormalGameSpeed = 1f;
     public static float BoostedGameSpeed = 3f;
@@ -144,20 +144,17 @@ public class GameController : MonoBehaviour
         if (Camera.main.aspect >= 1.7f)
         {
             Camera.main.orthographicSize = 3.3f;
-            Vector3 posCamera = new Vector3(-5.1f, 14f, -2.6f);
-            Camera.main.transform.localPosition = posCamera;
+            Camera.main.transform.localPosition = new Vector3(-5.1f, 14f, -2.6f);
         }
         else if (Camera.main.aspect >= 1.5f)
         {
             Camera.main.orthographicSize = 3.5f;
-            Vector3 posCamera = new Vector3(-5.3f, 14f, -2.6f);
-            Camera.main.transform.localPosition = posCamera;
+            Camera.main.transform.localPosition = new Vector3(-5.3f, 14f, -2.6f);
         }
         else
         {
             Camera.main.orthographicSize = 4f;
-            Vector3 posCamera = new Vector3(-5.4f, 14f, -2.6f);
-            Camera.main.transform.localPosition = posCamera;
+            Camera.main.transform.localPosition = new Vector3(-5.4f, 14f, -2.6f);
         }
 
 
@@ -301,12 +298,12 @@ public class GameController : MonoBehaviour
     /// <summary>
     /// The 1.7 s delay comes before placement is turned off and the level result is reported.
     /// </summary>
-    IEnumerator GameEndDelay(bool _v)
+    IEnumerator GameEndDelay(bool _victory)
     {
         yield return new WaitForSeconds(1.7f);
         GameObject.Find("InputTouches").GetComponent<GameInputManager>().deactivatePlacement();
         if(PlayerController.Instance!=null)
-        PlayerController.Instance.EndLevel(_v, temporaryExperience, playerHealth);
+        PlayerController.Instance.EndLevel(_victory, temporaryExperience, playerHealth);
     }
 
     public void AddExperience(int _exp)

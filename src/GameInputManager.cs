@@ -219,12 +219,12 @@ public class GameInputManager : MonoBehaviour
     {
         // Uses the same rounding as the drag guides, so the turret lands in the cell that was
         // highlighted; the valid cells are x from -9 to -1 and z from 0 to 4.
-        int hitPointX = (int)(hit.point.x - .5f);
-        int hitPointZ = Mathf.FloorToInt(hit.point.z + .5f);
-        if (hitPointX < -0 & hitPointX > -10 && hitPointZ >= 0 && hitPointZ < 5)
+        int cellX = (int)(hit.point.x - .5f);
+        int cellZ = Mathf.FloorToInt(hit.point.z + .5f);
+        if (cellX < -0 & cellX > -10 && cellZ >= 0 && cellZ < 5)
         {
             SoundControl.Instance.PlayBattleSounds(SoundsType.SetTurretOnFieldSound);
-            DBUnitsScript.PlacingNewTurret(TurretToCreate, new Vector3(hitPointX, 0, hitPointZ));
+            DBUnitsScript.PlacingNewTurret(TurretToCreate, new Vector3(cellX, 0, cellZ));
             // The price is taken only after a successful placement, through a negative energy
             // change that is not counted in stats.
             GameController.Instance.ReceivedEnergyInfo((-1) * TurretToCreate.price);

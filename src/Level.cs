@@ -95,14 +95,14 @@ public class Level : MonoBehaviour
         startStr = 22;
         nextSTR = startStr;
         survivalConst =15;
-        float waveStr = 1.5f;
+        float growthRatio = 1.5f;
         int i = 0;
         while (true)
         {
             // Enemy type 0 gains weight every survival wave, before the priorities are rerolled
             // for the next one.
             priorities[0]++;
-            spawnWawe(i, waveStr);
+            spawnWawe(i, growthRatio);
             i++;
             RecalculatePriors();
             // Generation pauses until DBLevel has taken the current wave.
@@ -115,7 +115,7 @@ public class Level : MonoBehaviour
             if (i == 15)
             {
                 survivalConst = 0;
-                waveStr = 1.1f;
+                growthRatio = 1.1f;
             }
         }
     }
@@ -140,27 +140,27 @@ public class Level : MonoBehaviour
         // waves, since each wave multiplies it by sqrt(q). For example, maxStr 1560, startStr 156
         // and 8 waves give q = 10^(2/8) ≈ 1.78.
         int waveCount = (int)(maxDur / maxWaveTime);
-        float waveStr = Mathf.Pow((float)maxStr / startStr, 2f / waveCount);
+        float growthRatio = Mathf.Pow((float)maxStr / startStr, 2f / waveCount);
         waveCount--;
         for (int i = 0; i < waveCount; i++)
         {
             // Every fourth wave is a super wave, unless it falls within three waves of the end;
             // the final wave is always super.
             if ((i + 1) % 4 == 0 && (waveCount - i) > 3)
-                spawnWawe(i, waveStr, true);
+                spawnWawe(i, growthRatio, true);
             else
-                spawnWawe(i, waveStr);
+                spawnWawe(i, growthRatio);
             while (waveReady)
             {
                 yield return new WaitForSeconds(1);
             }
         }
-        spawnWawe(waveCount, waveStr, true);
+        spawnWawe(waveCount, growthRatio, true);
         generated = true;
        
     }
 
-    public void spawnWawe(int t, float q, bool super = false)
+    public void spawnWawe(int waveIndex, float q, bool super = false)
     {
         Debug.Log("Wave Generation Started");
         List<Vector3> tmp = new List<Vector3>();
@@ -170,9 +170,9 @@ public class Level : MonoBehaviour
         Wave bufferWave = new Wave(currentSTR, nextSTR, maxWaveTime, priorities, us);
         foreach (Wave.mob m in bufferWave.mobs)
         {       
-            // Local spawn times become level times: the wave's own offset is added to t times
-            // (wave length plus rest) and to the opening rest.
-            tmp.Add(new Vector3(m.ID, m.line, m.spwnTime + t * (maxWaveTime + restTime)+ levelStartRest));
+            // Local spawn times become level times: the wave's own offset is added to waveIndex
+            // times (wave length plus rest) and to the opening rest.
+            tmp.Add(new Vector3(m.ID, m.line, m.spwnTime + waveIndex * (maxWaveTime + restTime)+ levelStartRest));
         }
         if(super)
         {
@@ -182,7 +182,7 @@ public class Level : MonoBehaviour
                 // Extra burst mobs are squeezed into the one second at the start of the next wave
                 // slot, because their times are divided by maxWaveTime. No levelStartRest is added
                 // here.
-                tmp.Add(new Vector3(m.ID, m.line, m.spwnTime/maxWaveTime + (t+ 1) * (maxWaveTime + restTime)));
+                tmp.Add(new Vector3(m.ID, m.line, m.spwnTime/maxWaveTime + (waveIndex+ 1) * (maxWaveTime + restTime)));
             }
         }
         data = tmp;

@@ -47,20 +47,20 @@ public class LevelCreator
     /// fail to parse stay 0, priorities past the 23rd are ignored, and a row of fewer than four
     /// fields (a blank line) gives null.
     /// </summary>
-    static LevelSave CreateSave(string save)
+    static LevelSave CreateSave(string line)
     {
         LevelSave lSave = new LevelSave();
-        string[] tmp = save.Split(':');
+        string[] tmp = line.Split(':');
         if (tmp.Length < 4)
             return null;
         int.TryParse(tmp[0], out lSave.levelID);
         int.TryParse(tmp[1], out lSave.startEnergy);
         int.TryParse(tmp[2], out lSave.maxStr);
         int.TryParse(tmp[3], out lSave.levelDuration);
-        int[] towArr = new int[23];
-        for (int i = 4; i < tmp.Length && i - 4 < towArr.Length; i++)
-            int.TryParse(tmp[i], out towArr[i - 4]);
-        lSave.priorities = towArr;
+        int[] priorities = new int[23];
+        for (int i = 4; i < tmp.Length && i - 4 < priorities.Length; i++)
+            int.TryParse(tmp[i], out priorities[i - 4]);
+        lSave.priorities = priorities;
         return lSave;
     }
 

@@ -77,8 +77,7 @@ public class ProjectileController : MonoBehaviour {
 
     private Vector3 Beize(float time) //t - между 0 и 1
     {
-        Vector3 p = (1 - time) * (1 - time) * startPosition + 2 * (1 - time) * time * curveCenter + time * time * endPosition;
-        return p;
+        return (1 - time) * (1 - time) * startPosition + 2 * (1 - time) * time * curveCenter + time * time * endPosition;
     }
 
     private float BeizeLength()

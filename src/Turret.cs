@@ -69,7 +69,7 @@ public class Turret : BaseUnit
 		this.targetUnit = null;
 
 		BaseUnit groundEnemy = null; // Ближайший юнит земли
-		BaseUnit fastEnemy = null; // Ближайший юнит воздуха
+		BaseUnit airEnemy = null; // Ближайший юнит воздуха
 
 		// Выбираем юнитов на земле
 		Vector3 towerPosition = unitObj.transform.position;
@@ -120,10 +120,10 @@ public class Turret : BaseUnit
 				{
                     // The check is strictly greater, so a later enemy at an equal distance
                     // replaces the earlier one.
-                    if ((fastEnemy!= null) && (curdistance > Vector3.Distance(towerPosition, fastEnemy.unitObj.transform.position)))
+                    if ((airEnemy!= null) && (curdistance > Vector3.Distance(towerPosition, airEnemy.unitObj.transform.position)))
 						continue;
 
-					fastEnemy = item;
+					airEnemy = item;
 				}
 				else
 				{
@@ -141,7 +141,7 @@ public class Turret : BaseUnit
 		// which can give null.
 		if ((this.type == "aa") || (groundEnemy == null)) // Если башня - ПВО, или нет наземных противников
 		{
-			targetUnit = fastEnemy;
+			targetUnit = airEnemy;
 		}
 		else
 			

@@ -129,23 +129,23 @@ public class TurretController : MonoBehaviour {
 
         //Ставим его в сортированный список и ставим позицию
         healthBarPrefab = uScript.healthBarsSet;
-        healthBar = Instantiate(healthBarPrefab, HealthBarPosition, Quaternion.identity) as GameObject;
+        healthBar = Instantiate(healthBarPrefab, HealthBarPosition, Quaternion.identity);
         healthBar.transform.SetParent(turret.unitObj.transform, false);
         healthBar.transform.SetAsFirstSibling();
         healthBar.transform.position = HealthBarPosition;
 
         float _panelOffset = 0.6f;
-        Vector3 panelOffset = new Vector3(thisTransform.localPosition.x + gameObject.transform.up.x, thisTransform.localPosition.y + gameObject.transform.up.y, thisTransform.localPosition.z + gameObject.transform.up.z + _panelOffset);
+        Vector3 barPosition = new Vector3(thisTransform.localPosition.x + gameObject.transform.up.x, thisTransform.localPosition.y + gameObject.transform.up.y, thisTransform.localPosition.z + gameObject.transform.up.z + _panelOffset);
         healthBarPrefab = uScript.healthBarsSet;
-        healthBar = Instantiate(healthBarPrefab, HealthBarPosition, Quaternion.Euler(70,0,0)) as GameObject;
+        healthBar = Instantiate(healthBarPrefab, HealthBarPosition, Quaternion.Euler(70,0,0));
         healthBar.transform.SetParent(GameObject.Find("HealthBars").transform, false);
         healthBar.transform.SetAsFirstSibling();
-        healthBar.transform.position = panelOffset;
+        healthBar.transform.position = barPosition;
 
 
         // The health bar prefab needs a child named "slider", because ApplyDamage resizes and
         // shifts it.
-        SliderRect = healthBar.transform.Find("slider").GetComponent<Transform>();
+        SliderRect = healthBar.transform.Find("slider");
         // x must stay 0 here, because ApplyDamage moves the slider only while its x is exactly 0.
         SliderRect.transform.localPosition = new Vector3(0, 0, -0.001f);
 
@@ -240,7 +240,7 @@ public class TurretController : MonoBehaviour {
 
     void Targeting()
     {
-        bool b;
+        bool targetLost;
         
         // The target is dropped when it is gone, dead, at or beyond fireDistance, or tagged
         // "shadow".
@@ -248,16 +248,16 @@ public class TurretController : MonoBehaviour {
         {
 
             targetEnemy = null;
-            b = true;
+            targetLost = true;
         }
         else
         {
-            b = false;
+            targetLost = false;
         }
 
-        bool roteted = Rotate(!b);
+        bool roteted = Rotate(!targetLost);
 
-        if (b)// идем вычислять цель
+        if (targetLost)// идем вычислять цель
         {
             anim.SetBool("idle", true);
             currentState = currentState | State.Idle;
@@ -266,7 +266,7 @@ public class TurretController : MonoBehaviour {
             if (roteted)
                 currentState = currentState ^ State.Targeting;
         }
-        if (!b && roteted && nextShotTime < Time.time) //вроде выбрали и повернулись, время выстрела =) пушим в очередь на выстрел
+        if (!targetLost && roteted && nextShotTime < Time.time) //вроде выбрали и повернулись, время выстрела =) пушим в очередь на выстрел
         {
             currentState = currentState | State.Shooting;
         }
@@ -295,8 +295,7 @@ public class TurretController : MonoBehaviour {
 
         // Both vectors are unit length, so a difference under 0.03 means an angle below about
         // 1.7°.
-        bool b = (turretAnimPointerPos - _direction).magnitude < 0.03f;
-        return b;//когда башня готова выстрелить
+        return (turretAnimPointerPos - _direction).magnitude < 0.03f;//когда башня готова выстрелить
 
     }
 

@@ -60,8 +60,6 @@ public class UnitStats : MonoBehaviour {
     /// </summary>
     public float Str()
     {
-        float s = 0;
-        s = DPS()*unitHP;
-        return s;
+        return DPS()*unitHP;
     }
 }

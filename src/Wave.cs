@@ -56,7 +56,7 @@ public class Wave
         for (int i = 0; i < extendedTime; i++)
         {
             currentStr += stp;
-            tryToPlace((float)i / timeMultiplier);
+            tryToPlace(i / timeMultiplier);
         }
     }
     public void tryToPlace(float t)
@@ -85,13 +85,13 @@ public class Wave
     {
         List<int> buff = new List<int>();
         int[] bufferPriority = basePriority.Clone() as int[];
-        int MAX = 0;
+        int totalPriority = 0;
         foreach (int i in bufferPriority)
-            MAX += i;
+            totalPriority += i;
 
-        while (MAX > 0)
+        while (totalPriority > 0)
         {
-            int p = UnityEngine.Random.Range(1, MAX + 1);
+            int p = UnityEngine.Random.Range(1, totalPriority + 1);
             int j = -1;
             while (p > 0 && j < 23)
             {
@@ -100,9 +100,9 @@ public class Wave
             }
             bufferPriority[j] = 0;
             buff.Add(j);
-            MAX = 0;
+            totalPriority = 0;
             foreach (int i in bufferPriority)
-                MAX += i;
+                totalPriority += i;
 
         }
         return buff;
@@ -129,9 +129,8 @@ public class Wave
     }
     bool tooStrong(float t, int id)
     {
-        float powerUpToTime = 0;
-        powerUpToTime += us[idToUs[id]].DPS() * us[idToUs[id]].unitHP;
+        float mobStrength = us[idToUs[id]].DPS() * us[idToUs[id]].unitHP;
         // A mob is allowed only while its DPS times HP stays at or below the current strength.
-        return (currentStr < powerUpToTime);
+        return (currentStr < mobStrength);
     }
 }
