@@ -101,8 +101,8 @@ public class SoundControl : MonoBehaviour {
 		// stops at the first unresearched turret, and every later slot stays null and plays
 		// nothing.
 		for (int i = 0; i < 7; i++){
-			int forNum = (i + 1) * 10;
-			if (!PlayerController.Instance.turretIsResearched [forNum]) {
+			int turretId = (i + 1) * 10;
+			if (!PlayerController.Instance.turretIsResearched [turretId]) {
 				break;
 			}
 
@@ -182,18 +182,18 @@ public class SoundControl : MonoBehaviour {
 		int turretType = _turrID / 10;
 		turretType--;
 
-		AudioClip AS_to_play = TurretsShootingSources [turretType];
-		if (AS_to_play != null) {
+		AudioClip clipToPlay = TurretsShootingSources [turretType];
+		if (clipToPlay != null) {
 			float lastShootTime = 0f;
 
 			// The same clip is not restarted within 0.05 s of real time, even when it is requested
 			// from different sources.
-			if (TurretSourcesTiming.TryGetValue (AS_to_play, out lastShootTime)) {
+			if (TurretSourcesTiming.TryGetValue (clipToPlay, out lastShootTime)) {
 				if (lastShootTime + 0.05f > Time.realtimeSinceStartup) {
 					return;
 				}
 			} else {
-				TurretSourcesTiming.Add(AS_to_play, 0f);
+				TurretSourcesTiming.Add(clipToPlay, 0f);
 			}
 
 			float V = 0f;
@@ -201,12 +201,12 @@ public class SoundControl : MonoBehaviour {
 			// source is passed back to stop that shot first. On the first call the source is only
 			// registered.
 			if (TurretSourcesVolume.TryGetValue (AS, out V)) {
-				AS.StopOneShotSoundManaged(AS_to_play, V);
+				AS.StopOneShotSoundManaged(clipToPlay, V);
 			} else {
 				TurretSourcesVolume.Add(AS, V);
 			}
-			V = AS.PlayOneShotSoundManaged (AS_to_play, 1f);
-			TurretSourcesTiming [AS_to_play] = Time.realtimeSinceStartup;
+			V = AS.PlayOneShotSoundManaged (clipToPlay, 1f);
+			TurretSourcesTiming [clipToPlay] = Time.realtimeSinceStartup;
 			TurretSourcesVolume [AS] = V;
 		}
 	}
@@ -217,10 +217,10 @@ public class SoundControl : MonoBehaviour {
 			return;
 		}
 
-		AudioClip AS_to_play = EnemiesShootingSources [unitID];
+		AudioClip clipToPlay = EnemiesShootingSources [unitID];
 
-		if (AS_to_play != null) {
-			AS.PlayOneShotSoundManaged (AS_to_play, 0.8f);
+		if (clipToPlay != null) {
+			AS.PlayOneShotSoundManaged (clipToPlay, 0.8f);
 		}
 	}
 
@@ -230,10 +230,10 @@ public class SoundControl : MonoBehaviour {
 			return;
 		}
 
-		AudioClip AS_to_play = EnemiesDeathSources [unitID];
+		AudioClip clipToPlay = EnemiesDeathSources [unitID];
 
-		if (AS_to_play != null) {
-			AS.PlayOneShotSoundManaged (AS_to_play, 0.6f);
+		if (clipToPlay != null) {
+			AS.PlayOneShotSoundManaged (clipToPlay, 0.6f);
 		}
 	}
 
@@ -244,30 +244,30 @@ public class SoundControl : MonoBehaviour {
 	Dictionary<int, List<int>> TheWalkingCount = new Dictionary<int, List<int>> ();
 	public void PlayEnemyWalkSound(int unitID, int gID)
 	{
-		List<int> A;
-		if (!TheWalkingCount.TryGetValue (unitID, out A)) {
-			A = new List<int> ();
-			TheWalkingCount.Add (unitID, A);
+		List<int> walkingIds;
+		if (!TheWalkingCount.TryGetValue (unitID, out walkingIds)) {
+			walkingIds = new List<int> ();
+			TheWalkingCount.Add (unitID, walkingIds);
 		}
-		if (A.Contains (gID)) {
+		if (walkingIds.Contains (gID)) {
 			return;
 		}
-		A.Add (gID);
+		walkingIds.Add (gID);
 
-		if (A.Count == 1) {
+		if (walkingIds.Count == 1) {
 			AudioSource AS = EnemiesWalkingSources[unitID];
 			AS.PlayLoopingSoundManaged (0.3f);
 		}
 	}
 	public void StopEnemyWalkSound(int unitID, int gID)
 	{
-		List<int> A;
-		if (!TheWalkingCount.TryGetValue (unitID, out A)) {
+		List<int> walkingIds;
+		if (!TheWalkingCount.TryGetValue (unitID, out walkingIds)) {
 			return;
 		}
-		A.Remove (gID);
+		walkingIds.Remove (gID);
 
-		if (A.Count > 0) {
+		if (walkingIds.Count > 0) {
 			return;
 		}
 		TheWalkingCount.Remove (unitID);

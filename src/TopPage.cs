@@ -48,14 +48,14 @@ public class TopPage : MonoBehaviour
 
     public void UpdateTop(string results)
     {
-		topList  FromJ_son = JsonUtility.FromJson<topList>(results);
+		topList topData = JsonUtility.FromJson<topList>(results);
 
         GameObject CurrentLine = null;
 
         bool IsBrightColor = true;
         int currRank = 0;
 
-        foreach (topinfo dataLine in FromJ_son.lines)
+        foreach (topinfo dataLine in topData.lines)
         {
             currRank++;
             CurrentLine = Instantiate(PlayerLine);

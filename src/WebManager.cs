@@ -114,8 +114,8 @@ using GooglePlayGames;
     {
         using (MD5 md5 = MD5.Create())
         {
-            byte[] inpBuff = md5.ComputeHash(Encoding.UTF8.GetBytes(strTo));
-            return BitConverter.ToString(inpBuff).Replace("-", string.Empty);
+            byte[] hashBytes = md5.ComputeHash(Encoding.UTF8.GetBytes(strTo));
+            return BitConverter.ToString(hashBytes).Replace("-", string.Empty);
         }
     }
 
