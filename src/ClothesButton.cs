@@ -9,7 +9,7 @@ public class ClothesButton : MonoBehaviour, IPointerClickHandler
 	public Image wearImage;
 	public GameObject owningPlank;
 	public GameObject actionPlank;
-	private Image actionSprite;
+	private Image actionPlankImage;
 	private Image owningPlankImage;
 	public LocalizedText owningText;
 	public LocalizedText actionText;
@@ -23,7 +23,7 @@ public class ClothesButton : MonoBehaviour, IPointerClickHandler
 	public void Awake()
 	{
 		owningPlankImage = owningPlank.GetComponent<Image>();
-		actionSprite = actionPlank.GetComponent<Image>();
+		actionPlankImage = actionPlank.GetComponent<Image>();
 	}
 
     public void Init(SmokConstructor _script, BaseWear _wear)
@@ -40,9 +40,9 @@ public class ClothesButton : MonoBehaviour, IPointerClickHandler
 
 		if(weared)
 		{
-			actionSprite.sprite = owningButtonsSprite[0];
+			actionPlankImage.sprite = owningButtonsSprite[0];
 
-			bool isMandatoryClothes;
+			bool canTakeOff;
 
 			switch (relatedWear.typeOfWear) {
 				case WearType.Body:
@@ -51,14 +51,14 @@ public class ClothesButton : MonoBehaviour, IPointerClickHandler
 				case WearType.Eyelids:
 				case WearType.Eyes:
 				case WearType.Mouth:
-					isMandatoryClothes = false;
+					canTakeOff = false;
 					break;
 				default:
-					isMandatoryClothes = true;
+					canTakeOff = true;
 				break;
 			}
 
-			if(isMandatoryClothes)
+			if(canTakeOff)
 			{
 				actionText.ChangeKey("ClothTakeOff",string.Empty);
 			} else {
@@ -66,7 +66,7 @@ public class ClothesButton : MonoBehaviour, IPointerClickHandler
 			}
 
 		} else {
-			actionSprite.sprite = owningButtonsSprite[1];
+			actionPlankImage.sprite = owningButtonsSprite[1];
 			actionText.ChangeKey("ClothWear",string.Empty);
 		}
 		

@@ -23,7 +23,7 @@ public class ConfirmationPanelScript : MonoBehaviour {
 	/// Set in BattleStartInit; battle starts on accept only when true, so a rank-blocked level 666
 	/// just closes.
 	/// </summary>
-	bool lvl666;
+	bool battleAllowed;
 	PurchaseManager PM;
 	string productID;
 	Canvas canvas;
@@ -66,12 +66,11 @@ public class ConfirmationPanelScript : MonoBehaviour {
 				menuScript.PlayerPressedTurretPurchaise ();
 				break;
 			case 1:
-				if (lvl666) {
+				if (battleAllowed) {
 					DBLevel.currentLevelID = levelToFight;
 					PlayerController.Instance.State = GameState.Battle;
 					PlayerController.Instance.CurrentLevel = levelToFight;
-					var loadCamera = menuScript.GetComponent<SystemSelector> ();
-					PlayerController.Instance.gameBackground = loadCamera.getBackground (levelToFight);
+					PlayerController.Instance.gameBackground = menuScript.GetComponent<SystemSelector> ().getBackground (levelToFight);
 					MainMenuController.Instance.DestroyIt ();
 					MainMenuController.Instance.LevelLoadPreloadImage.SetActive (true);
 					// Read on toggle state before the scene loads, since this panel is destroyed
@@ -120,13 +119,13 @@ public class ConfirmationPanelScript : MonoBehaviour {
 		// it again below.
 		if (levelToFight >= 0 && AdManager.initialised) {
 			ShowAd.gameObject.SetActive (true);
-			lvl666 = true;
+			battleAllowed = true;
 		} 
 		// Any level other than 666 is allowed; 666 needs rank 15 or higher.
 		if ((levelToFight != 666) || (levelToFight == 666 && P.rank >= 15)) {
 			// обычный бой, 666 с рангом ранг 15
 			confirmationText.text = LocalizationManager.instance.GetLocalizedValue ("ConfirmBattle");
-			lvl666 = true;
+			battleAllowed = true;
 		}
 		else if (levelToFight == 666 && P.rank < 15) {
 			//можно только с рангом 15
@@ -135,7 +134,7 @@ public class ConfirmationPanelScript : MonoBehaviour {
 			acceptText.text = "OK";
 			declineButton.SetActive (false);
 			ShowAd.gameObject.SetActive (false);
-			lvl666 = false;
+			battleAllowed = false;
 		}
 	}
 

@@ -305,7 +305,7 @@ public class MainMenuController : MonoBehaviour
         {
             for (int i = 0; i < menuWindows.Length; i++)
             {
-                if (i == 0)
+                if (i == (int)MenuWindows.Basic)
                 {
                     menuWindows[i].SetActive(true);
                 }
@@ -380,9 +380,9 @@ public class MainMenuController : MonoBehaviour
         // Must run before building icons because it fills previousLevelOfAchieves, which the loop
         // below reads.
         CheckForNewAchieve();
-        Color Unit = Color.white;
-        Color UnUnit = Color.grey;
-        UnUnit.a = 0.4f;
+        Color litColor = Color.white;
+        Color dimColor = Color.grey;
+        dimColor.a = 0.4f;
         foreach (Achievement item in AI.Achievements)
         {
             // Each achievement gets one icon per grid, i = 0, 1, 2 for bronze, silver and gold
@@ -398,11 +398,11 @@ public class MainMenuController : MonoBehaviour
                 // bronze and silver; a missing key yields 0 and leaves all three dimmed.
                 if (tmp > i)
                 {
-                    ik.GetComponent<Image>().color = Unit;
+                    ik.GetComponent<Image>().color = litColor;
                 }
                 else
                 {
-                    ik.GetComponent<Image>().color = UnUnit;
+                    ik.GetComponent<Image>().color = dimColor;
                 }
             }
         }
@@ -489,9 +489,9 @@ public class MainMenuController : MonoBehaviour
         // scale, plus a 40 unit gap.
         Vector3 _offset = new Vector3((((valuesFrame.x / 2) * xScalingFrame) + ((valuesPanel.x / 2) * xScalingPanel) + 40f) * side, 0f, 0f);
 
-        Vector3 posOffseTMPFrame = TMPFrame.GetComponent<RectTransform>().localPosition;
+        Vector3 framePosition = TMPFrame.GetComponent<RectTransform>().localPosition;
 
-        TMPPanel.GetComponent<RectTransform>().localPosition = posOffseTMPFrame + _offset;
+        TMPPanel.GetComponent<RectTransform>().localPosition = framePosition + _offset;
         Achievement achievement = AI.GetAchievement(_type);
         int progress = playerControllerScript.ReturnAchieveProgress(achievement.ID);
         TMPPanel.GetComponent<UIAchievementDisplay>().Init(achievement, progress, _row, side < 0f);
@@ -865,8 +865,7 @@ public class MainMenuController : MonoBehaviour
         GameObject TMPObj = Instantiate(taskUIPrefab, tasksPanel.transform, false);
         TMPObj.transform.SetAsLastSibling();
         TaskLine tl = TMPObj.GetComponent<TaskLine>();
-        bool changeState = DailyTask.Instance.ChangeAvailable();
-        tl.Init(_task, changeState, taskScript);
+        tl.Init(_task, DailyTask.Instance.ChangeAvailable(), taskScript);
     }
 
     //Journal
@@ -923,15 +922,13 @@ public class MainMenuController : MonoBehaviour
         GameObject TMPObj = Instantiate(newRankPrefab, gameObject.transform, false);
         TMPObj.transform.SetAsLastSibling();
 
-        NewLevelPanelDisplay tmp = TMPObj.GetComponent<NewLevelPanelDisplay>();
-        tmp.Init(_rName);
+        TMPObj.GetComponent<NewLevelPanelDisplay>().Init(_rName);
     }
 
     //Store
     public void ConfirmBuyFromStore(string id)
     {
-        ConfirmationPanelScript CBS = CallConfirmationWindow();
-        CBS.ShopInit(id);
+        CallConfirmationWindow().ShopInit(id);
     }
 
     //Save

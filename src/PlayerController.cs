@@ -231,8 +231,8 @@ public class PlayerController : MonoBehaviour {
 	}
 
 	void MakeListOfWear(){
-		GameObject[] respawn = Resources.LoadAll("Wear").Cast<GameObject>().ToArray();
-		foreach (var item in respawn)
+		GameObject[] wearPrefabs = Resources.LoadAll("Wear").Cast<GameObject>().ToArray();
+		foreach (var item in wearPrefabs)
 		{
 			BaseWear _curWear = item.GetComponent<BaseWear>();
 			if(_curWear != null) {
@@ -325,9 +325,9 @@ public class PlayerController : MonoBehaviour {
 
 	//возвращает количество предметов одежды для обозначения суммы
 	public int ClothesBoughtCart() {
-		int cartCost = wearCart.Count;
-		// The count is taken before the cart is cleared, and it is the number of items, not their
-		// price. Each item becomes owned and sends its own analytics event.
+		int itemCount = wearCart.Count;
+		// The count is taken before the cart is cleared. Each item becomes owned and sends its own
+		// analytics event.
 		if(wearCart.Count > 0)
 			wearCart.ForEach(x => 
 			{
@@ -341,7 +341,7 @@ public class PlayerController : MonoBehaviour {
 				AnalEvents.SendEvent(_eventName, _clothesDict);
 			});
 		wearCart.Clear();
-		return cartCost;
+		return itemCount;
 	}
 
 	public void ClothesBought(int _id){
@@ -570,14 +570,14 @@ public class PlayerController : MonoBehaviour {
 		// largest number of researched upgrades on any single type.
 		for (int i = 1; i < 8; i++)
 		{
-			int _i = i * 10; //id башни
-			int _maxTurret = 0;
+			int _baseId = i * 10; //id башни
+			int _researchedCount = 0;
 			for (int j = 1; j < 9; j++){
-				int _position = _i + j;
-				if(turretIsResearched[_position] == true) _maxTurret++;
-				if(_maxTurret > _res) 
+				int _position = _baseId + j;
+				if(turretIsResearched[_position] == true) _researchedCount++;
+				if(_researchedCount > _res) 
 				{
-					_res = _maxTurret;
+					_res = _researchedCount;
 				}
 			}
 		}
@@ -795,11 +795,11 @@ public class PlayerController : MonoBehaviour {
         NCWereBought(args.purchasedProduct, true);
 	}
 
-	public void NCWereBought (Product p, bool state) {
+	public void NCWereBought (Product p, bool owned) {
 		switch (p.definition.id) {
 			
 			case "remove_ads":
-				premium = state;
+				premium = owned;
 				break;
 		}
 	}

@@ -113,7 +113,7 @@ public class SmokConstructor : MonoBehaviour
 		Debug.Log(bodyPartButtonID);
 
 
-		WearType currentWearType = (WearType) (int) Mathf.Pow (2f, (float) bodyPartButtonID);
+		WearType currentWearType = (WearType) (int) Mathf.Pow (2f, bodyPartButtonID);
 
 		Debug.Log(currentWearType);
 
@@ -139,7 +139,7 @@ public class SmokConstructor : MonoBehaviour
 
 			for (int j = 0; j < filteredByTypeList.Count; j++)
 			{
-					GameObject newButtonforMenu = Instantiate(wearButtonPrefab) as GameObject;
+					GameObject newButtonforMenu = Instantiate(wearButtonPrefab);
 					newButtonforMenu.transform.SetParent(showcasePanel.transform, false);
 					newButtonforMenu.transform.SetAsLastSibling();
 					if (newButtonforMenu.GetComponent<ClothesButton>() != null)
@@ -156,12 +156,12 @@ public class SmokConstructor : MonoBehaviour
 	{
 		for(int i = 0; i < bodyPartButtons.Length; i++)
 		{
-			Image _ActiveButtonImage= bodyPartButtons[i].transform.Find("oval").GetComponent<Image>();
+			Image _ovalImage = bodyPartButtons[i].transform.Find("oval").GetComponent<Image>();
 			if(_activeButt == i)
 			{
-				_ActiveButtonImage.color = pressedColor;
+				_ovalImage.color = pressedColor;
 			} else {
-				_ActiveButtonImage.color = disabledColor;
+				_ovalImage.color = disabledColor;
 			}
 		}
 	}
@@ -309,19 +309,19 @@ public class SmokConstructor : MonoBehaviour
 
 	private void RemoveSameTypeClothes(BaseWear _clothesToWear)
 	{
-		List<int> temporaryIdList = playerControllerScript.WearedClothes;
+		List<int> wornIds = playerControllerScript.WearedClothes;
 
-		if (temporaryIdList.Count == 0)
+		if (wornIds.Count == 0)
 		{
 			return;
 		}
 
-		for (int i = 0; i < temporaryIdList.Count; i++)
+		for (int i = 0; i < wornIds.Count; i++)
 		{
-			BaseWear _wearedCloth = ReturnWearByID(temporaryIdList[i]);
+			BaseWear _wearedCloth = ReturnWearByID(wornIds[i]);
 			if(_wearedCloth.typeOfWear == _clothesToWear.typeOfWear)
 			{
-				playerControllerScript.PlayerWearedSomeColthes(temporaryIdList[i],false);
+				playerControllerScript.PlayerWearedSomeColthes(wornIds[i],false);
 			}
 		}
 	}

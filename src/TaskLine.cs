@@ -42,8 +42,7 @@ public class TaskLine : MonoBehaviour {
 	}
 
 	string ReturnText(TaskDaily _task){
-		string line = string.Format(LocalizationManager.instance.GetLocalizedValue("Task_"+_task.action.ToString("F")), _task.aim, _task.result);
-		return line;
+		return string.Format(LocalizationManager.instance.GetLocalizedValue("Task_"+_task.action.ToString("F")), _task.aim, _task.result);
 	}
 	/// <summary>
 	///Removes line from array + removes bool data from prefs.

@@ -83,8 +83,6 @@ public class UIMajorScreensDisplay : MonoBehaviour
         foreach (Transform child in starsPanel.transform)
             Destroy(child.gameObject);
 
-        int currLvl = PlayerController.Instance.CurrentLevel;
-
         if (_exper == 0)
         {
             rewardPanel.SetActive(false);
