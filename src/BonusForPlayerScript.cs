@@ -60,11 +60,11 @@ public class BonusForPlayerScript : MonoBehaviour
 		}
 		// Disabling the component stops FixedUpdate and referenceActive, whether or not the bonus
 		// was given.
-		base.gameObject.GetComponent<BonusForPlayerScript>().enabled = false;
+		gameObject.GetComponent<BonusForPlayerScript>().enabled = false;
     }
 
 	void referenceOnPlayStoreDecline()
 	{
-		base.gameObject.GetComponent<BonusForPlayerScript>().enabled = false;
+		gameObject.GetComponent<BonusForPlayerScript>().enabled = false;
 	}
 }
