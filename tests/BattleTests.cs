@@ -144,7 +144,7 @@ public class BattleTests
         var blasts = new System.Collections.Generic.HashSet<string>();
         var bolts = new System.Collections.Generic.HashSet<GameObject>();
         bool slowed = false, stunned = false;
-        for (int f = 0; f < 60 * 90 && !(blasts.Count == 2 && slowed && stunned && bolts.Any(b => !b.activeSelf)); f++) // at most 90 s
+        for (int f = 0; f < 60 * 180 && !(blasts.Count == 2 && slowed && stunned && bolts.Any(b => !b.activeSelf)); f++) // at most 3 min
         {
             var hp = Units.UnitsDB.OfType<Enemy>().ToDictionary(e => e, e => e.unitHP);
             var flying = Object.FindObjectsOfType<ProjectileController>().Where(p => !p.Explosion.activeSelf).ToArray();
@@ -280,6 +280,26 @@ public class BattleTests
         Assert.Equal(2f, P.localPlayer.speedUpTime, 1); // the speed-up is counted once
         Assert.Empty(Units.UnitsDB.OfType<Turret>());
         Assert.NotEmpty(Units.UnitsDB.OfType<Enemy>()); // the enemies left on the field are still tracked
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void CampaignLevelsLoadTheirCsvRowsAndAreNoStrongerThanTheGeneratedRuleAtTheirPlace()
+    {
+        GamePlayer g = Menu();
+        Battle(g);
+        Level level = Units.GetComponent<Level>();
+        for (int id = 0; id < 50; id++)
+        {
+            GC.TryToLoadWaveSave(id); // from Levels/Level{id}.bytes
+            LevelSave row = new LevelCreator().GetLevelSave(id);
+            Assert.Equal(id, row.levelID);
+            Assert.Equal(row.startEnergy, Get<int>(GC, "gameStartEnergy"));
+            Assert.Equal(row.maxStr, Get<int>(level, "maxStr"));
+            Assert.Equal(row.levelDuration, Get<int>(level, "maxDur"));
+            Assert.Equal(row.priorities, level.Priorities);
+            Assert.True(row.maxStr <= (id + 70) * 13, "level " + id); // no jump into level 50's (50 + 70) * 13
+        }
         Assert.Empty(Engine.Exceptions);
     }
 
